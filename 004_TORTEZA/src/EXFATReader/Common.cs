@@ -1,0 +1,28 @@
+using System.Runtime.CompilerServices;
+
+namespace EXFATReader
+{
+	class Common
+	{
+		[MethodImpl(MethodImplOptions.NoInlining)]
+
+		public Common()
+		{
+		}
+		/// <summary>
+		/// Shared across every reader in the process; the start cluster is only meaningful once
+		/// this flag has been set.
+		/// </summary>
+		public static bool IsExFATRootDirectoryStartClusterSet ;
+		public static long ExFATRootDirectoryStartCluster ;
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+
+		static Common()
+		{
+			Common.IsExFATRootDirectoryStartClusterSet = false;
+			// Default starting cluster, 2, used until a real value has been stored.
+			Common.ExFATRootDirectoryStartCluster = 2;
+		}
+	}
+}

@@ -1,0 +1,22 @@
+using System.Windows.Forms;
+
+namespace ExportModule.Classes
+{
+    /// <summary>
+    /// An empty class with only a constructor. It defines no members to map or look up resources.
+    /// </summary>
+    internal class ResourceMapper
+    {
+        #region DefaultConstructor
+        /// <summary>
+        /// Default Constructor for the ResourceMapper.
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public ResourceMapper()
+        {
+        }
+        #endregion DefaultConstructor
+
+
+    }
+}
