@@ -1,3 +1,4 @@
+using System;
 using System.Text;
 
 namespace QUABEVIK.Libewfcs
@@ -7,6 +8,15 @@ namespace QUABEVIK.Libewfcs
         public readonly string File;
         public readonly long Address;
         public readonly byte[] Bytes;
+
+        public EWFIOException(string message, string file, long address, byte[] bytes, int offset, int count)
+            : base(message)
+        {
+            File = file;
+            Address = address;
+            Bytes = new byte[count];
+            Array.Copy(bytes, offset, Bytes, 0, count);
+        }
 
         public static string DumpBytes(string message, byte[] bytes, int maxCount)
         {

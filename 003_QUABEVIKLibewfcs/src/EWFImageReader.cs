@@ -66,7 +66,7 @@ namespace QUABEVIK.Libewfcs
 
                 len = chunkLength - firstChunkOffset;
                 len = (len > count) ? count : len;
-                Array.Copy(tempBytes, firstChunkOffset, buffer, numBytesRead, len);
+                Array.Copy(tempBytes, firstChunkOffset, buffer, offset, len);
                 numBytesRead = len;
             }
 
@@ -83,13 +83,13 @@ namespace QUABEVIK.Libewfcs
 
                     int adjustedChunkLength = count - numBytesRead;
                     len = (adjustedChunkLength > actualChunkLength ) ? actualChunkLength : adjustedChunkLength;
-                    Array.Copy(tempBytes, 0, buffer, numBytesRead, len);
+                    Array.Copy(tempBytes, 0, buffer, offset + numBytesRead, len);
 
                     numBytesRead += len;
                 }
                 else
                 {
-                    int chunkLength = ewfChunkReader.ReadChunk(chunkNumber, buffer, numBytesRead);
+                    int chunkLength = ewfChunkReader.ReadChunk(chunkNumber, buffer, offset + numBytesRead);
                     numBytesRead += chunkLength;
                 }
             }
@@ -137,7 +137,7 @@ namespace QUABEVIK.Libewfcs
                     }
                     catch (FileNotFoundException fileNotFoundException)
                     {
-                        missingSegments.Add(Regex.Match(fileNotFoundException.Message, "'([^']*)'").Groups[1].Value);
+                        missingSegments.Add(Regex.Match(fileNotFoundException.Message, "[\"']([^\"']*)[\"']").Groups[1].Value);
                         segmentName = ewfSegmentStreamProvider.GetNextSegmentName(segmentName);
                         fileOffset = 13;
                         break;
