@@ -284,10 +284,13 @@ namespace StorageDAL
 
             else if (instance is SysFolder)
             {
-                insertSQl = GetQueryForInsertSysFolderTable(instance as SysFolder);
+                // The queued batch is committed first, so the folder's own INSERT is there to delete.
+                commitTransaction();
+                DeleteSysFolder(instance as SysFolder);
+                return hasUpdated;
             }
 
-            // Deletes share the insert batch and its flush threshold, so inserts and deletes run
+            // File deletes share the insert batch and its flush threshold, so inserts and deletes run
             // in the order they were queued.
             _lstInsertQuery.Add(insertSQl);
             if (_lstInsertQuery.Count == _TransactionSize)
@@ -295,6 +298,25 @@ namespace StorageDAL
 
             // As in Insert, the return value is always false.
             return hasUpdated;
+        }
+
+        private void DeleteSysFolder(SysFolder currentFolder)
+        {
+            try
+            {
+                using (SQLiteCommand myCommand = new SQLiteCommand("DELETE from SysFolder where FolderNodeNumber = @node and PartitionID = @partition and ReaderID = @reader", _sqliteConnectionInstance))
+                {
+                    myCommand.Parameters.AddWithValue("@node", currentFolder.FolderID.FolderNodeNumber);
+                    myCommand.Parameters.AddWithValue("@partition", currentFolder.FolderID.PartitionID.PartitionIdOrOffset);
+                    myCommand.Parameters.AddWithValue("@reader", currentFolder.FolderID.ReaderID);
+                    myCommand.ExecuteNonQuery();
+                }
+            }
+            catch (Exception ex)
+            {
+                Logger.Error(ex.StackTrace);
+                Logger.Error(ex.Message);
+            }
         }
 
         /// <summary>
@@ -556,19 +578,16 @@ namespace StorageDAL
                 if (_sqliteConnectionInstance != null)
                 {
                     _sqliteConnectionInstance.Open();
-                    // Only SysFile, SysFolder and the SysFile parent index are executed. The
-                    // PartitionInfo, DataRunAttribute and FolderItem statements above are built
-                    // but never run.
-                    SQLiteCommand myCommand = new SQLiteCommand(sqlQueryForCreateSysFileTable, _sqliteConnectionInstance);
-                    int saveResult = myCommand.ExecuteNonQuery();
-
-                    myCommand = new SQLiteCommand(sqlQueryForCreateSysFolderTable, _sqliteConnectionInstance);
-                    saveResult = myCommand.ExecuteNonQuery();
-
-                    // The index must come after SysFile exists. It speeds every lookup by
-                    // ParentFolderNodeNumber used in the paging and count queries.
-                    myCommand = new SQLiteCommand(sqlQueryForIndexTable, _sqliteConnectionInstance);
-                    saveResult = myCommand.ExecuteNonQuery();
+                    // Every table is made, and the SysFile parent index after SysFile exists. The
+                    // index speeds every lookup by ParentFolderNodeNumber used in the paging and
+                    // count queries.
+                    SQLiteCommand myCommand = null;
+                    int saveResult;
+                    foreach (string sqlQuery in new[] { sqlQueryForCreateUserTable, sqlQueryForCreateSysFileTable, sqlQueryForCreateSysFolderTable, sqlQueryForCreateDataRunAttributeTable, sqlQueryForUpdateFolderTable, sqlQueryForIndexTable })
+                    {
+                        myCommand = new SQLiteCommand(sqlQuery, _sqliteConnectionInstance);
+                        saveResult = myCommand.ExecuteNonQuery();
+                    }
                 }
             }
             catch (Exception ex)
@@ -2067,9 +2086,8 @@ namespace StorageDAL
 
             try
             {
-                // Rows go into FolderItem, a table that only GetQueryForUpdateFolderItemCountTable
-                // describes and that CreateDatabaseSchema never executes. An existing database
-                // file must already contain it.
+                // Rows go into FolderItem, the table GetQueryForUpdateFolderItemCountTable
+                // describes and CreateDatabaseSchema makes.
                 string strQuery = @"INSERT INTO FolderItem VALUES(" + p_FolderID.ToString() + ")";
 
                 _lstUpdateQuery.Add(strQuery);
