@@ -327,107 +327,90 @@ namespace TORTEZA.NTFSReader
                     UpdateSequenceBytes(ref bytBuffer);
 
                     /* Get MFT info and then read each file node in MFT */
-                    ReadFileNode(bytBuffer, intRelativeOffset);
+                    ReadFileNode(bytBuffer, intRelativeOffset + PartitionOffset);
 
                     #endregion
 
                     #region Modified MFT File Scan
                     if(m_objAppVar.m_objMFTFile != null)
                     {
-                        // The scan starts past record 0, which was already read. i counts bytes
-                        // across all runs and only drives progress and the outer loop.
+                        // Record 0 is read again with run 0 and skipped as a second $MFT. i counts
+                        // the bytes passed across all runs, for progress.
                         long i = 1024;
-                        while (i <= m_objAppVar.m_objMFTFile.SizeOnDisk)
+                        long intActualOffset_AfterFragmentation = 0;
+                        iCntrFiles = 0;
+                        long j = 0;
+
+                        foreach (long p_objFileSize in m_objAppVar.m_objMFTFile.Sizes)
                         {
-                            if (m_objAppVar.m_blStopScan)
+                            j = 0;
+                            // Records are read one 1024-byte chunk at a time. The last read in a
+                            // run is shortened if the run's size is not a multiple of 1024, and
+                            // such a short read is skipped by the size check below.
+                            intActualOffset_AfterFragmentation = 1024;
+
+                            // StopScan ends the pass at the next record.
+                            while (j < p_objFileSize && !m_objAppVar.m_blStopScan)
                             {
-                                m_objAppVar.m_blStopScan = false;
-                                break;
-                            }
-                            long intActualOffset_AfterFragmentation = 0;
-
-                            if (eGetBufferEvent != null)
-                            { 
-                                iCntrFiles = 0;
-                                long j = 0;
-                             
-                                foreach (long p_objFileSize in m_objAppVar.m_objMFTFile.Sizes)
+                                try
                                 {
-                                    j = 0;
-                                    // Records are read one 1024-byte chunk at a time. The last
-                                    // read in a run is shortened if the run's size is not a
-                                    // multiple of 1024, and such a short read is skipped by the
-                                    // size check below.
-                                    intActualOffset_AfterFragmentation = 1024;
-                                    
-                                    while (j < p_objFileSize)
+                                    if ((j + intActualOffset_AfterFragmentation) > p_objFileSize)
+                                        intActualOffset_AfterFragmentation = p_objFileSize - j;
+
+                                    // Offsets from ReadDataInfo already include the partition
+                                    // start, so none is added here.
+                                    iActualBytesRead = eGetBufferEvent(out bytBuffer, j + m_objAppVar.m_objMFTFile.Offsets[iCntrFiles], (long)intActualOffset_AfterFragmentation);
+
+                                    if (iActualBytesRead == 1024)
                                     {
-                                        try
+                                        if (bytBuffer != null
+                                            && bytBuffer.Length > 5
+                                            && bytBuffer[0] == 'F'
+                                            && bytBuffer[1] == 'I'
+                                            && bytBuffer[2] == 'L'
+                                            && bytBuffer[3] == 'E')
                                         {
-                                            if ((j + intActualOffset_AfterFragmentation) > p_objFileSize)
-                                                intActualOffset_AfterFragmentation = p_objFileSize - j;
+                                            /* Update of File node buffer.. Modify with positions at the end of Every 512 bytes.*/
+                                            UpdateSequenceBytes(ref bytBuffer);
 
-                                            // Offsets from ReadDataInfo already include the
-                                            // partition start, so none is added here.
-                                            iActualBytesRead = eGetBufferEvent(out bytBuffer, j + m_objAppVar.m_objMFTFile.Offsets[iCntrFiles], (long)intActualOffset_AfterFragmentation);
-
-                                            if (iActualBytesRead == 1024)
-                                            {
-                                                if (bytBuffer != null
-                                                    && bytBuffer.Length > 5
-                                                    && bytBuffer[0] == 'F'
-                                                    && bytBuffer[1] == 'I'
-                                                    && bytBuffer[2] == 'L'
-                                                    && bytBuffer[3] == 'E')
-                                                {
-                                                    /* Update of File node buffer.. Modify with positions at the end of Every 512 bytes.*/
-                                                    UpdateSequenceBytes(ref bytBuffer);
-
-                                                    /* Get MFT info and then read each file node in MFT | Offsets Modified Correct Offset*/
-                                                    if (ReadFileNode(bytBuffer, j + m_objAppVar.m_objMFTFile.Offsets[iCntrFiles]))
-                                                    {
-                                                        int iProgress = 0;
-                                                        // Progress is the share of $MFT bytes passed. For
-                                                        // example, 512 KB into a 2 MB $MFT gives 25. Only
-                                                        // increases are reported.
-                                                        iProgress = (int)((i * 100) / m_objAppVar.m_objMFTFile.SizeOnDisk);
-                                                        if (eUpdatePercent != null)
-                                                        {
-                                                            if (iProgress > iCurrentProgress)
-                                                            {
-                                                                eUpdatePercent(iProgress);
-                                                                iCurrentProgress = iProgress;
-                                                            }
-                                                        }
-                                                    }
-                                                }
-                                            }
-
-                                            if (iActualBytesRead == 0)
-                                            {
-                                                LogFile.Error("Actual bytes read found 0...!!");
-                                                break;
-                                            }
-                                            // A failed read (-1) or an empty one ends the current
-                                            // run; the next run then starts.
-                                            if (-1 == iActualBytesRead || 0 == iActualBytesRead)
-                                                break;
-
-                                            i += iActualBytesRead;
-                                            j += iActualBytesRead;
-                                            bytBuffer = null;
+                                            /* Get MFT info and then read each file node in MFT | Offsets Modified Correct Offset*/
+                                            ReadFileNode(bytBuffer, j + m_objAppVar.m_objMFTFile.Offsets[iCntrFiles]);
                                         }
-                                        catch 
+
+                                        // Progress is the share of $MFT bytes passed. For example,
+                                        // 512 KB into a 2 MB $MFT gives 25. Only increases are
+                                        // reported, and the last record gives 100.
+                                        int iProgress = (int)Math.Min(100, (i * 100) / m_objAppVar.m_objMFTFile.ActualSize);
+                                        if (eUpdatePercent != null && iProgress > iCurrentProgress)
                                         {
-                                            break;
+                                            eUpdatePercent(iProgress);
+                                            iCurrentProgress = iProgress;
                                         }
                                     }
-                                    iCntrFiles++;
-                                    
+
+                                    // A failed read (-1) or an empty one ends the current run;
+                                    // the next run then starts.
+                                    if (iActualBytesRead == 0)
+                                    {
+                                        LogFile.Error("Actual bytes read found 0...!!");
+                                        break;
+                                    }
+                                    if (-1 == iActualBytesRead)
+                                        break;
+
+                                    i += iActualBytesRead;
+                                    j += iActualBytesRead;
+                                    bytBuffer = null;
                                 }
-                                
+                                catch
+                                {
+                                    break;
+                                }
                             }
+                            iCntrFiles++;
                         }
+                        // The stop flag is cleared so that a later scan runs.
+                        m_objAppVar.m_blStopScan = false;
                     }
                     #endregion
                     #region Actual MFT File Scan
@@ -462,7 +445,7 @@ namespace TORTEZA.NTFSReader
                                     UpdateSequenceBytes(ref bytBuffer);
 
                                     /* Get MFT info and then read each file node in MFT */
-                                    if (ReadFileNode(bytBuffer, intAbsoluteOffset))
+                                    if (ReadFileNode(bytBuffer, intAbsoluteOffset + PartitionOffset))
                                     {
                                         int iProgress = 0;
 
@@ -630,7 +613,7 @@ namespace TORTEZA.NTFSReader
                         {
                             objTmpFolder = FolderIDToFolderObjMap[iParentID];
                             if (objTmpFolder != null)
-                                strAbsPath = objTmpFolder.Name + Path.DirectorySeparatorChar + strAbsPath;
+                                strAbsPath = objTmpFolder.Name + '\\' + strAbsPath;
 
                             // A folder whose parent is itself (the root) ends the climb.
                             if (objTmpFolder.ParentFolderID == iParentID)
@@ -978,9 +961,7 @@ namespace TORTEZA.NTFSReader
         #region Read
         /// <summary>
         /// Returns up to p_intSize bytes of a stored file from logical position p_lngOffset, using
-        /// its Offsets and Sizes runs. The return value is the byte count from the last read call,
-        /// or the total once the request is filled. An unknown id makes objReadInterfaceObject
-        /// null, and the exception is logged with 0 returned.
+        /// its Offsets and Sizes runs, and returns how many bytes it gave. An unknown id returns 0.
         /// </summary>
         public int Read(FileID p_objFileID, out byte[] p_btBuffer, Int64 p_lngOffset, Int32 p_intSize)
         {
@@ -991,7 +972,6 @@ namespace TORTEZA.NTFSReader
             MemoryStream memStream = null;
             BinaryReader binRead = null;
             SysFile p_objFile = null;
-            EDBFile objTempFile = null;
 
             Int64 intRunningFileSizeToCheckWithOffsetRequired = 0;
             int intReadBytesCount = 0;
@@ -1007,187 +987,86 @@ namespace TORTEZA.NTFSReader
                 #endregion
 
                 #region Read File
-                
-                if (objReadInterfaceObject.GetType() == typeof(SysFile))
+
+                p_objFile = (SysFile)objReadInterfaceObject;
+                // EDB reads that would run past SizeOnDisk are refused and return 0.
+                if (p_objFile != null && p_objFile.Offsets != null && p_objFile.Sizes != null && !(p_objFile is EDBFile && (p_lngOffset + p_intSize) > p_objFile.SizeOnDisk))
                 {
-                    p_objFile = (SysFile)objReadInterfaceObject;
-                    if (p_objFile != null && p_objFile.Offsets != null && p_objFile.Sizes != null)
+                    if (p_objFile.IsDataResident && p_objFile.Offsets.Count == 1)
                     {
-                        if (p_objFile.IsDataResident && p_objFile.Offsets.Count == 1)
-                        {
-                            if (eGetBufferEvent != null)
-                                iActualBytesRead = eGetBufferEvent(out btTmpBuffer, p_objFile.Offsets[0] - (p_objFile.Offsets[0] % 1024) + PartitionOffset, (long)1024);
-                            
-                            UpdateSequenceBytes(ref btTmpBuffer);
+                        // The offset is absolute; records are 1024-byte blocks of the volume.
+                        long lngInRecord = (p_objFile.Offsets[0] - PartitionOffset) % 1024;
+                        if (eGetBufferEvent != null)
+                            eGetBufferEvent(out btTmpBuffer, p_objFile.Offsets[0] - lngInRecord, (long)1024);
 
-                            p_btBuffer = new byte[p_intSize];
-                            Array.Copy(btTmpBuffer, (p_objFile.Offsets[0] % 1024), p_btBuffer, 0, p_intSize);
-                        }
-                        else
-                        {
-                           
-                            for (int intCounter = 0; intCounter < p_objFile.Offsets.Count; intCounter++)
-                            {
-                                #region Chpater..
+                        UpdateSequenceBytes(ref btTmpBuffer);
 
-                                try
-                                {
-                                    if (p_objFile.Sizes[intCounter] < 0)
-                                        continue;
-
-                                    // Running end of the runs seen so far, compared with
-                                    // p_lngOffset to find the run that holds it.
-                                    intRunningFileSizeToCheckWithOffsetRequired = intRunningFileSizeToCheckWithOffsetRequired + p_objFile.Sizes[intCounter];
-                                    #region First
-
-                                    if (p_lngOffset < intRunningFileSizeToCheckWithOffsetRequired)
-                                    {
-                                        // In the first run the offset is used as-is. Later runs
-                                        // subtract only the previous run's size, so the mapping is
-                                        // exact only for offsets in the first two runs.
-                                        if (p_lngOffset < p_objFile.Sizes[0])
-                                            intOffset = p_objFile.Offsets[intCounter] + p_lngOffset;
-                                        else
-                                            intOffset = p_objFile.Offsets[intCounter] + (p_lngOffset - p_objFile.Sizes[intCounter - 1]);
-
-                                        // A request that fits in one run, with nothing read yet,
-                                        // is read straight into the caller's buffer.
-                                        if (p_intSize <= p_objFile.Sizes[intCounter] && btTmpBuffer == null)
-                                        {
-                                            if (eGetBufferEvent != null)
-                                                iActualBytesRead = eGetBufferEvent(out p_btBuffer, intOffset, p_intSize);
-                                        }
-                                        else
-                                        {
-                                            if (p_btBuffer == null)
-                                                p_btBuffer = new byte[p_intSize];
-
-                                            // Otherwise each run adds either its whole size or
-                                            // what is still missing to a buffer sized to the
-                                            // request.
-                                            if (!((p_intSize - intReadBytesCount) < p_objFile.Sizes[intCounter]))
-                                            {
-                                                if (eGetBufferEvent != null)
-                                                    iActualBytesRead = eGetBufferEvent(out btTmpBuffer, intOffset, p_objFile.Sizes[intCounter]);
-
-                                            }
-                                            else
-                                            {
-                                                if (eGetBufferEvent != null)
-                                                    iActualBytesRead = eGetBufferEvent(out btTmpBuffer, intOffset, p_intSize - intReadBytesCount);
-                                            }
-
-                                            Array.Copy(btTmpBuffer, 0, p_btBuffer, intReadBytesCount, btTmpBuffer.Length);
-
-                                        }
-
-                                        intReadBytesCount = intReadBytesCount + iActualBytesRead;
-                                    }
-                                    else if (intCounter != 0) //When in successive chapters of Linked list
-                                        intRunningFileSizeToCheckWithOffsetRequired = intRunningFileSizeToCheckWithOffsetRequired + p_objFile.Sizes[intCounter];
-
-                                    if (intReadBytesCount == p_intSize)
-                                        return intReadBytesCount;
-
-                                    #endregion
-                                }
-                                catch (Exception exp)
-                                {
-                                    LogFile.Error("In loop... Count : " + intCounter);
-                                    LogFile.Error(exp.Message);
-                                    LogFile.Error(exp.StackTrace);
-                                }
-
-                                #endregion
-                            }
-                        }
+                        p_btBuffer = new byte[p_intSize];
+                        iActualBytesRead = (int)Math.Max(0, Math.Min(p_intSize, p_objFile.ActualSize - p_lngOffset));
+                        if (iActualBytesRead > 0)
+                            Array.Copy(btTmpBuffer, lngInRecord + p_lngOffset, p_btBuffer, 0, iActualBytesRead);
                     }
-                }
-                else if (objReadInterfaceObject.GetType() == typeof(EDBFile))
-                {
-                    objTempFile = (EDBFile)objReadInterfaceObject;
-                    // EDB reads that would run past SizeOnDisk are refused and return 0.
-                    if ((objTempFile != null) && (objTempFile.Offsets != null) && (objTempFile.Sizes != null) && !((p_lngOffset + p_intSize) > objTempFile.SizeOnDisk))
+                    else
                     {
-                        if (objTempFile.IsDataResident && objTempFile.Offsets.Count == 1)
+                        for (int intCounter = 0; intCounter < p_objFile.Offsets.Count; intCounter++)
                         {
-                            if (eGetBufferEvent != null)
-                                iActualBytesRead = eGetBufferEvent(out btTmpBuffer, objTempFile.Offsets[0] - (objTempFile.Offsets[0] % 1024) + PartitionOffset, (long)1024);
-                            
-                            UpdateSequenceBytes(ref btTmpBuffer);
+                            #region Chpater..
 
-                            p_btBuffer = new byte[p_intSize];
-                            Array.Copy(btTmpBuffer, (objTempFile.Offsets[0] % 1024), p_btBuffer, 0, p_intSize);
-                        }
-                        else
-                        {
-                            for (int intCounter = 0; intCounter < objTempFile.Offsets.Count; intCounter++)
+                            try
                             {
-                                #region Chpater..
+                                if (p_objFile.Sizes[intCounter] < 0)
+                                    continue;
 
-                                try
+                                // Running end of the runs seen so far, compared with the next
+                                // byte wanted to find the run that holds it.
+                                intRunningFileSizeToCheckWithOffsetRequired = intRunningFileSizeToCheckWithOffsetRequired + p_objFile.Sizes[intCounter];
+                                #region First
+
+                                if (p_lngOffset + intReadBytesCount < intRunningFileSizeToCheckWithOffsetRequired)
                                 {
-                                    if (objTempFile.Sizes[intCounter] < 0)
-                                        continue;
+                                    // The next byte wanted lies this far into the run.
+                                    long lngInRun = p_lngOffset + intReadBytesCount - (intRunningFileSizeToCheckWithOffsetRequired - p_objFile.Sizes[intCounter]);
+                                    intOffset = p_objFile.Offsets[intCounter] + lngInRun;
+                                    long lngToRead = Math.Min(p_intSize - intReadBytesCount, p_objFile.Sizes[intCounter] - lngInRun);
 
-                                    intRunningFileSizeToCheckWithOffsetRequired = intRunningFileSizeToCheckWithOffsetRequired + objTempFile.Sizes[intCounter];
-                                    #region First
-
-                                    if (p_lngOffset < intRunningFileSizeToCheckWithOffsetRequired)
+                                    // A request that fits in one run is read straight into the
+                                    // caller's buffer.
+                                    if (lngToRead == p_intSize)
                                     {
-                                        // Unlike the SysFile path, this subtracts the current
-                                        // run's size rather than the previous one's.
-                                        if (p_lngOffset < objTempFile.Sizes[0])
-                                            intOffset = objTempFile.Offsets[intCounter] + p_lngOffset;
-                                        else
-                                            intOffset = objTempFile.Offsets[intCounter] + (p_lngOffset - objTempFile.Sizes[intCounter]);
-
-                                        if (p_intSize <= objTempFile.Sizes[intCounter] && btTmpBuffer == null)
-                                        {
-                                            if (eGetBufferEvent != null)
-                                                iActualBytesRead = eGetBufferEvent(out p_btBuffer, intOffset, p_intSize);
-                                        }
-                                        else
-                                        {
-                                            if (p_btBuffer == null)
-                                                p_btBuffer = new byte[p_intSize];
-
-                                            if (!((p_intSize - intReadBytesCount) < objTempFile.Sizes[intCounter]))
-                                            {
-                                                if (eGetBufferEvent != null)
-                                                    iActualBytesRead = eGetBufferEvent(out btTmpBuffer, intOffset, objTempFile.Sizes[intCounter]);
-
-                                            }
-                                            else
-                                            {
-                                                if (eGetBufferEvent != null)
-                                                    iActualBytesRead = eGetBufferEvent(out btTmpBuffer, intOffset, p_intSize - intReadBytesCount);
-                                            }
-
-                                            Array.Copy(btTmpBuffer, 0, p_btBuffer, intReadBytesCount, btTmpBuffer.Length);
-
-                                        }
-
-                                        intReadBytesCount = intReadBytesCount + iActualBytesRead;
+                                        if (eGetBufferEvent != null)
+                                            iActualBytesRead = eGetBufferEvent(out p_btBuffer, intOffset, p_intSize);
                                     }
-                                    else //When in successive chapters of Linked list
-                                        intRunningFileSizeToCheckWithOffsetRequired = intRunningFileSizeToCheckWithOffsetRequired + objTempFile.Sizes[intCounter];
+                                    else
+                                    {
+                                        if (p_btBuffer == null)
+                                            p_btBuffer = new byte[p_intSize];
 
-                                    if (intReadBytesCount == p_intSize)
-                                        return intReadBytesCount;
+                                        // Otherwise each run adds what it holds of the request.
+                                        if (eGetBufferEvent != null)
+                                            iActualBytesRead = eGetBufferEvent(out btTmpBuffer, intOffset, lngToRead);
 
-                                    #endregion
+                                        Array.Copy(btTmpBuffer, 0, p_btBuffer, intReadBytesCount, iActualBytesRead);
+                                    }
+
+                                    intReadBytesCount = intReadBytesCount + iActualBytesRead;
                                 }
-                                catch (Exception exp)
-                                {
-                                    LogFile.Error("In loop... Count : " + intCounter);
-                                    LogFile.Error(exp.Message);
-                                    LogFile.Error(exp.StackTrace);
-                                }
+
+                                if (intReadBytesCount == p_intSize)
+                                    return intReadBytesCount;
 
                                 #endregion
                             }
+                            catch (Exception exp)
+                            {
+                                LogFile.Error("In loop... Count : " + intCounter);
+                                LogFile.Error(exp.Message);
+                                LogFile.Error(exp.StackTrace);
+                            }
+
+                            #endregion
                         }
+                        // A read past the end gives the bytes the file has.
+                        iActualBytesRead = intReadBytesCount;
                     }
                 }
                 #endregion
@@ -2118,9 +1997,8 @@ namespace TORTEZA.NTFSReader
                         startPosition = p_objReader.BaseStream.Position;
                         p_objReader.BaseStream.Seek(22, SeekOrigin.Begin);
                         attributes = p_objReader.ReadInt16();
-                        // Same in-use test as for files, but with mask 0x03, so a set directory
-                        // bit alone also counts as not deleted.
-                        if (Convert.ToBoolean(attributes & 0x03))
+                        // Same in-use test as for files.
+                        if (Convert.ToBoolean(attributes & 0x01))
                             p_objFolder.Deleted = false;
                         else
                             p_objFolder.Deleted = true;
@@ -2308,7 +2186,7 @@ namespace TORTEZA.NTFSReader
                         startPosition = p_objReader.BaseStream.Position;
                         p_objReader.BaseStream.Seek(22, SeekOrigin.Begin);
                         attributes = p_objReader.ReadInt16();
-                        if (Convert.ToBoolean(attributes & 0x03))
+                        if (Convert.ToBoolean(attributes & 0x01))
                             p_objFolder.Deleted = false;
                         else
                             p_objFolder.Deleted = true;
@@ -2820,10 +2698,9 @@ namespace TORTEZA.NTFSReader
                         // content length.
                         p_objFile.SizeOnDisk = BytesPerCluster;
                         // Content is taken to start at attribute offset 24: the reader is at 20
-                        // after the length, plus 4. Adding the record's position and the partition
-                        // start gives an absolute disk offset, which Read later rounds down to its
-                        // 1024-byte record.
-                        p_objFile.Offsets.Add(p_lngCurrentFileOffset + p_objReader.BaseStream.Position + 4 + PartitionOffset);
+                        // after the length, plus 4. Adding the record's absolute position gives an
+                        // absolute disk offset, which Read later rounds down to its 1024-byte record.
+                        p_objFile.Offsets.Add(p_lngCurrentFileOffset + p_objReader.BaseStream.Position + 4);
                     }
                 }
 
@@ -2987,8 +2864,10 @@ namespace TORTEZA.NTFSReader
                         p_objList.Add(p_objFolder);
                         FolderToSubObjectsMap.Add(p_objFolder.ParentFolderID, p_objList);
                     }
+                    else
+                        FolderToSubObjectsMap[p_objFolder.ParentFolderID].Add(p_objFolder);
                     if(!FolderToSubObjectsMap.ContainsKey(p_objFolder.FolderID.FolderNodeNumber))
-                        FolderToSubObjectsMap.Add(p_objFolder.FolderID.FolderNodeNumber, p_objList);
+                        FolderToSubObjectsMap.Add(p_objFolder.FolderID.FolderNodeNumber, new List<Object>());
                 }
                 else
                 {
@@ -3165,14 +3044,14 @@ namespace TORTEZA.NTFSReader
             {
                 if (p_strPath.Equals(".\\."))
                 {
-                    p_strPath = PartitionName + Path.DirectorySeparatorChar;
+                    p_strPath = PartitionName + '\\';
                 }
                 else
                 {
                     if (p_strPath.StartsWith("."))
                         p_strPath = p_strPath.Remove(0, p_strPath.IndexOf("\\") + 1);
 
-                    p_strPath = PartitionName + Path.DirectorySeparatorChar + p_strPath;
+                    p_strPath = PartitionName + '\\' + p_strPath;
                 }
             }
             return p_strPath;
@@ -3294,7 +3173,7 @@ namespace TORTEZA.NTFSReader
                                                 enUni = Encoding.Unicode;
                                                 nameLen = (short)(nameLen * 2);
                                                 fileName = enUni.GetString(binRead.ReadBytes(nameLen));
-                                                p_strName = fileName + Path.DirectorySeparatorChar + p_strName;
+                                                p_strName = fileName + '\\' + p_strName;
                                                 p_blRetVal = true;
                                                 if (fileName.Equals("."))
                                                     return p_blRetVal;
@@ -3309,7 +3188,7 @@ namespace TORTEZA.NTFSReader
                                                 enUni = Encoding.Unicode;
                                                 nameLen = (short)(nameLen * 2);
                                                 fileName = enUni.GetString(binRead.ReadBytes(nameLen));
-                                                p_strName = fileName + Path.DirectorySeparatorChar + p_strName;
+                                                p_strName = fileName + '\\' + p_strName;
                                                 p_blRetVal = true;
                                                 if (fileName.Equals("."))
                                                     return p_blRetVal;

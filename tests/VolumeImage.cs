@@ -1,0 +1,59 @@
+using System;
+using System.IO;
+using QUABEVIK.Libewfcs;
+using QUABEVIK.Libewfcs.StreamService;
+using TORTEZA.FileSystemItems;
+using TORTEZA.FileSystemReader;
+
+namespace Tests
+{
+    /// <summary>
+    /// An E01 test image that answers a reader's eGetBufferEvent as E01Reader does.
+    /// </summary>
+    internal class VolumeImage
+    {
+        private readonly EWFImageStream stream;
+
+        internal VolumeImage(params string[] path)
+        {
+            stream = new EWFImageStream(new EWFImageReader(new EWFSegmentFileStreamProvider(), EwfImageTests.Data(path)));
+        }
+
+        internal int GetBuffer(out byte[] buffer, long offset, long size)
+        {
+            buffer = new byte[size];
+            if (offset >= stream.Length)
+            {
+                return -1;
+            }
+            stream.Seek(offset, SeekOrigin.Begin);
+            return stream.Read(buffer, 0, (int)size);
+        }
+
+        internal FileSystemReaderParams Params(long partitionOffset)
+        {
+            byte[] bootSector;
+            GetBuffer(out bootSector, partitionOffset, 512);
+            PartitionInfo partition = new PartitionInfo
+            {
+                Offset = partitionOffset,
+                PartitionLabel = "Device0",
+                PartitionID = new PartitionId { PartitionIdOrOffset = partitionOffset, ReaderId = "image reader" }
+            };
+            return new FileSystemReaderParams { BootSectorBlock = bootSector, PartitionInfo = partition, PartitionName = "Device0", ReaderID = "image reader" };
+        }
+
+        /// <summary>
+        /// The bytes the image scripts write: byte i of a file with seed s is (i + i / 251 + s) &amp; 255.
+        /// </summary>
+        internal static byte[] Pattern(int seed, int size)
+        {
+            byte[] bytes = new byte[size];
+            for (int i = 0; i < size; i++)
+            {
+                bytes[i] = (byte)((i + i / 251 + seed) & 255);
+            }
+            return bytes;
+        }
+    }
+}
