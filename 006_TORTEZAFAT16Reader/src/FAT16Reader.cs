@@ -9,6 +9,9 @@ using TORTEZA.FileSystemReader;
 using TORTEZA.FileSystemItems;
 using log4net;
 using System.Runtime.Serialization.Formatters.Binary;
+// The exFAT reader's helper and scan state were made for this reader and serve both.
+using FAT16Helper = TORTEZA.EXFATReader.EXFATHelper;
+using FAT16AppVariables = TORTEZA.EXFATReader.EXFATAppVariables;
 
 namespace TORTEZA.FAT16Reader
 {
@@ -318,7 +321,7 @@ namespace TORTEZA.FAT16Reader
             List<object> lstObjects = null;
             SysFile objFile = null;
 
-            if (FolderToSubObjectsMap.TryGetValue(8176, out lstObjects))
+            if (FolderToSubObjectsMap.TryGetValue(GetClusterOffset(RootDirFirstCluster) / BytesPerSector, out lstObjects))
             {
                 foreach (object obj in lstObjects)
                 {
@@ -365,7 +368,7 @@ namespace TORTEZA.FAT16Reader
 
                 FAT16CommonStructures.FAT16FolderID objRootFolderID = new FAT16CommonStructures.FAT16FolderID();
                 objRootFolderID.ClusterNo = RootDirFirstCluster;
-                objRootFolderID.FolderNodeNumber = RootDirOffset / BytesPerSector; 
+                objRootFolderID.FolderNodeNumber = GetClusterOffset(RootDirFirstCluster) / BytesPerSector;
                 objRootFolder.FolderID = objRootFolderID;
                 objRootFolder.ParentFolderID = m_objAppVar.m_objPartition.PartitionID.PartitionIdOrOffset;
 
@@ -380,7 +383,7 @@ namespace TORTEZA.FAT16Reader
                 SysFolder objOrphanFolder = new SysFolder();
                 if (FolderIDToFolderObjMap != null)
                 {
-                    int intFolderID = Convert.ToInt32(RootDirOffset / BytesPerSector);
+                    int intFolderID = Convert.ToInt32(objRootFolderID.FolderNodeNumber);
                     SysFolder objRootUnderlying = FolderIDToFolderObjMap[intFolderID];
                     if (objRootUnderlying != null)
                         objOrphanFolder.FolderPath = @"\" + objRootUnderlying.Name + @"\" + @"Orphan";
@@ -394,7 +397,7 @@ namespace TORTEZA.FAT16Reader
                 objOrphanFolderID.FolderNodeNumber = 12345;
 
                 objOrphanFolder.FolderID = objOrphanFolderID;
-                objOrphanFolder.ParentFolderID = RootDirOffset/BytesPerSector;
+                objOrphanFolder.ParentFolderID = objRootFolderID.FolderNodeNumber;
                 //Add folder in collection
                 AddObjectInCollection(objOrphanFolder);
 
@@ -404,7 +407,7 @@ namespace TORTEZA.FAT16Reader
 
 
                 //Read the directory and recurssive call for sub directory 
-                blnSuccess = ReadDirEntry((uint)RootDirFirstCluster, RootDirOffset);
+                blnSuccess = ReadDirEntry((uint)RootDirFirstCluster, GetClusterOffset(RootDirFirstCluster));
 
             }
             catch (Exception ex)
@@ -723,10 +726,7 @@ namespace TORTEZA.FAT16Reader
             BinaryReader br = null;
             UInt16 startClusterHigh = 0;
             UInt16 startCluster = 0;
-            long lngstartClusterOffset = 0;
             UInt32 lngClusterNumber = 0;
-            UInt32 uLngRunClusterNumber = 0;
-            long lngClustorStartOfset = 0;
             int intBufferDataRunSize = 0;
             byte[] btTempBuffer = null;
             p_btBuffer = null;
@@ -751,87 +751,26 @@ namespace TORTEZA.FAT16Reader
                     //skip 4 bytes, reading skip unused bytes
                     ms.Position += 4;
                     startCluster = br.ReadUInt16();
-                    if (startClusterHigh == 0)
-                    {
-                        lngClusterNumber = startCluster;
-                        lngstartClusterOffset = (startCluster * BytesPerCluster) + RootDirOffset - GetAdjistingValue(SectorsPerCluster, BytesPerCluster);
-                    }
-                    else
-                    {
-                        UInt32 uInt32ClusterNumber = 0;
-                        uInt32ClusterNumber = startCluster;
-                        UInt32 uInt32ClusterStartHigh = startClusterHigh;
-                        uInt32ClusterStartHigh <<= 16;
-                        uInt32ClusterNumber |= uInt32ClusterStartHigh;
-                        lngClusterNumber = uInt32ClusterNumber;
-                        lngstartClusterOffset = ((uInt32ClusterNumber - 2) * BytesPerCluster) + RootDirOffset;
-                    }
+                    lngClusterNumber = ((UInt32)startClusterHigh << 16) | startCluster;
+                    // Nothing is read past the file's size, at offset 28 of its entry.
+                    long lngEnd = Math.Min(p_lngOffset + p_intSize, br.ReadUInt32());
 
-                    //Read specified offset of the specified file
-                    if (!(p_lngOffset < BytesPerCluster))
+                    // Follow the cluster chain; each cluster gives the part of the request it holds.
+                    p_btBuffer = new byte[p_intSize];
+                    for (long lngClusterStart = 0; lngClusterNumber != 0 && p_lngOffset + intBufferSize < lngEnd; lngClusterStart += BytesPerCluster)
                     {
-                        UInt32 uiTotalReadOffset = 0;
-                        uiTotalReadOffset = (UInt32)BytesPerCluster;
-                        while (uiTotalReadOffset <= p_lngOffset)
+                        long lngWanted = p_lngOffset + intBufferSize;
+                        if (lngWanted < lngClusterStart + BytesPerCluster)
                         {
-                            if (uLngRunClusterNumber == 0)
-                                uLngRunClusterNumber = CalculateNextClusterNumberFromFAT(ref lngClusterNumber);
-                            else
-                                uLngRunClusterNumber = CalculateNextClusterNumberFromFAT(ref uLngRunClusterNumber);
-                            lngClustorStartOfset = (RootDirOffset + uLngRunClusterNumber * BytesPerCluster) - GetAdjistingValue(SectorsPerCluster, BytesPerCluster);
-                            uiTotalReadOffset += (UInt32)BytesPerCluster;
-                        }
-                        if (eGetBufferEvent != null)
-                            intReadObjectsCount = eGetBufferEvent(out p_btBuffer, lngClustorStartOfset + (p_lngOffset % BytesPerCluster) + PartitionOffset, (int)p_intSize);
-
-                        intBufferSize = intReadObjectsCount;
-                    }
-                    else
-                    {
-                        if (!(p_intSize > BytesPerCluster))
-                        {
+                            int intInCluster = (int)(lngWanted - lngClusterStart);
+                            intBufferDataRunSize = (int)Math.Min(BytesPerCluster - intInCluster, lngEnd - lngWanted);
                             if (eGetBufferEvent != null)
-                                intReadObjectsCount = eGetBufferEvent(out p_btBuffer, lngstartClusterOffset + p_lngOffset + PartitionOffset, p_intSize);
-                            intBufferSize = intReadObjectsCount;
+                                intReadObjectsCount = eGetBufferEvent(out btTempBuffer, GetClusterOffset(lngClusterNumber) + intInCluster + PartitionOffset, intBufferDataRunSize);
+                            Array.Copy(btTempBuffer, 0, p_btBuffer, intBufferSize, intBufferDataRunSize);
+                            intBufferSize += intBufferDataRunSize;
                         }
-                        else
-                        {
-                            intBufferDataRunSize = BytesPerCluster;
-                            while (intBufferSize != p_intSize)
-                            {
-                                if (p_intSize - intBufferSize < BytesPerCluster)
-                                    intBufferDataRunSize = p_intSize - intBufferSize;
-
-                                if (intBufferSize != 0)
-                                {
-                                    
-                                    if (uLngRunClusterNumber == 0)
-                                        uLngRunClusterNumber = CalculateNextClusterNumberFromFAT(ref lngClusterNumber);
-                                    else
-                                        uLngRunClusterNumber = CalculateNextClusterNumberFromFAT(ref uLngRunClusterNumber);
-
-                                    if (uLngRunClusterNumber == 0)
-                                        break;
-                                    lngstartClusterOffset = RootDirOffset + uLngRunClusterNumber * BytesPerCluster - GetAdjistingValue(SectorsPerCluster, BytesPerCluster);
-                                }
-
-                                if (eGetBufferEvent != null)
-                                    intReadObjectsCount = eGetBufferEvent(out btTempBuffer, lngstartClusterOffset + PartitionOffset, intBufferDataRunSize);
-
-                                if (p_btBuffer == null)
-                                {
-                                    p_btBuffer = new byte[btTempBuffer.Length];
-                                    Array.Copy(btTempBuffer, p_btBuffer, btTempBuffer.Length);
-                                }
-                                else
-                                {
-                                    Array.Resize(ref p_btBuffer, p_btBuffer.Length + btTempBuffer.Length);
-                                    Array.Copy(btTempBuffer, 0, p_btBuffer, p_btBuffer.Length - btTempBuffer.Length, btTempBuffer.Length);
-                                }
-                                intBufferSize += intReadObjectsCount;
-                                p_lngOffset = p_lngOffset + BytesPerCluster;
-                            }
-                        }
+                        if (p_lngOffset + intBufferSize < lngEnd)
+                            lngClusterNumber = CalculateNextClusterNumberFromFAT(ref lngClusterNumber);
                     }
                 }
             }
@@ -876,8 +815,14 @@ namespace TORTEZA.FAT16Reader
             retPartitionInfo = new PartitionInfo();
             retPartitionInfo.FileSystemType = FileSystemType.FAT16;
             retPartitionInfo.PartitionLabel = "Partition0";
-            ms.Position = 32;
-            TotalSectors = br.ReadUInt32();            
+            // Small volumes keep their sector count in the 16-bit field at 19, others at 32.
+            ms.Position = 19;
+            TotalSectors = br.ReadUInt16();
+            if (TotalSectors == 0)
+            {
+                ms.Position = 32;
+                TotalSectors = br.ReadUInt32();
+            }
             retPartitionInfo.TotalSpace = TotalSectors * BytesPerSector;            
             retPartitionInfo.Offset = p_lngRelativeOffset;
             return retPartitionInfo;
@@ -1055,8 +1000,10 @@ namespace TORTEZA.FAT16Reader
         private UInt32 CalculateNextClusterNumberFromFAT(ref UInt32 p_startClusterNumber)
         {
             byte[] FATEntryClusterNo = null;
-            UInt32 uint32ClusterNo = p_startClusterNumber * 2;   //start cluster number * 2;
-            byte[] btClsterNumber = new byte[2];
+            // FAT32 entries take 4 bytes, FAT16 entries 2.
+            bool blnIsFAT32 = RootDirSectors == 0;
+            UInt32 uint32ClusterNo = p_startClusterNumber * (blnIsFAT32 ? 4u : 2u);
+            byte[] btClsterNumber = new byte[blnIsFAT32 ? 4 : 2];
 
             int iCLUSTERSIZE = btClsterNumber.Length;
             UInt32 clusterNumber = 0;
@@ -1065,16 +1012,10 @@ namespace TORTEZA.FAT16Reader
             {
                 if (ReadClusterEntryFromFATTable(out FATEntryClusterNo, ref uint32ClusterNo, iCLUSTERSIZE))
                 {
-                    if (0xFF == FATEntryClusterNo[0] && 0xFF == FATEntryClusterNo[1])
-                    {
+                    clusterNumber = blnIsFAT32 ? BitConverter.ToUInt32(FATEntryClusterNo, 0) & 0x0FFFFFFF : BitConverter.ToUInt16(FATEntryClusterNo, 0);
+                    // An end-of-chain mark gives 0.
+                    if (clusterNumber >= (blnIsFAT32 ? 0x0FFFFFF8 : 0xFFF8))
                         clusterNumber = 0x0;
-                    }
-                    else
-                    {
-                        btClsterNumber[0] = FATEntryClusterNo[0];
-                        btClsterNumber[1] = FATEntryClusterNo[1];
-                        clusterNumber = BitConverter.ToUInt16(btClsterNumber, 0);
-                    }
                 }
                 else
                 {
@@ -1126,7 +1067,9 @@ namespace TORTEZA.FAT16Reader
                 if (p_lngOldParentID == 0)
                     p_lngOldParentID = p_lngOffset / BytesPerSector;
 
-                intReadSize = (int)eGetBufferEvent(out btBufferandMBR, (p_lngOffset + PartitionOffset), BytesPerCluster);
+                // The fixed FAT16 root area is read whole; it has no cluster chain.
+                bool blnIsFixedRoot = p_lngOffset == RootDirOffset && RootDirSectors > 0;
+                intReadSize = (int)eGetBufferEvent(out btBufferandMBR, (p_lngOffset + PartitionOffset), blnIsFixedRoot ? RootDirSectors * BytesPerSector : BytesPerCluster);
 
                 //if buffer is empty
                 if (btBufferandMBR == null) return retValue;
@@ -1140,9 +1083,6 @@ namespace TORTEZA.FAT16Reader
                 {
                     return retValue;
                 }
-
-                if (btBufferandMBR[11] != 0x01 && btBufferandMBR[11] != 0x02 && btBufferandMBR[11] != 0x04 && btBufferandMBR[11] != 0x08 && btBufferandMBR[11] != 0x10 && btBufferandMBR[11] != 0x20 && btBufferandMBR[11] != 0x40 && btBufferandMBR[11] != 0x80 && btBufferandMBR[11] != 0x0F && btBufferandMBR[11] != 0x12)
-                    return retValue;
 
                 while (intEntryStart < intReadSize)
                 {
@@ -1313,7 +1253,7 @@ namespace TORTEZA.FAT16Reader
                             if (intClusterNo == 0)
                                 intClusterNo = (int)p_uintStartClusterNumber;
 
-                            if (CalculateFileInfo(out objFile, objShortFileEntry, p_lngOffsetForRootDirectory, intEntryStart + p_lngOffsetForRootDirectory + (long)intClusterNo * BytesPerCluster, strFileName, intClusterNo))
+                            if (CalculateFileInfo(out objFile, objShortFileEntry, p_lngOffsetForRootDirectory, p_lngOffset + intEntryStart, strFileName, intClusterNo))
                             {
                                 strLongFileName = string.Empty;
                                 if (objFile != null)
@@ -1402,13 +1342,14 @@ namespace TORTEZA.FAT16Reader
                         }
                         intEntryStart += 32;
 
-                        if (intEntryStart >= BytesPerCluster)
+                        if (intEntryStart >= intReadSize && !blnIsFixedRoot)
                         {
                             UInt32 uiTmpStartCluster = (UInt32)intClusterNo;
                             UInt32 uiNextCluster = CalculateNextClusterNumberFromFAT(ref uiTmpStartCluster);
-                            Int64 lngTmpOffset = (int)(RootDirOffset + (((uiNextCluster) - 2) * BytesPerCluster));
+                            Int64 lngTmpOffset = GetClusterOffset(uiNextCluster);
                             DataExceedInNextCluster = true;
-                            ReadNode(lngTmpOffset, p_lngOffsetForRootDirectory, ref uiTmpStartCluster, uiNextCluster, p_lngOldParentID, strLongFileName);
+                            if (uiNextCluster != 0)
+                                ReadNode(lngTmpOffset, p_lngOffsetForRootDirectory, ref uiTmpStartCluster, uiNextCluster, p_lngOldParentID, strLongFileName);
                         }
                     }
                 }
@@ -1459,7 +1400,7 @@ namespace TORTEZA.FAT16Reader
             EDBFile objEdbFile = null;
             SysFolder objFolder = null;
             FAT16CommonStructures.FAT16FolderID objFolderID = null;
-            bool blnHasLongFileEntry = false;
+            bool blnHasLongFileEntry = !string.IsNullOrEmpty(p_strPrevName);
             string strLongFileName = p_strPrevName;
             string strFileName = null;
             int intClusterNo = 0;
@@ -1485,9 +1426,6 @@ namespace TORTEZA.FAT16Reader
                 {
                     return retValue;
                 }
-
-                if (btBufferandMBR[11] != 0x01 && btBufferandMBR[11] != 0x02 && btBufferandMBR[11] != 0x04 && btBufferandMBR[11] != 0x08 && btBufferandMBR[11] != 0x10 && btBufferandMBR[11] != 0x20 && btBufferandMBR[11] != 0x40 && btBufferandMBR[11] != 0x80 && btBufferandMBR[11] != 0x0F)
-                    return retValue;
 
                 while (intEntryStart < intReadSize)
                 {
@@ -1653,14 +1591,14 @@ namespace TORTEZA.FAT16Reader
                             if (intClusterNo == 0)
                                 intClusterNo = (int)p_uintStartClusterNumber;
 
-                            if (CalculateFileInfo(out objFile, objShortFileEntry, p_lngOffsetForRootDirectory, intEntryStart + p_lngOffsetForRootDirectory + p_uintCurrentClusterNumber * BytesPerCluster, strFileName, intClusterNo))
+                            if (CalculateFileInfo(out objFile, objShortFileEntry, p_lngOffsetForRootDirectory, p_lngOffset + intEntryStart, strFileName, intClusterNo))
                             {
 
                                 if (objFile != null)
                                 {
 
 
-                                    if (m_lstReaderDetails != null && m_lstReaderDetails.Count > 0)
+                                    if (!ScanFilter.ALL && m_lstReaderDetails != null && m_lstReaderDetails.Count > 0)
                                     {
                                         string strExt = null;
                                         if (!string.IsNullOrEmpty(objFile.Name) && objFile.Name.Contains("."))
@@ -1674,7 +1612,8 @@ namespace TORTEZA.FAT16Reader
                                                 foreach (var exts in m_lstReaderDetails)
                                                 {
 
-                                                    if (exts.strFileExtension != null && strExt.Equals(exts.strFileExtension, StringComparison.OrdinalIgnoreCase))
+                                                    // strFileExtension is a list such as "*.pst,*.ost".
+                                                    if (exts.strFileExtension != null && exts.strFileExtension.ToUpper().Replace("*", "").Split(',').Contains(strExt.ToUpper()))
                                                     {
                                                         if (strExt.EndsWith("edb", StringComparison.OrdinalIgnoreCase))
                                                         {
@@ -1778,9 +1717,10 @@ namespace TORTEZA.FAT16Reader
                         {
                             UInt32 uiTmpStartCluster = p_uintCurrentClusterNumber;
                             UInt32 uiNextCluster = CalculateNextClusterNumberFromFAT(ref uiTmpStartCluster);
-                            Int64 lngTmpOffset = (int)(RootDirOffset + (((uiNextCluster) - 2) * BytesPerCluster));
+                            Int64 lngTmpOffset = GetClusterOffset(uiNextCluster);
                             DataExceedInNextCluster = true;
-                            ReadNode(lngTmpOffset, p_lngOffsetForRootDirectory, ref p_uintStartClusterNumber, uiNextCluster, p_lngOldParentID, strLongFileName);
+                            if (uiNextCluster != 0)
+                                ReadNode(lngTmpOffset, p_lngOffsetForRootDirectory, ref p_uintStartClusterNumber, uiNextCluster, p_lngOldParentID, strLongFileName);
                         }
                     }
                 }
@@ -2540,12 +2480,12 @@ namespace TORTEZA.FAT16Reader
                         else
                             p_objFolder.ParentFolderID = Convert.ToInt32(p_offsetforRootDirectory / BytesPerSector);
 
-                        objFolderObject.FolderNodeNumber = (Convert.ToUInt32(p_offsetforRootDirectory / BytesPerSector)) + ((Convert.ToUInt32(strClusterNumber) - 1) * (SectorsPerCluster)) + ((32 - SectorsPerCluster));
+                        objFolderObject.FolderNodeNumber = GetClusterOffset(Convert.ToUInt32(strClusterNumber)) / BytesPerSector;
                     }
                     else
                     {
                         p_objFolder.ParentFolderID = p_lngParentClustorNo;
-                        objFolderObject.FolderNodeNumber = (Convert.ToUInt32(p_offsetforRootDirectory / BytesPerSector)) + ((Convert.ToUInt32(strClusterNumber) - 1) * (SectorsPerCluster)) + (32 - SectorsPerCluster);
+                        objFolderObject.FolderNodeNumber = GetClusterOffset(Convert.ToUInt32(strClusterNumber)) / BytesPerSector;
                     }
                 }
                 if (p_objShortFileEntry.FileName[0] == 0xE5)
@@ -2781,7 +2721,8 @@ namespace TORTEZA.FAT16Reader
                 }
                 p_strFileName = RemoveInvalidChars(p_strFileName);
 
-                objFileID.FileNodeNumber = p_lngOffset - GetAdjistingValue(SectorsPerCluster, BytesPerCluster);
+                // The node number is the offset of the file's directory entry.
+                objFileID.FileNodeNumber = p_lngOffset;
 
                 //Extraxt Parent Folder Information For the File.
                 if (p_objFile.ParentFolderIDs == null)
@@ -2789,7 +2730,7 @@ namespace TORTEZA.FAT16Reader
 
                 //Calculted the sector number containing the deleted extry
                 objFolderID = new FolderID();
-                objFolderID.FolderNodeNumber = ((p_intParentClusterNo - 1L) * BytesPerCluster + RootDirOffset) / BytesPerSector + (32 - SectorsPerCluster);
+                objFolderID.FolderNodeNumber = GetClusterOffset(p_intParentClusterNo) / BytesPerSector;
 
                 objFolderID.PartitionID = m_objAppVar.m_objPartition.PartitionID;
                 p_objFile.ParentFolderIDs.Add(objFolderID);
@@ -2801,7 +2742,7 @@ namespace TORTEZA.FAT16Reader
 
                 //Extract File Name and its Proper Attributes.
                 p_objFile.Name = p_strFileName;
-                p_objFile.LastAccess = GetDateTime(p_objShrotFileEntry.LastAccessDate, p_objShrotFileEntry.LastAccessDate);
+                p_objFile.LastAccess = GetDateTime(p_objShrotFileEntry.LastAccessDate, 0);
                 p_objFile.Modified = GetDateTime(p_objShrotFileEntry.ModifyDate, p_objShrotFileEntry.ModifyTime);
                 p_objFile.Created = GetDateTime(p_objShrotFileEntry.CreateDate, p_objShrotFileEntry.CreateTime);
                 p_objFile.ActualSize = p_objShrotFileEntry.SizeOfFile;
@@ -2818,7 +2759,7 @@ namespace TORTEZA.FAT16Reader
 
                 p_objFile.IsDataResident = false;
 
-                lngTmpOffset = Convert.ToInt64(uintClusterNumber * BytesPerCluster + RootDirOffset) + PartitionOffset - GetAdjistingValue(SectorsPerCluster, BytesPerCluster);
+                lngTmpOffset = GetClusterOffset(uintClusterNumber) + PartitionOffset;
                 
 
                 if (eGetActualOffset != null)
@@ -2842,7 +2783,7 @@ namespace TORTEZA.FAT16Reader
                     {
                         if (tempValueFromFAT - ulntempclusternumber != 1)
                         {
-                            lngTmpOffset = Convert.ToInt64((long)tempValueFromFAT * BytesPerCluster + RootDirOffset) + PartitionOffset - GetAdjistingValue(SectorsPerCluster, BytesPerCluster);
+                            lngTmpOffset = GetClusterOffset((long)tempValueFromFAT) + PartitionOffset;
 
                             if (eGetActualOffset != null)
                                 lngUpdatedOffset = eGetActualOffset(lngTmpOffset);
@@ -2872,10 +2813,8 @@ namespace TORTEZA.FAT16Reader
                     }
                 }
 
-                if (p_objFile.Sizes.Count != 0)
-                    p_objFile.Sizes.Add(lngRunSize + BytesPerCluster);
-                else
-                    p_objFile.Sizes.Add(p_objShrotFileEntry.SizeOfFile);
+                // The last run ends with the file.
+                p_objFile.Sizes.Add(p_objShrotFileEntry.SizeOfFile - p_objFile.Sizes.Sum());
 
                 p_objFile.FileID = objFileID;
                 p_objFile.FileID.ParentFolderID = objFolderID;
@@ -2913,19 +2852,31 @@ namespace TORTEZA.FAT16Reader
             return blnSUCCESSCALCFILE;
         }
 
+        /// <summary>
+        /// What cluster * bytesPerCluster + RootDirOffset exceeds a cluster's offset by: the data
+        /// area starts after the root area, with cluster 2.
+        /// </summary>
         public int GetAdjistingValue(int sectorsPerCluster, int bytesPerCluster)
         {
+            return 2 * bytesPerCluster - RootDirSectors * BytesPerSector;
+        }
 
-            switch (sectorsPerCluster)
-            {
-                case 0X10:
-                    return 0;
-                case 0X20:
-                    return bytesPerCluster;
-                case 0X40:
-                    return bytesPerCluster + (bytesPerCluster / 2);    
-            }
-            return 0;
+        /// <summary>
+        /// Sectors of the fixed FAT16 root area, from the root entry count at 17; FAT32 has none.
+        /// </summary>
+        private int RootDirSectors
+        {
+            get { return BitConverter.ToInt16(BootSectorBlock, 17) * 32 / BytesPerSector; }
+        }
+
+        /// <summary>
+        /// The partition-relative offset of a cluster; cluster 0 is the FAT16 root area.
+        /// </summary>
+        private long GetClusterOffset(long p_lngClusterNo)
+        {
+            if (p_lngClusterNo == 0)
+                return RootDirOffset;
+            return p_lngClusterNo * BytesPerCluster + RootDirOffset - GetAdjistingValue(SectorsPerCluster, BytesPerCluster);
         }
 
         /// <summary>
@@ -2983,7 +2934,7 @@ namespace TORTEZA.FAT16Reader
 
                 objFolderID = new FolderID();
                 if (p_intParentClusterNo <= 0)
-                    objFolderID.FolderNodeNumber = ((p_intParentClusterNo - 1L) * BytesPerCluster + RootDirOffset) / BytesPerSector + (32 - SectorsPerCluster);
+                    objFolderID.FolderNodeNumber = GetClusterOffset(p_intParentClusterNo) / BytesPerSector;
                 else
                     objFolderID.FolderNodeNumber = p_lngParentId;
                 
@@ -2997,7 +2948,7 @@ namespace TORTEZA.FAT16Reader
 
                 //Extract File Name and its Proper Attributes.
                 p_objFile.Name = p_strFileName;
-                p_objFile.LastAccess = GetDateTime(p_objShrotFileEntry.LastAccessDate, p_objShrotFileEntry.LastAccessDate);
+                p_objFile.LastAccess = GetDateTime(p_objShrotFileEntry.LastAccessDate, 0);
                 p_objFile.Modified = GetDateTime(p_objShrotFileEntry.ModifyDate, p_objShrotFileEntry.ModifyTime);
                 p_objFile.Created = GetDateTime(p_objShrotFileEntry.CreateDate, p_objShrotFileEntry.CreateTime);
                 p_objFile.ActualSize = p_objShrotFileEntry.SizeOfFile;
@@ -3163,8 +3114,15 @@ namespace TORTEZA.FAT16Reader
                         NoOfFATs = br.ReadByte();
                         ms.Position += 5;
                         SectorsPerFAT = br.ReadInt16();
-                        ms.Position += 5;
-                        RootDirFirstCluster = br.ReadInt32();
+                        if (SectorsPerFAT == 0)
+                        {
+                            // FAT32: sectors per FAT at 36 and the root directory's first cluster
+                            // at 44. On FAT16 the root is the fixed area, cluster 0 here.
+                            ms.Position = 36;
+                            SectorsPerFAT = br.ReadInt32();
+                            ms.Position = 44;
+                            RootDirFirstCluster = br.ReadInt32();
+                        }
 
                         BytesPerCluster = BytesPerSector * SectorsPerCluster;
                         RootDirOffset = (NoOfReservedSectors + (NoOfFATs * SectorsPerFAT)) * 512L;
@@ -3360,13 +3318,13 @@ namespace TORTEZA.FAT16Reader
             {
                 if (p_strPath.Equals(@".\."))
                 {
-                    p_strPath = PartitionName + Path.DirectorySeparatorChar;
+                    p_strPath = PartitionName + '\\';
                 }
                 else
                 {
                     if (p_strPath.StartsWith("."))
                         p_strPath = p_strPath.Remove(0, p_strPath.IndexOf("\\") + 1);
-                    p_strPath = PartitionName + Path.DirectorySeparatorChar + p_strPath;
+                    p_strPath = PartitionName + '\\' + p_strPath;
                 }
             }
             return p_strPath;
@@ -3388,7 +3346,7 @@ namespace TORTEZA.FAT16Reader
                 {
                     objFolder = FolderIDToFolderObjMap[p_intParentID];
                     if (objFolder != null)
-                        p_strName = objFolder.Name + Path.DirectorySeparatorChar + p_strName;
+                        p_strName = objFolder.Name + '\\' + p_strName;
 
                     if (objFolder.ParentFolderID == p_intParentID)
                         break;

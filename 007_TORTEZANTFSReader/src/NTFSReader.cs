@@ -1162,7 +1162,7 @@ namespace TORTEZA.NTFSReader
                             {
                                 foreach (ReaderDetails objRdr in ReaderDetails)
                                 {
-                                    if (objRdr.strFileExtension != null && p_strTmpFileExtension.Equals(objRdr.strFileExtension, StringComparison.OrdinalIgnoreCase))
+                                    if (objRdr.strFileExtension != null && objRdr.strFileExtension.ToUpper().Replace("*", "").Split(',').Contains(p_strTmpFileExtension.ToUpper()))
                                     {
                                         if (eFileFoundEvent != null)
                                             eFileFoundEvent(p_objTmpFile);
@@ -2386,7 +2386,7 @@ namespace TORTEZA.NTFSReader
                         {
                             foreach (ReaderDetails objRdr in  ReaderDetails)
                             {
-                                if (objRdr.strFileExtension != null && p_strExtension.Equals(objRdr.strFileExtension, StringComparison.OrdinalIgnoreCase))
+                                if (objRdr.strFileExtension != null && objRdr.strFileExtension.ToUpper().Replace("*", "").Split(',').Contains(p_strExtension.ToUpper()))
                                 {
                                     if (p_strExtension.EndsWith("edb", StringComparison.OrdinalIgnoreCase))
                                     {
