@@ -480,6 +480,14 @@ namespace TORTEZA.FAT16Reader
         /// <returns>bool, true if file save successfully</returns>
         public bool SaveFile(object p_objParam)
         {
+            return SaveFile(p_objParam, m_lstReaderDetails, m_objListFilename, eGetBufferEvent, m_objHelper);
+        }
+
+        /// <summary>
+        /// Saves a file from its runs (Offsets and Sizes); the exFAT reader saves its files through it too.
+        /// </summary>
+        internal static bool SaveFile(object p_objParam, List<ReaderDetails> m_lstReaderDetails, List<string> m_objListFilename, DelGetBuffer eGetBufferEvent, FAT16Helper m_objHelper)
+        {
             string strFilePath = string.Empty;
             FileStream fs = null;
             long lngwritten = 0;

@@ -89,6 +89,11 @@ namespace TORTEZA.EXFATReader
         private HashSet<uint> _visitedDirectoryClusters;
 
         /// <summary>
+        /// The data length of each NoFatChain directory, by its first cluster.
+        /// </summary>
+        private Dictionary<uint, long> _contiguousDirectoryLengths = new Dictionary<uint, long>();
+
+        /// <summary>
         /// Holds the file allocation table for currently open partition.
         /// </summary>
         private byte[] _fileAllocationTable;
@@ -685,16 +690,13 @@ namespace TORTEZA.EXFATReader
                 blnResult = this.GetClusterHeapOffsetInBytes(volumeBootRecord, out rootDirectoryOffset);
                 if (blnResult)
                 {
-                    long lngRootDirectoryStartCluster = 0;
-                    if (this._volumeBootRecord.Value.RootDirectoryFirstCluster == 2)
-                        lngRootDirectoryStartCluster = 2;
-                    else
-                        lngRootDirectoryStartCluster = this._volumeBootRecord.Value.RootDirectoryFirstCluster - 2;
+                    // The cluster heap's first cluster is cluster 2.
+                    long lngRootDirectoryStartCluster = this._volumeBootRecord.Value.RootDirectoryFirstCluster - 2;
 
                     if (global::EXFATReader.Common.IsExFATRootDirectoryStartClusterSet)
                         lngRootDirectoryStartCluster = global::EXFATReader.Common.ExFATRootDirectoryStartCluster;
 
-                    rootDirectoryOffset = rootDirectoryOffset + (PartitionOffset + (lngRootDirectoryStartCluster * BytesPerCluster));
+                    rootDirectoryOffset = rootDirectoryOffset + (lngRootDirectoryStartCluster * BytesPerCluster);
                 }
             }
             return blnResult;
@@ -1001,7 +1003,7 @@ namespace TORTEZA.EXFATReader
                 {
                     objFolder = FolderIDToFolderObjMap[p_intParentID];
                     if (objFolder != null)
-                        p_strName = objFolder.Name + Path.DirectorySeparatorChar + p_strName;
+                        p_strName = objFolder.Name + '\\' + p_strName;
                     //Get to the root of the current hierarchy.
                     if (objFolder.ParentFolderID != p_intParentID)
                         p_intParentID = (int)objFolder.ParentFolderID;
@@ -1020,13 +1022,13 @@ namespace TORTEZA.EXFATReader
             {
                 if (p_strPath.Equals(".\\."))
                 {
-                    p_strPath = PartitionName + Path.DirectorySeparatorChar;
+                    p_strPath = PartitionName + '\\';
                 }
                 else
                 {
                     if (p_strPath.StartsWith("."))//was a problem when path started from '.'
                         p_strPath = p_strPath.Remove(0, p_strPath.IndexOf("\\") + 1);
-                    p_strPath = PartitionName + Path.DirectorySeparatorChar + p_strPath;
+                    p_strPath = PartitionName + '\\' + p_strPath;
                 }
             }
             return p_strPath;
@@ -1143,7 +1145,7 @@ namespace TORTEZA.EXFATReader
                     eGetBufferEvent(out data,(lngDiskOffset + this.PartitionOffset), this.BytesPerCluster);
                 if (blnResult)
                 {
-                    blnResult = ReadAllEntries(ref data, (RootDirOffset / BytesPerSector), 2, false);
+                    blnResult = ReadAllEntries(ref data, (RootDirOffset / BytesPerSector), _volumeBootRecord.Value.RootDirectoryFirstCluster, false);
                 }
             }
             return blnResult;
@@ -1205,8 +1207,12 @@ namespace TORTEZA.EXFATReader
                         {
                             byte[] data = null;
                             int intReadBytes = 0;
+                            // A contiguous directory is read whole; others follow the FAT.
+                            long lngLength;
+                            if (!_contiguousDirectoryLengths.TryGetValue(uintClusterNumber, out lngLength))
+                                lngLength = this.BytesPerCluster;
                             if (eGetBufferEvent != null)
-                                intReadBytes = eGetBufferEvent(out data, (lngDiskOffset + this.PartitionOffset), this.BytesPerCluster);
+                                intReadBytes = eGetBufferEvent(out data, lngDiskOffset, lngLength);
                             blnResult = ReadAllEntries(ref data, lng, uintClusterNumber, objSysFolder.Deleted);
                         }
                     }
@@ -1229,7 +1235,9 @@ namespace TORTEZA.EXFATReader
                 uint clusterAddressOfFirstDataBlock = previousClusterAddressOfFirstDataBlock;
                 long dataLength = previousDataLength;
                 string name = previousName;
-                Byte flag = 0;
+                // A set begun in the previous cluster goes on here: its file entry, and its stream
+                // extension once the name length is known.
+                Byte flag = (Byte)(currentFile == null ? 0 : (nameLength > 0 ? 3 : 1));
 
                 while (intI + 32 <= buffer.Length)
                 {
@@ -1240,35 +1248,32 @@ namespace TORTEZA.EXFATReader
                     if (buffer[intI] == 0x85)
                     {
                         flag |= 1;
-                        InitializeFileDirectoryEntry(buffer, intI, parentNodeNumber, ref currentFile, isDeleted);
+                        InitializeFileDirectoryEntry(buffer, intI, parentNodeNumber, ref currentFile, isDeleted, currentClusterNumber);
                     }
                     else if (buffer[intI] == 0x05)
                     {
                         flag |= 1;
-                        InitializeFileDirectoryEntry(buffer, intI, parentNodeNumber, ref currentFile, true);
+                        InitializeFileDirectoryEntry(buffer, intI, parentNodeNumber, ref currentFile, true, currentClusterNumber);
                     }
                     else if (buffer[intI] == 0xC0 || buffer[intI] == 0x40)
                     {
                         flag |= 2;
                         InitializeStreamExtensionDirectory(buffer, intI, out nameLength, out clusterAddressOfFirstDataBlock, out dataLength, true);
+                        // Bit 1 of the flags is NoFatChain: the clusters follow each other and the FAT holds nothing for them.
+                        bool blnNoFatChain = (buffer[intI + 1] & 0x02) == 0x02;
+                        if (currentFile is SysFile)
+                            SetRuns(currentFile as SysFile, clusterAddressOfFirstDataBlock, dataLength, blnNoFatChain);
+                        else if (blnNoFatChain)
+                            _contiguousDirectoryLengths[clusterAddressOfFirstDataBlock] = dataLength;
                     }
                     else if (buffer[intI] == 0xC1 || buffer[intI] == 0x41)
                     {
                         name += Encoding.Unicode.GetString(buffer, intI + 2, 30);
                         name = name.Replace("\0", String.Empty);
                         _partialName = name;
-                        if (nameLength > 0 && intI + 32 < buffer.Length)
-                        {
-                            bool IsConfirmedLFNPart = false;
-                            if (buffer[intI + 32] == 0xC1)
-                                IsConfirmedLFNPart = true;
-
-                            if (buffer[intI + 32] == 0x41)
-                                IsConfirmedLFNPart = true;
-
-                            if (IsConfirmedLFNPart == false)
-                                flag |= 4;
-                        }
+                        // The set ends with the name entry that completes the name.
+                        if (nameLength > 0 && name.Length >= nameLength)
+                            flag |= 4;
                     }
                     #endregion
                     #region ValidationMustSucceed
@@ -1293,16 +1298,9 @@ namespace TORTEZA.EXFATReader
                                 objSysFile.Name = name;
                                 objSysFile.SizeOnDisk = (((dataLength / BytesPerCluster) * BytesPerCluster) + BytesPerCluster);
                                 objSysFile.ActualSize = dataLength;
-                                objSysFile.Sizes = new List<long>() { dataLength };
                                 objSysFile.IsDataResident = false;
 
-
-                                long lngDiskOffset;
-                                GetDiskOffsetFrom(_volumeBootRecord, clusterAddressOfFirstDataBlock, out lngDiskOffset);
-                                objSysFile.Offsets = new List<long>() { lngDiskOffset };
-
                                 objSysFile.ReaderStream = clusterAddressOfFirstDataBlock;
-                                objSysFile.FileID.FileNodeNumber = clusterAddressOfFirstDataBlock;
                                 List<DataRunAttribute> dataRuns = null;
                                 objSysFile.VMReaderStream = dataRuns;
 
@@ -1338,7 +1336,7 @@ namespace TORTEZA.EXFATReader
                         if (blnResult)
                         {
                             if (eGetBufferEvent != null)
-                                eGetBufferEvent(out buffer, (lngDiskOffset + this.PartitionOffset), this.BytesPerCluster);
+                                eGetBufferEvent(out buffer, lngDiskOffset, this.BytesPerCluster);
                             if (blnResult)
                                 ReadAllEntries(ref buffer, parentNodeNumber, uintNextClusterNumber, isDeleted, true, currentFile, nameLength, clusterAddressOfFirstDataBlock, dataLength, name);
                         }
@@ -1728,7 +1726,7 @@ namespace TORTEZA.EXFATReader
                     blnResult = CreateOrphanFolder(lngDiskOffset);
                     if (blnResult)
                     {
-                        blnResult = ReadAllEntriesFormattedScan(ref data, lngDiskOffset, 2, false);
+                        blnResult = ReadAllEntriesFormattedScan(ref data, lngDiskOffset, _volumeBootRecord.Value.RootDirectoryFirstCluster, false);
                     }
                 }
             }
@@ -1758,14 +1756,14 @@ namespace TORTEZA.EXFATReader
                     if (buffer[intI] == 0x85)
                     {
                         flag |= 1;
-                        InitializeFileDirectoryEntry(buffer, intI, parentNodeNumber, ref currentFile, isDeleted);
+                        InitializeFileDirectoryEntry(buffer, intI, parentNodeNumber, ref currentFile, isDeleted, currentClusterNumber);
                     }
                     else if (buffer[intI] == 0x05)
                     {
                         flag |= 1;
                         try
                         {
-                            InitializeFileDirectoryEntry(buffer, intI, parentNodeNumber, ref currentFile, true);
+                            InitializeFileDirectoryEntry(buffer, intI, parentNodeNumber, ref currentFile, true, currentClusterNumber);
                         }
                         catch (Exception)
                         {
@@ -1856,7 +1854,7 @@ namespace TORTEZA.EXFATReader
                         if (blnResult)
                         {
                             if (eGetBufferEvent != null)
-                                eGetBufferEvent(out buffer, (lngDiskOffset + this.PartitionOffset), this.BytesPerCluster);
+                                eGetBufferEvent(out buffer, lngDiskOffset, this.BytesPerCluster);
                             if (blnResult)
                                 ReadAllEntriesFormattedScan(ref buffer, parentNodeNumber, uintNextClusterNumber, isDeleted, true, currentFile, nameLength, clusterAddressOfFirstDataBlock, dataLength, name);
                         }
@@ -1915,7 +1913,7 @@ namespace TORTEZA.EXFATReader
                             byte[] data = null;
 
                             if (eGetBufferEvent != null)
-                                eGetBufferEvent(out data, (lngDiskOffset + this.PartitionOffset), this.BytesPerCluster);
+                                eGetBufferEvent(out data, lngDiskOffset, this.BytesPerCluster);
 
                             if (_allProcessedDiskOffsets == null)
                                 _allProcessedDiskOffsets = new HashSet<long>();
@@ -1944,7 +1942,7 @@ namespace TORTEZA.EXFATReader
 
             long lngRemainingOffset = (long)lngParitionInternalOffset;
             //	Here we take volume end offset which is given by user for the current partition
-            long lngEndRemainingOffset = _currentPartitionInfo.Offset + _currentPartitionInfo.TotalSpace - _currentPartitionInfo.BytesPerSectors;
+            long lngEndRemainingOffset = _currentPartitionInfo.Offset + _currentPartitionInfo.TotalSpace - this.BytesPerSector;
 
             // Read 32 MB per iteration.
             long numberOfBytesPerIteration = 33554432;
@@ -1976,10 +1974,10 @@ namespace TORTEZA.EXFATReader
 
                 int intByteCounter = 0;
 
-                while (intByteCounter + _currentPartitionInfo.BytesPerCluster <= buffer.Length)
+                while (intByteCounter + this.BytesPerCluster <= buffer.Length)
                 {
-                    byte[] blockUnit = new byte[_currentPartitionInfo.BytesPerCluster];
-                    System.Array.Copy(buffer, intByteCounter, blockUnit, 0, _currentPartitionInfo.BytesPerCluster);
+                    byte[] blockUnit = new byte[this.BytesPerCluster];
+                    System.Array.Copy(buffer, intByteCounter, blockUnit, 0, this.BytesPerCluster);
                     if (!(_allProcessedDiskOffsets.Contains(lngRemainingOffset + intByteCounter)))
                     {
                         if (_allProcessedDiskOffsets == null)
@@ -1996,7 +1994,7 @@ namespace TORTEZA.EXFATReader
 
                         if (blnResult)
                         {
-                            blnResult = ReadAllEntriesFormattedScan(ref blockUnit, OrphanFolderNodeNumber, 2, true);
+                            blnResult = ReadAllEntriesFormattedScan(ref blockUnit, OrphanFolderNodeNumber, _volumeBootRecord.Value.RootDirectoryFirstCluster, true);
                             if (blnResult)
                                 blnResult = ProcessPendingFoldersFormattedScan(_allPendingFolders, _allPendingFolderClusters);
                             if (_allPendingFolders!=null)
@@ -2005,7 +2003,7 @@ namespace TORTEZA.EXFATReader
                                 _allPendingFolderClusters.Clear();
                         }
                     }
-                    intByteCounter += (int)_currentPartitionInfo.BytesPerCluster;
+                    intByteCounter += (int)this.BytesPerCluster;
                 }
 
                 if (eUpdatePercent != null)
@@ -2075,12 +2073,15 @@ namespace TORTEZA.EXFATReader
         /// the file or directory and stores it in the appropriate data structure.
         /// </summary>
         /// <remarks>If the directory entry is not valid, no action is taken.</remarks>
-        private bool InitializeFileDirectoryEntry(byte[] buffer, int startIndex, long parentNodeNumber, ref object currentNode, bool isDeleted = false)
+        private bool InitializeFileDirectoryEntry(byte[] buffer, int startIndex, long parentNodeNumber, ref object currentNode, bool isDeleted, uint currentClusterNumber)
         {
             bool blnResult = false;
             if (buffer != null && buffer.Length != 0 && (startIndex + 32 <= buffer.Length))
             {
-                long lngNodeNumber = startIndex + RootDirOffset + ((parentNodeNumber - 2) * BytesPerCluster);
+                // The offset of the entry in the directory's cluster names the item.
+                long lngNodeNumber;
+                GetDiskOffsetFrom(_volumeBootRecord, currentClusterNumber, out lngNodeNumber);
+                lngNodeNumber += startIndex;
                 Int16 shrFileAttributes = BitConverter.ToInt16(buffer, startIndex + 4);
                 UInt32 uintCreateDateTimeStamp = BitConverter.ToUInt32(buffer, startIndex + 8);
                 UInt32 uintLastModifiedDateTimeStamp = BitConverter.ToUInt32(buffer, startIndex + 12);
@@ -2205,9 +2206,9 @@ namespace TORTEZA.EXFATReader
                 FAT = _fileAllocationTable;
             else
             {
-                long lngDiskOffset = _currentPartitionInfo.Offset + (_volumeBootRecord.Value.FATOffset * _currentPartitionInfo.BytesPerSectors);
+                long lngDiskOffset = _volumeBootRecord.Value.FATOffset * (long)this.BytesPerSector;
                 if (eGetBufferEvent != null)
-                    eGetBufferEvent(out _fileAllocationTable, (lngDiskOffset + this.PartitionOffset), BytesPerSector);
+                    eGetBufferEvent(out _fileAllocationTable, (lngDiskOffset + this.PartitionOffset), _volumeBootRecord.Value.FATLength * (long)this.BytesPerSector);
                 if (blnResult)
                     FAT = _fileAllocationTable;
             }
@@ -2451,30 +2452,49 @@ namespace TORTEZA.EXFATReader
 
         public object[] GetFolderObjects(FolderID p_objFolderID)
         {
-            _isStopScan = false;
-            object[] objReturn = null;
-            if (_isStopScan)
-                return objReturn;
+            List<object> lstObjChildNodes = null;
+            if (p_objFolderID != null && FolderToSubObjectsMap != null && FolderToSubObjectsMap.TryGetValue(p_objFolderID.FolderNodeNumber, out lstObjChildNodes))
+                return lstObjChildNodes.ToArray();
+            return null;
+        }
 
-            if (_allFolders != null && _allFolders.Count > 0)
+        public List<SysFile> GetRootDirectoryFiles()
+        {
+            List<object> lstObjects = null;
+            if (FolderToSubObjectsMap.TryGetValue(RootDirOffset / BytesPerSector, out lstObjects))
+                return lstObjects.OfType<SysFile>().ToList();
+            return null;
+        }
+
+        public bool SaveFile(object p_objParam)
+        {
+            return TORTEZA.FAT16Reader.FAT16Reader.SaveFile(p_objParam, m_lstReaderDetails, m_objListFilename, eGetBufferEvent, m_objHelper);
+        }
+
+        /// <summary>
+        /// Sets a file's runs: one for a NoFatChain stream, else as many as the FAT chain has pieces.
+        /// </summary>
+        private void SetRuns(SysFile file, uint firstClusterNumber, long dataLength, bool noFatChain)
+        {
+            long lngOffset;
+            GetDiskOffsetFrom(_volumeBootRecord, firstClusterNumber, out lngOffset);
+            file.Offsets = new List<long>() { lngOffset };
+            file.Sizes = new List<long>() { 0 };
+            uint uintClusterNumber = firstClusterNumber;
+            for (long lngRemaining = dataLength; lngRemaining > 0 && !IsClusterChainEnd(uintClusterNumber); )
             {
-                Dictionary<long, object> allSubItems = _allFolders[p_objFolderID.FolderNodeNumber];
-                foreach (object obj in allSubItems.Values)
+                long lngRun = noFatChain ? lngRemaining : Math.Min(lngRemaining, BytesPerCluster);
+                GetDiskOffsetFrom(_volumeBootRecord, uintClusterNumber, out lngOffset);
+                if (file.Offsets[file.Offsets.Count - 1] + file.Sizes[file.Sizes.Count - 1] != lngOffset)
                 {
-                    if (_isStopScan)
-                        break;
-                    if (obj is SysFile)
-                    {
-                        if (eFileFoundEvent != null)
-                            eFileFoundEvent(obj as SysFile);
-                        AddObjectInCollection(obj as SysFile);
-                    }
+                    file.Offsets.Add(lngOffset);
+                    file.Sizes.Add(0);
                 }
-                if (allSubItems != null && allSubItems.Values != null && allSubItems.Values.Count > 0)
-                    objReturn = allSubItems.Values.ToArray<object>();
+                file.Sizes[file.Sizes.Count - 1] += lngRun;
+                lngRemaining -= lngRun;
+                if (!noFatChain)
+                    ReadNextClusterFromFAT(uintClusterNumber, out uintClusterNumber);
             }
-            _isStopScan = false;
-            return objReturn;
         }
 
         private void Reset()
@@ -2526,19 +2546,8 @@ namespace TORTEZA.EXFATReader
                     for (int intReader = 0; intReader < objFile.FilePath.Count; intReader++)
                     {
                         strPath = objFile.Name;
-                        int intParentFolderID = (int)objFile.ParentFolderIDs[intReader].FolderNodeNumber;
-                        SysFolder objFolder = FolderIDToFolderObjMap[(int)objFile.ParentFolderIDs[intReader].FolderNodeNumber];
-                        while (FolderIDToFolderObjMap != null && FolderIDToFolderObjMap.ContainsKey(intParentFolderID))
-                        {
-                            objFolder = FolderIDToFolderObjMap[intParentFolderID];
-                            if (objFolder != null)
-                                strPath = objFolder.Name + Path.DirectorySeparatorChar + strPath;
-                            if (objFolder.ParentFolderID != intParentFolderID)
-                                intParentFolderID = (int)objFolder.ParentFolderID;
-                            else
-                                break;
-                        }
-                        objFile.FilePath[intReader] = strPath;
+                        GetParentName((int)objFile.ParentFolderIDs[intReader].FolderNodeNumber, ref strPath);
+                        objFile.FilePath[intReader] = GetCorrectPath(strPath);
                     }
                 }
                 else return null;
@@ -2550,17 +2559,26 @@ namespace TORTEZA.EXFATReader
         public int Read(FileID p_objFileID, out byte[] p_btBuffer, long p_lngOffset, int p_intSize)
         {
             int intReturn = 0;
-            int intReadBytes = 0;
-            long offset1 = 0;
             p_btBuffer = null;
 
             try
             {
-                GetDiskOffsetFrom(_volumeBootRecord, (uint)p_objFileID.FileNodeNumber, out offset1);
-                offset1 = offset1 + p_lngOffset;
-                if (eGetBufferEvent != null)
-                    intReadBytes = eGetBufferEvent(out p_btBuffer, (offset1 + this.PartitionOffset), (BytesPerCluster < p_intSize ? BytesPerCluster : p_intSize));
-                intReturn = intReadBytes;
+                // Each run gives the part of the request it holds.
+                SysFile objFile = (SysFile)FileIDToFileObjMap[p_objFileID.FileNodeNumber.ToString()];
+                p_btBuffer = new byte[p_intSize];
+                long lngRunStart = 0;
+                for (int intRun = 0; intRun < objFile.Offsets.Count && intReturn < p_intSize; lngRunStart += objFile.Sizes[intRun++])
+                {
+                    long lngInRun = p_lngOffset + intReturn - lngRunStart;
+                    if (lngInRun >= objFile.Sizes[intRun])
+                        continue;
+                    byte[] btRun = null;
+                    int intReadBytes = 0;
+                    if (eGetBufferEvent != null)
+                        intReadBytes = eGetBufferEvent(out btRun, objFile.Offsets[intRun] + lngInRun, Math.Min(p_intSize - intReturn, objFile.Sizes[intRun] - lngInRun));
+                    Array.Copy(btRun, 0, p_btBuffer, intReturn, intReadBytes);
+                    intReturn += intReadBytes;
+                }
             }
             catch (Exception ex)
             {
