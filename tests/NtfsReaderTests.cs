@@ -47,7 +47,7 @@ namespace Tests
 
             SysFolder inner = folders.Single(folder => folder.Name == "Inner");
             Assert.Equal(66, inner.ParentFolderID);
-            Assert.Equal(@"Root-FolderDevice0\Docs\Inner", inner.FolderPath);
+            Assert.Equal(@"Device0\Root-Folder\Docs\Inner", inner.FolderPath);
             Assert.True(folders.Single(folder => folder.Name == "OldDir").Deleted);
             Assert.False(inner.Deleted);
 
@@ -55,7 +55,7 @@ namespace Tests
             Assert.Equal(3000, b.ActualSize);
             Assert.Equal(3072, b.SizeOnDisk);
             Assert.Equal(66, b.FileID.ParentFolderID.FolderNodeNumber);
-            Assert.Equal(new[] { @"\Root-FolderDevice0\Docs\b.bin" }, b.FilePath);
+            Assert.Equal(new[] { @"Device0\Root-Folder\Docs\b.bin" }, b.FilePath);
             Assert.InRange(b.Created, DateTime.Now.AddYears(-5), DateTime.Now);
             Assert.True(b.Modified >= b.Created);
             Assert.True(Named(files, "gone.txt").Deleted);

@@ -40,7 +40,7 @@ namespace Tests
                 PartitionLabel = "Device0",
                 PartitionID = new PartitionId { PartitionIdOrOffset = partitionOffset, ReaderId = "image reader" }
             };
-            return new FileSystemReaderParams { BootSectorBlock = bootSector, PartitionInfo = partition, PartitionName = "Device0", ReaderID = "image reader" };
+            return new FileSystemReaderParams { BootSectorBlock = bootSector, PartitionInfo = partition, ReaderID = "image reader" };
         }
 
         /// <summary>

@@ -221,6 +221,8 @@ namespace TORTEZA.E01Reader
             m_objReaderCollMap = new Dictionary<string, ReaderCollection>();
             m_objWatingFileCollection = new Dictionary<long, SysFile>();
             LstFileSystRedr = new List<IFileSystemReader>();
+            // The offset-0 probe may have counted a device already.
+            m_shrtDeviceCountr = 0;
             ReadMBR(p_objFSReaderParams.BootSectorBlock, p_objFSReaderParams, p_objFSReaderManager, 0);
         }
 
@@ -380,8 +382,7 @@ namespace TORTEZA.E01Reader
                         try
                         {
                             tmpPartitionInfo = lstPI[intExt];
-                            tmpPartitionInfo.PartitionLabel = "Device" + m_shrtDeviceCountr++;
-                            LstPartitions.Add(tmpPartitionInfo);
+                            tmpPartitionInfo.PartitionLabel = "Device" + m_shrtDeviceCountr;
 
                             p_objFSReaderParams.PartitionInfo = tmpPartitionInfo;
                             // ReadBootSector also fills in FileSystemType through the ref
@@ -396,6 +397,10 @@ namespace TORTEZA.E01Reader
                                 // the empty catch swallows it and skips the partition.
                                 m_objReaderCollMap.Add(objFSReader.ReaderID, objRC);
                                 LstFileSystRedr.Add(objFSReader);
+                                // Partitions and readers share positions: only a partition with a
+                                // reader is listed and numbered.
+                                LstPartitions.Add(tmpPartitionInfo);
+                                m_shrtDeviceCountr++;
                             }
                         }
                         catch (Exception ex)
@@ -410,8 +415,7 @@ namespace TORTEZA.E01Reader
                     {
                         ImageStream.Seek(lngOffset, SeekOrigin.Begin);
                         ImageStream.Read(btReadSector, 0, 512);
-                        tmpPartitionInfo.PartitionLabel = "Device" + m_shrtDeviceCountr++;
-                        LstPartitions.Add(tmpPartitionInfo);
+                        tmpPartitionInfo.PartitionLabel = "Device" + m_shrtDeviceCountr;
 
                         p_objFSReaderParams.PartitionInfo = tmpPartitionInfo;
                         // A copy is passed so that reusing btReadSector cannot change the block
@@ -425,6 +429,8 @@ namespace TORTEZA.E01Reader
                         {
                             m_objReaderCollMap.Add(objFSReader.ReaderID, objRC);
                             LstFileSystRedr.Add(objFSReader);
+                            LstPartitions.Add(tmpPartitionInfo);
+                            m_shrtDeviceCountr++;
                         }
                     }
                 }
@@ -569,15 +575,15 @@ namespace TORTEZA.E01Reader
                                     {
                                         objSysFile = (SysFile)item;
 
-                                        // The filter is matched on the lowercased enum name:
-                                        // "none", "created", "modified" or "lastaccess".
-                                        if (!p_objSearchReaderParams.FilterType.ToString().ToLower().Equals("none"))
+                                        // A name search takes no date; the others take the
+                                        // created, modified or last-access time.
+                                        if (p_objSearchReaderParams.FilterType != SearchFilterType.SearchByName)
                                         {
-                                            if (p_objSearchReaderParams.FilterType.ToString().ToLower().Equals("created"))
+                                            if (p_objSearchReaderParams.FilterType == SearchFilterType.SearchByCreated)
                                                 lastEntryTime = objSysFile.Created;
-                                            else if (p_objSearchReaderParams.FilterType.ToString().ToLower().Equals("modified"))
+                                            else if (p_objSearchReaderParams.FilterType == SearchFilterType.SearchByModified)
                                                 lastEntryTime = objSysFile.Modified;
-                                            else if (p_objSearchReaderParams.FilterType.ToString().ToLower().Equals("lastaccess"))
+                                            else if (p_objSearchReaderParams.FilterType == SearchFilterType.SearchByAccessed)
                                                 lastEntryTime = objSysFile.LastAccess;
 
                                             //This is possible only when search criteria are based on datetime
@@ -612,13 +618,13 @@ namespace TORTEZA.E01Reader
                                     {
                                         objEDBFile = (EDBFile)item;
 
-                                        if (!p_objSearchReaderParams.FilterType.ToString().ToLower().Equals("none"))
+                                        if (p_objSearchReaderParams.FilterType != SearchFilterType.SearchByName)
                                         {
-                                            if (p_objSearchReaderParams.FilterType.ToString().ToLower().Equals("created"))
+                                            if (p_objSearchReaderParams.FilterType == SearchFilterType.SearchByCreated)
                                                 lastEntryTime = objEDBFile.Created;
-                                            else if (p_objSearchReaderParams.FilterType.ToString().ToLower().Equals("modified"))
+                                            else if (p_objSearchReaderParams.FilterType == SearchFilterType.SearchByModified)
                                                 lastEntryTime = objEDBFile.Modified;
-                                            else if (p_objSearchReaderParams.FilterType.ToString().ToLower().Equals("lastaccess"))
+                                            else if (p_objSearchReaderParams.FilterType == SearchFilterType.SearchByAccessed)
                                                 lastEntryTime = objEDBFile.LastAccess;
 
                                             //This is possible only when search criteria are based on datetime
@@ -736,6 +742,11 @@ namespace TORTEZA.E01Reader
         public List<SysFolder> GetSubFolders(FolderID p_objFolderID)
         {
             List<SysFolder> objReturnFolders = null;
+            // The folder's partition has its own reader; a bare volume has only one.
+            IFileSystemReader objTmpFSReader = FileSystemReader ?? LstFileSystRedr.FirstOrDefault(reader => reader.PartitionOffset == p_objFolderID.PartitionID.PartitionIdOrOffset);
+            object[] objFilesFolders = objTmpFSReader == null ? null : objTmpFSReader.GetFolderObjects(p_objFolderID);
+            if (objFilesFolders != null)
+                objReturnFolders = objFilesFolders.OfType<SysFolder>().ToList();
             return objReturnFolders;
         }
 
@@ -786,6 +797,9 @@ namespace TORTEZA.E01Reader
 
                 // A reader ID already in the database means a prior scan, so results are loaded
                 // from the database instead of rescanning.
+                // The single reader of a bare volume, or null for a partitioned image: the loops
+                // below point FileSystemReader at each reader and it is given back afterwards.
+                IFileSystemReader objImageReader = FileSystemReader;
                 if (!m_DALInstance.isReaderIDPresent(ReaderID))
                 {
                     if (LstFileSystRedr != null && LstFileSystRedr.Count > 0)
@@ -793,8 +807,7 @@ namespace TORTEZA.E01Reader
                         foreach (IFileSystemReader objFSReader in LstFileSystRedr)
                         {
                             // FileSystemReader is pointed at the reader in progress so that
-                            // SaveFile and the handlers act on it. After the loop it is left at
-                            // the last reader.
+                            // SaveFile and the handlers act on it.
                             FileSystemReader = objFSReader;
                             // StopScan is only checked between readers; a reader already scanning
                             // is stopped through its own StopScan.
@@ -869,12 +882,13 @@ namespace TORTEZA.E01Reader
                             FileSystemReader = objFSReader;
                         }
 
-                        // Events are wired to every reader, but FileSystemReader ends as the last
-                        // one, and that decides which map the loaded entries go into.
+                        // Events are wired to every reader; each loaded entry goes into the maps
+                        // of its partition's reader.
                         readFoldersFromDataBase();
                         bReturn = true;
                     }
                 }
+                FileSystemReader = objImageReader;
 
                 // The transaction is committed once, after all partitions.
                 m_DALInstance.commitTransaction();
@@ -959,11 +973,12 @@ namespace TORTEZA.E01Reader
                     objFolder.Name = (String)(row[10]);
                     objFolder.ShortName = (String)(row[11]);
                     objFolder.ContainItems = (Boolean)(row[12]);
+                    // The folder's partition has its own reader; a bare volume has only one.
+                    FileSystemReader = LstFileSystRedr.FirstOrDefault(reader => reader.PartitionOffset == objFolder.FolderID.PartitionID.PartitionIdOrOffset) ?? FileSystemReader;
 
                     FileSystemReader_eFolderFoundLoadScanEvent(objFolder);
 
-                    // Folder node numbers are cast to int as keys. A duplicate key throws, and the
-                    // empty catch below ends the whole load silently.
+                    // Folder node numbers are cast to int as keys, in the maps of the folder's reader.
                     if (FileSystemReader is TORTEZA.NTFSReader.NTFSReader)
                         (FileSystemReader as TORTEZA.NTFSReader.NTFSReader).FolderIDToFolderObjMap.Add((int)objFolder.FolderID.FolderNodeNumber, objFolder);
                     else if (FileSystemReader is TORTEZA.FAT32Reader.FAT32Reader)
@@ -1422,7 +1437,7 @@ namespace TORTEZA.E01Reader
                                 // The default root is renamed per partition so roots from
                                 // different partitions get distinct names and paths.
                                 objFolder.Name = "Root-Folder" + (m_shrtDeviceCountr - 1);
-                                objFolder.FolderPath = "Root-Folder" + (m_shrtDeviceCountr - 1);
+                                objFolder.FolderPath = m_strPartitionLevel + "\\Root-Folder" + (m_shrtDeviceCountr - 1);
                             }
 
                             // For image "disk.E01" at Device0, "\Windows" becomes
@@ -1441,7 +1456,7 @@ namespace TORTEZA.E01Reader
                         if (objFolder.FolderPath.Equals("\\Root-Folder"))
                         {
                             objFolder.Name = "Root-Folder" + (m_shrtDeviceCountr - 1);
-                            objFolder.FolderPath = "Root-Folder" + (m_shrtDeviceCountr - 1);
+                            objFolder.FolderPath = m_strPartitionLevel + "\\Root-Folder" + (m_shrtDeviceCountr - 1);
                         }
 
                         // Queued folders get their full path now, using the partition label
@@ -1493,7 +1508,7 @@ namespace TORTEZA.E01Reader
                             if (objFolder.FolderPath.Equals("\\Root-Folder"))
                             {
                                 objFolder.Name = "Root-Folder" + (m_shrtDeviceCountr - 1);
-                                objFolder.FolderPath = "Root-Folder" + (m_shrtDeviceCountr - 1);
+                                objFolder.FolderPath = m_strPartitionLevel + "\\Root-Folder" + (m_shrtDeviceCountr - 1);
                             }
 
                             objFolder.FolderPath = m_strPartitionLevel + "\\" + objFolder.FolderPath.TrimStart('\\');
@@ -1515,7 +1530,7 @@ namespace TORTEZA.E01Reader
                         if (objFolder.FolderPath.Equals("\\Root-Folder"))
                         {
                             objFolder.Name = "Root-Folder" + (m_shrtDeviceCountr - 1);
-                            objFolder.FolderPath = "Root-Folder" + (m_shrtDeviceCountr - 1);
+                            objFolder.FolderPath = m_strPartitionLevel + "\\Root-Folder" + (m_shrtDeviceCountr - 1);
                         }
 
                         objFolder.FolderPath = m_strPartitionLevel + "\\" + objFolder.FolderPath.TrimStart('\\');
@@ -1535,10 +1550,18 @@ namespace TORTEZA.E01Reader
         private void FileSystemReader_eFileFoundEvent(SysFile objFile)
         {
             ReaderCollection objRC = null;
-            string tempPath = string.Empty;
-            string rootFolderName = string.Empty;
             try
             {
+                if (m_objScanParam.ScanMode == SCAN_MODE.ScanOrSave)
+                {
+                    SaveFileParam p_objSaveFileParam = new SaveFileParam();
+                    p_objSaveFileParam.m_objFile = objFile;
+                    p_objSaveFileParam.m_strSavedFilePath = string.Empty;
+                    SaveFile(p_objSaveFileParam);
+                    objFile.SavedFilePath = p_objSaveFileParam.m_strSavedFilePath;
+                }
+                SetFolderPath(objFile);
+
                 if (m_objReaderCollMap != null && m_objReaderCollMap.Count > 0)
                 {
                     objRC = m_objReaderCollMap[LstFileSystRedr[m_i16ReadrIndex].ReaderID];
@@ -1546,43 +1569,11 @@ namespace TORTEZA.E01Reader
                     // ProcessWaitingFiles.
                     if (objRC.m_lstRaisedIds.Contains(objFile.ParentFolderIDs[0].FolderNodeNumber))
                     {
-                        if (m_objScanParam.ScanMode == SCAN_MODE.ScanOrSave)
-                        {
-                            SaveFileParam p_objSaveFileParam = new SaveFileParam();
-                            p_objSaveFileParam.m_objFile = objFile;
-                            p_objSaveFileParam.m_strSavedFilePath = string.Empty;
-                            SaveFile(p_objSaveFileParam);
-                            objFile.SavedFilePath = p_objSaveFileParam.m_strSavedFilePath;
-                        }
-
-                        tempPath = objFile.FilePath[0];
-                        rootFolderName = "\\" + Path.GetFileName(this.FilePath);
-                        // FilePath[0] "\Windows\notepad.exe" becomes "\disk.E01\Device0\Windows"
-                        // once the last segment is removed.
-                        tempPath = rootFolderName + "\\" + m_strPartitionLevel + tempPath;
-                        tempPath = tempPath.Remove(tempPath.LastIndexOf("\\"), tempPath.Length - tempPath.LastIndexOf("\\"));
-                        objFile.FolderPath = tempPath;
-
-
                         RaiseFileFoundFoundEvent(objFile);
                         m_lngTotalFile++;
                     }
                     else
                     {
-                        if (m_objScanParam.ScanMode == SCAN_MODE.ScanOrSave)
-                        {
-                            SaveFileParam objSFParam = new SaveFileParam();
-                            objSFParam.m_objFile = objFile;
-                            objSFParam.m_strSavedFilePath = string.Empty;
-                            SaveFile(objSFParam);
-                            objFile.SavedFilePath = objSFParam.m_strSavedFilePath;
-
-                            tempPath = objFile.FilePath[0];
-                            rootFolderName = "\\" + Path.GetFileName(this.FilePath);
-                            tempPath = rootFolderName + "\\" + m_strPartitionLevel + tempPath;
-                            tempPath = tempPath.Remove(tempPath.LastIndexOf("\\"), tempPath.Length - tempPath.LastIndexOf("\\"));
-                            objFile.FolderPath = tempPath;
-                        }
                         // A repeated node number throws on Add. The catch logs it and that file is
                         // not kept.
                         m_objWatingFileCollection.Add(objFile.FileID.FileNodeNumber, objFile);
@@ -1592,22 +1583,6 @@ namespace TORTEZA.E01Reader
                 {
                     if (m_lstRaisedIds.Contains(objFile.ParentFolderIDs[0].FolderNodeNumber))
                     {
-                        if (m_objScanParam.ScanMode == SCAN_MODE.ScanOrSave)
-                        {
-                            SaveFileParam objSFParam = new SaveFileParam();
-                            objSFParam.m_objFile = objFile;
-                            objSFParam.m_strSavedFilePath = string.Empty;
-                            SaveFile(objSFParam);
-                            objFile.SavedFilePath = objSFParam.m_strSavedFilePath;
-                        }
-
-                        tempPath = objFile.FilePath[0];
-                        rootFolderName = "\\" + Path.GetFileName(this.FilePath);
-                        tempPath = rootFolderName + "\\" + m_strPartitionLevel + tempPath;
-                        tempPath = tempPath.Remove(tempPath.LastIndexOf("\\"), tempPath.Length - tempPath.LastIndexOf("\\"));
-
-                        objFile.FolderPath = tempPath;
-
                         if (eFileFound != null)
                             eFileFound(objFile);
 
@@ -1620,20 +1595,6 @@ namespace TORTEZA.E01Reader
                     }
                     else
                     {
-                        if (m_objScanParam.ScanMode == SCAN_MODE.ScanOrSave)
-                        {
-                            SaveFileParam objSFParam = new SaveFileParam();
-                            objSFParam.m_objFile = objFile;
-                            objSFParam.m_strSavedFilePath = string.Empty;
-                            SaveFile(objSFParam);
-                            objFile.SavedFilePath = objSFParam.m_strSavedFilePath;
-
-                            tempPath = objFile.FilePath[0];
-                            rootFolderName = "\\" + Path.GetFileName(this.FilePath);
-                            tempPath = rootFolderName + "\\" + m_strPartitionLevel + tempPath;
-                            tempPath = tempPath.Remove(tempPath.LastIndexOf("\\"), tempPath.Length - tempPath.LastIndexOf("\\"));
-                            objFile.FolderPath = tempPath;
-                        }
                         m_objWatingFileCollection.Add(objFile.FileID.FileNodeNumber, objFile);
                     }
                 }
@@ -1643,6 +1604,16 @@ namespace TORTEZA.E01Reader
                 LogFile.Error(Ex.Message);
                 LogFile.Error(Ex.StackTrace);
             }
+        }
+
+        /// <summary>
+        /// Puts the file's folder in the image tree: FilePath[0] "\Windows\notepad.exe" of Device0 in
+        /// disk.E01 gives "\disk.E01\Device0\Windows", the form folders get too.
+        /// </summary>
+        private void SetFolderPath(SysFile objFile)
+        {
+            string tempPath = "\\" + Path.GetFileName(this.FilePath) + "\\" + m_strPartitionLevel + "\\" + objFile.FilePath[0].TrimStart('\\');
+            objFile.FolderPath = tempPath.Remove(tempPath.LastIndexOf("\\"));
         }
 
         internal void SaveFile(object p_objParam)
@@ -1680,6 +1651,8 @@ namespace TORTEZA.E01Reader
 
             if (FileSystemReader != null)
             {
+                // A scan closes the image; it is opened again here.
+                InitializeStream();
                 //Seek the partitions accrodingly
                 lngPostion = ImageStream.Position;
                 ImageStream.Seek(0, SeekOrigin.Begin);
@@ -1697,6 +1670,7 @@ namespace TORTEZA.E01Reader
             else if (LstPartitions != null && LstPartitions.Count > 0)
                 objPartitions = LstPartitions.ToArray();
 
+            FileSystemReader_ePartitionFoundEvent();
             return objPartitions;
         }
 

@@ -2994,7 +2994,7 @@ namespace TORTEZA.NTFSReader
                                 {
                                     SysFolder p_objFolderIdTemp = FolderIDToFolderObjMap[5];
                                     if (p_objFolderIdTemp != null)
-                                        p_strTmpPath = @"\" + p_objFolderIdTemp.Name + p_strTmpPath;
+                                        p_strTmpPath = p_strTmpPath.Insert(p_strTmpPath.IndexOf('\\') + 1, p_objFolderIdTemp.Name + '\\');
                                 }
                                 p_objTmpFile.FilePath.Add(p_strTmpPath);
                             }
@@ -3016,7 +3016,7 @@ namespace TORTEZA.NTFSReader
                         {
                             SysFolder p_objFolderIdTemp = FolderIDToFolderObjMap[5];
                             if (p_objFolderIdTemp != null)
-                                p_strTmpPath = p_objFolderIdTemp.Name + p_strTmpPath;
+                                p_strTmpPath = p_strTmpPath.Insert(p_strTmpPath.IndexOf('\\') + 1, p_objFolderIdTemp.Name + '\\');
                         }
                         p_objFolder.FolderPath = p_strTmpPath;
                     }

@@ -638,10 +638,11 @@ namespace TORTEZA.EXFATReader
                 objSysFolder.FolderID = objExFATFolderID;
                 objSysFolder.ParentFolderID = m_objAppVar.m_objPartition.PartitionID.PartitionIdOrOffset;
 
+                // Added first, as RaiseFolderFoundEvent does: AddFolder sets the path.
+                this.AddFolder(objSysFolder, ref _allFolders);
                 AddObjectInCollection(objSysFolder);
                 if (eFolderFoundEvent != null)
                     eFolderFoundEvent(objSysFolder);
-                this.AddFolder(objSysFolder, ref _allFolders);
 				
 				objSysFolder = new SysFolder();
                 EXFATCommonStructures.EXFATFolderID objOrphanFolderID;
@@ -661,10 +662,10 @@ namespace TORTEZA.EXFATReader
                 objSysFolder.FolderID = objOrphanFolderID;
                 objSysFolder.ParentFolderID = (RootDirOffset / BytesPerSector);
 
+                this.AddFolder(objSysFolder, ref this._allFolders);
                 AddObjectInCollection(objSysFolder);
                 if (eFolderFoundEvent != null)
                     eFolderFoundEvent(objSysFolder);
-                this.AddFolder(objSysFolder, ref this._allFolders);
                 if (blnResult)
                 {
                     try

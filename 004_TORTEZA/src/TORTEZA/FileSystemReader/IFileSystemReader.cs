@@ -47,6 +47,13 @@ namespace TORTEZA.FileSystemReader
         public string ReaderID { get; set; }
         public byte[] BootSectorBlock { get; set; }
         public PartitionInfo PartitionInfo { get; set; }
-        public string PartitionName { get; set; }
+
+        /// <summary>
+        /// The name E01Reader gives the partition ("Device0", …) in its PartitionInfo.
+        /// </summary>
+        public string PartitionName
+        {
+            get { return PartitionInfo == null ? null : PartitionInfo.PartitionLabel; }
+        }
     }
 }
