@@ -221,6 +221,15 @@ namespace Tests
         }
 
         [Fact]
+        public void AnImageThatDoesNotOpenHasNothingToScan()
+        {
+            E01Reader reader = Open("disk", "no such image.E01");
+            Assert.Null(reader.GetPartitions());
+            Assert.False(reader.Scan(new FSReaderScanParams { ScanFilter = new SCAN_FILTER { ALL = true } }));
+            Assert.Empty(files);
+        }
+
+        [Fact]
         public void ReportsAMissingSegment()
         {
             string folder = StoreTests.NewWorkingFolder();

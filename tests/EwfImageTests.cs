@@ -65,6 +65,38 @@ namespace Tests
         }
 
         [Fact]
+        public void NamesTheSegmentsInOrder()
+        {
+            EWFSegmentFileStreamProvider provider = new EWFSegmentFileStreamProvider();
+            Assert.True(provider.IsValidFirstSegmentName("disk.E01"));
+            Assert.False(provider.IsValidFirstSegmentName("disk.E02"));
+            foreach (string[] step in new[] { new[] { "x.E01", "x.E02" }, new[] { "x.E09", "x.E10" }, new[] { "x.E99", "x.EAA" }, new[] { "x.EAZ", "x.EBA" }, new[] { "x.EZZ", "x.FAA" } })
+            {
+                Assert.Equal(step[1], provider.GetNextSegmentName(step[0]));
+            }
+        }
+
+        [Fact]
+        public void InflaterReportsBadStreams()
+        {
+            OptimizedInflater inflater = new OptimizedInflater();
+            byte[] zlib;
+            using (MemoryStream stream = new MemoryStream())
+            {
+                stream.Write(new byte[] { 0x78, 0x9C }, 0, 2);
+                using (System.IO.Compression.DeflateStream deflate = new System.IO.Compression.DeflateStream(stream, System.IO.Compression.CompressionMode.Compress, true))
+                {
+                    deflate.Write(new byte[1000], 0, 1000);
+                }
+                zlib = stream.ToArray();
+            }
+            Assert.Equal(1000, inflater.GetDecompressedBytes(zlib, zlib.Length, new byte[1010], 10));
+            Assert.Throws<ArgumentOutOfRangeException>(() => inflater.GetDecompressedBytes(zlib, zlib.Length, new byte[999], 0));
+            Assert.Throws<FormatException>(() => inflater.GetDecompressedBytes(new byte[] { 0x12, 0x34, 0 }, 3, new byte[10], 0));
+            Assert.Throws<ApplicationException>(() => inflater.GetDecompressedBytes(new byte[] { 0x78, 0x9C, 0xFF, 0xFF, 0xFF }, 5, new byte[10], 0));
+        }
+
+        [Fact]
         public void ReportsAMissingSegment()
         {
             string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());

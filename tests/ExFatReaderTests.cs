@@ -26,11 +26,6 @@ namespace Tests
             return reader;
         }
 
-        private static SysFile Named(List<SysFile> files, string name)
-        {
-            return files.Single(file => file.Name == name);
-        }
-
         [Theory]
         [InlineData("exfat-4k", 0, 4096)]
         [InlineData("exfat-512", 1048576, 512)]
@@ -48,16 +43,16 @@ namespace Tests
             Assert.Equal(many, files.Count(file => file.Name.StartsWith("many ")));
             Assert.Contains(files, file => file.Name == "A long file name that takes three name entries.txt");
 
-            SysFile deep = Named(files, "deep.txt");
+            SysFile deep = VolumeImage.Named(files, "deep.txt");
             SysFolder deeper = folders.Single(folder => folder.Name == "Deeper");
             Assert.Equal(deeper.FolderID.FolderNodeNumber, deep.FileID.ParentFolderID.FolderNodeNumber);
             Assert.Equal(folders.Single(folder => folder.Name == "Sub").FolderID.FolderNodeNumber, deeper.ParentFolderID);
             Assert.Equal(new[] { @"Device0\Root-Folder\Sub\Deeper\deep.txt" }, deep.FilePath);
             Assert.Equal(16, deep.ActualSize);
-            Assert.Equal(0, Named(files, "empty.txt").ActualSize);
+            Assert.Equal(0, VolumeImage.Named(files, "empty.txt").ActualSize);
             Assert.Equal(new DateTime(2026, 5, 17, 10, 30, 8), deep.Created);
-            Assert.True(Named(files, "gone.txt").Deleted);
-            Assert.False(Named(files, "frag.bin").Deleted);
+            Assert.True(VolumeImage.Named(files, "gone.txt").Deleted);
+            Assert.False(VolumeImage.Named(files, "frag.bin").Deleted);
         }
 
         [Fact]
@@ -70,7 +65,7 @@ namespace Tests
             Assert.Equal(new[] { "Deeper", "inner.bin" }, sub.Select(item => item is SysFile ? ((SysFile)item).Name : ((SysFolder)item).Name).OrderBy(name => name));
             Assert.Equal(7, reader.GetFolderObjects(folders.Single(folder => folder.Name == "Many").FolderID).Length);
             Assert.Equal(new[] { "A long file name that takes three name entries.txt", "contig.bin", "empty.txt", "frag.bin", "gone.txt", "hello.txt" }, reader.GetRootDirectoryFiles().Select(file => file.Name).OrderBy(name => name, StringComparer.Ordinal));
-            SysFile[] nodes = reader.ReadFileNodes(new[] { Named(files, "deep.txt").FileID, Named(files, "hello.txt").FileID });
+            SysFile[] nodes = reader.ReadFileNodes(new[] { VolumeImage.Named(files, "deep.txt").FileID, VolumeImage.Named(files, "hello.txt").FileID });
             Assert.Equal(new[] { @"Device0\Root-Folder\Sub\Deeper\deep.txt", @"Device0\Root-Folder\hello.txt" }, nodes.Select(file => file.FilePath[0]));
         }
 
@@ -82,15 +77,15 @@ namespace Tests
             List<SysFile> files = new List<SysFile>();
             IFileSystemReader reader = Scan(image, offset, files);
             byte[] buffer;
-            Assert.Equal(17, reader.Read(Named(files, "hello.txt").FileID, out buffer, 0, 100));
+            Assert.Equal(17, reader.Read(VolumeImage.Named(files, "hello.txt").FileID, out buffer, 0, 100));
             Assert.Equal("Hello from exFAT\n", Encoding.ASCII.GetString(buffer, 0, 17));
-            Assert.Equal(0, reader.Read(Named(files, "empty.txt").FileID, out buffer, 0, 10));
+            Assert.Equal(0, reader.Read(VolumeImage.Named(files, "empty.txt").FileID, out buffer, 0, 10));
 
             foreach (object[] file in new[] { new object[] { "contig.bin", 5, 3 * clusterSize + 100 }, new object[] { "frag.bin", 7, 4 * clusterSize - 50 } })
             {
                 int size = (int)file[2];
                 byte[] expected = VolumeImage.Pattern((int)file[1], size);
-                FileID id = Named(files, (string)file[0]).FileID;
+                FileID id = VolumeImage.Named(files, (string)file[0]).FileID;
                 foreach (int[] read in new[] { new[] { 0, size }, new[] { clusterSize - 7, 20 }, new[] { 2 * clusterSize + 3, clusterSize } })
                 {
                     Assert.Equal(read[1], reader.Read(id, out buffer, read[0], read[1]));
@@ -107,7 +102,7 @@ namespace Tests
             string folder = StoreTests.NewWorkingFolder();
             foreach (object[] file in new[] { new object[] { "contig.bin", 5, 3 * 4096 + 100 }, new object[] { "frag.bin", 7, 4 * 4096 - 50 } })
             {
-                SaveFileParam save = new SaveFileParam { m_objFile = Named(files, (string)file[0]), m_strTmpStoragePath = folder };
+                SaveFileParam save = new SaveFileParam { m_objFile = VolumeImage.Named(files, (string)file[0]), m_strTmpStoragePath = folder };
                 reader.SaveFile(save);
                 Assert.Equal(Path.Combine(folder, (string)file[0]), save.m_strSavedFilePath);
                 Assert.Equal(VolumeImage.Pattern((int)file[1], (int)file[2]), File.ReadAllBytes(save.m_strSavedFilePath));

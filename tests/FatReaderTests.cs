@@ -25,11 +25,6 @@ namespace Tests
             return reader;
         }
 
-        private static SysFile Named(List<SysFile> files, string name)
-        {
-            return files.Single(file => file.Name == name);
-        }
-
         private static string[] Names(object[] items)
         {
             return items.Select(item => item is SysFile ? ((SysFile)item).Name : ((SysFolder)item).Name).OrderBy(name => name, StringComparer.Ordinal).ToArray();
@@ -53,17 +48,17 @@ namespace Tests
             Assert.Contains(files, file => file.Name == "root file 89 with a long name.txt");
             Assert.Equal(100, files.Count(file => file.Name.StartsWith("entry number ") && file.FilePath[0] == @"Device0\Root-Folder\Many\" + file.Name));
 
-            SysFile inner = Named(files, "INNER.BIN");
+            SysFile inner = VolumeImage.Named(files, "INNER.BIN");
             SysFolder deep = folders.Single(folder => folder.Name == "Deep");
             Assert.Equal(deep.FolderID.FolderNodeNumber, inner.FileID.ParentFolderID.FolderNodeNumber);
             Assert.Equal(folders.Single(folder => folder.Name == "Docs").FolderID.FolderNodeNumber, deep.ParentFolderID);
             Assert.Equal(new[] { @"Device0\Root-Folder\Docs\Deep\INNER.BIN" }, inner.FilePath);
             Assert.Equal(clusterSize + 100, inner.ActualSize);
-            Assert.Equal(5 * clusterSize - 300, Named(files, "FRAG.BIN").ActualSize);
+            Assert.Equal(5 * clusterSize - 300, VolumeImage.Named(files, "FRAG.BIN").ActualSize);
             Assert.InRange(inner.Created, DateTime.Now.AddYears(-5), DateTime.Now);
             Assert.Equal(inner.Modified.Date, inner.LastAccess);
             Assert.True(files.Single(file => file.Name.EndsWith("ONE.TXT")).Deleted);
-            Assert.False(Named(files, "READONLY.TXT").Deleted);
+            Assert.False(VolumeImage.Named(files, "READONLY.TXT").Deleted);
         }
 
         [Theory]
@@ -79,7 +74,7 @@ namespace Tests
             List<SysFile> root = reader.GetRootDirectoryFiles();
             Assert.Equal(94, root.Count);
             Assert.Contains(root, file => file.Name == "READONLY.TXT");
-            Assert.Equal(new[] { "INNER.BIN", "Y.BIN" }, reader.ReadFileNodes(new[] { Named(files, "INNER.BIN").FileID, Named(files, "Y.BIN").FileID }).Select(file => file.Name));
+            Assert.Equal(new[] { "INNER.BIN", "Y.BIN" }, reader.ReadFileNodes(new[] { VolumeImage.Named(files, "INNER.BIN").FileID, VolumeImage.Named(files, "Y.BIN").FileID }).Select(file => file.Name));
         }
 
         [Theory]
@@ -91,13 +86,13 @@ namespace Tests
             List<SysFile> files = new List<SysFile>();
             FAT16Reader reader = Scan(image, offset, files);
             byte[] buffer;
-            Assert.Equal(15, reader.Read(Named(files, "READONLY.TXT").FileID, out buffer, 0, 15));
+            Assert.Equal(15, reader.Read(VolumeImage.Named(files, "READONLY.TXT").FileID, out buffer, 0, 15));
             Assert.Equal("Read-only text\n", Encoding.ASCII.GetString(buffer));
 
             // FRAG.BIN: three clusters, then two after Y.BIN's.
             int size = 5 * clusterSize - 300;
             byte[] frag = VolumeImage.Pattern(7, size);
-            FileID id = Named(files, "FRAG.BIN").FileID;
+            FileID id = VolumeImage.Named(files, "FRAG.BIN").FileID;
             foreach (int[] read in new[] { new[] { 0, size }, new[] { clusterSize - 10, 20 }, new[] { 10, 2 * clusterSize }, new[] { 3 * clusterSize + 5, clusterSize }, new[] { 2 * clusterSize + 1, clusterSize } })
             {
                 Assert.Equal(read[1], reader.Read(id, out buffer, read[0], read[1]));
@@ -115,7 +110,7 @@ namespace Tests
             List<SysFile> files = new List<SysFile>();
             FAT16Reader reader = Scan(image, offset, files);
             string folder = StoreTests.NewWorkingFolder();
-            SaveFileParam save = new SaveFileParam { m_objFile = Named(files, "FRAG.BIN"), m_strTmpStoragePath = folder };
+            SaveFileParam save = new SaveFileParam { m_objFile = VolumeImage.Named(files, "FRAG.BIN"), m_strTmpStoragePath = folder };
             reader.SaveFile(save);
             Assert.Equal(Path.Combine(folder, "FRAG.BIN"), save.m_strSavedFilePath);
             Assert.Equal(VolumeImage.Pattern(7, 5 * clusterSize - 300), File.ReadAllBytes(save.m_strSavedFilePath));

@@ -26,11 +26,6 @@ namespace Tests
             return reader;
         }
 
-        private static SysFile Named(List<SysFile> files, string name)
-        {
-            return files.Single(file => file.Name == name);
-        }
-
         [Fact]
         public void ScanRaisesEveryFolderAndFileOnce()
         {
@@ -51,17 +46,17 @@ namespace Tests
             Assert.True(folders.Single(folder => folder.Name == "OldDir").Deleted);
             Assert.False(inner.Deleted);
 
-            SysFile b = Named(files, "b.bin");
+            SysFile b = VolumeImage.Named(files, "b.bin");
             Assert.Equal(3000, b.ActualSize);
             Assert.Equal(3072, b.SizeOnDisk);
             Assert.Equal(66, b.FileID.ParentFolderID.FolderNodeNumber);
             Assert.Equal(new[] { @"Device0\Root-Folder\Docs\b.bin" }, b.FilePath);
             Assert.InRange(b.Created, DateTime.Now.AddYears(-5), DateTime.Now);
             Assert.True(b.Modified >= b.Created);
-            Assert.True(Named(files, "gone.txt").Deleted);
-            Assert.False(Named(files, "small.txt").Deleted);
-            Assert.True(Named(files, "small.txt").IsDataResident);
-            Assert.Equal(3, Named(files, "frag.bin").Offsets.Count);
+            Assert.True(VolumeImage.Named(files, "gone.txt").Deleted);
+            Assert.False(VolumeImage.Named(files, "small.txt").Deleted);
+            Assert.True(VolumeImage.Named(files, "small.txt").IsDataResident);
+            Assert.Equal(3, VolumeImage.Named(files, "frag.bin").Offsets.Count);
 
             Assert.Equal(100, percents.Last());
             Assert.Equal(percents.OrderBy(percent => percent).Distinct(), percents);
@@ -77,7 +72,7 @@ namespace Tests
             Assert.Null(reader.GetFolderObjects(new FolderID { FolderNodeNumber = 999 }));
             Assert.Equal(new[] { "frag.bin", "gap1.bin", "gap2.bin", "gone.txt", "several.bin", "small.txt" }, reader.GetRootDirectoryFiles().Select(file => file.Name).OrderBy(name => name));
 
-            SysFile[] nodes = reader.ReadFileNodes(new[] { Named(files, "c.txt").FileID, Named(files, "small.txt").FileID });
+            SysFile[] nodes = reader.ReadFileNodes(new[] { VolumeImage.Named(files, "c.txt").FileID, VolumeImage.Named(files, "small.txt").FileID });
             Assert.Equal(new[] { "c.txt", "small.txt" }, nodes.Select(file => file.Name));
             Assert.Null(reader.ReadFileNodes(new[] { new FileID { FileNodeNumber = 999 } }));
         }
@@ -90,16 +85,16 @@ namespace Tests
             List<SysFile> files = new List<SysFile>();
             NTFSReader reader = Scan(partitionOffset, files, new List<SysFolder>());
             byte[] buffer;
-            Assert.Equal(20, reader.Read(Named(files, "small.txt").FileID, out buffer, 0, 20));
+            Assert.Equal(20, reader.Read(VolumeImage.Named(files, "small.txt").FileID, out buffer, 0, 20));
             Assert.Equal("Small resident file\n", Encoding.ASCII.GetString(buffer));
-            Assert.Equal(8, reader.Read(Named(files, "small.txt").FileID, out buffer, 6, 8));
+            Assert.Equal(8, reader.Read(VolumeImage.Named(files, "small.txt").FileID, out buffer, 6, 8));
             Assert.Equal("resident", Encoding.ASCII.GetString(buffer));
-            Assert.Equal(10000, reader.Read(Named(files, "several.bin").FileID, out buffer, 0, 10000));
+            Assert.Equal(10000, reader.Read(VolumeImage.Named(files, "several.bin").FileID, out buffer, 0, 10000));
             Assert.Equal(VolumeImage.Pattern(1, 10000), buffer);
 
             // frag.bin: runs of 30, 39 and 29 clusters of 1024 bytes.
             byte[] frag = VolumeImage.Pattern(7, 100000);
-            FileID fragId = Named(files, "frag.bin").FileID;
+            FileID fragId = VolumeImage.Named(files, "frag.bin").FileID;
             foreach (int[] read in new[] { new[] { 0, 100000 }, new[] { 29000, 3000 }, new[] { 75000, 5000 }, new[] { 31000, 50000 }, new[] { 40000, 10 } })
             {
                 Assert.Equal(read[1], reader.Read(fragId, out buffer, read[0], read[1]));
@@ -107,6 +102,7 @@ namespace Tests
             }
             Assert.Equal(10, reader.Read(fragId, out buffer, 99990, 100));
             Assert.Equal(frag.Skip(99990), buffer.Take(10));
+            Assert.Equal(0, reader.Read(new FileID { FileNodeNumber = 999 }, out buffer, 0, 10));
         }
 
         [Fact]
@@ -123,7 +119,7 @@ namespace Tests
             string folder = StoreTests.NewWorkingFolder();
             foreach (string name in new[] { "frag.bin", "small.txt" })
             {
-                SaveFileParam save = new SaveFileParam { m_objFile = Named(files, name), m_strTmpStoragePath = folder };
+                SaveFileParam save = new SaveFileParam { m_objFile = VolumeImage.Named(files, name), m_strTmpStoragePath = folder };
                 reader.SaveFile(save);
                 Assert.Equal(Path.Combine(folder, name), save.m_strSavedFilePath);
             }

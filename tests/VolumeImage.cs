@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using QUABEVIK.Libewfcs;
 using QUABEVIK.Libewfcs.StreamService;
 using TORTEZA.FileSystemItems;
@@ -41,6 +43,11 @@ namespace Tests
                 PartitionID = new PartitionId { PartitionIdOrOffset = partitionOffset, ReaderId = "image reader" }
             };
             return new FileSystemReaderParams { BootSectorBlock = bootSector, PartitionInfo = partition, ReaderID = "image reader" };
+        }
+
+        internal static SysFile Named(List<SysFile> files, string name)
+        {
+            return files.Single(file => file.Name == name);
         }
 
         /// <summary>

@@ -44,7 +44,8 @@ namespace QUABEVIK.Libewfcs
                     }
                 }
             }
-            catch (InvalidDataException exception)
+            // Mono's DeflateStream reports corrupt data as an IOException, .NET's as InvalidDataException.
+            catch (Exception exception) when (exception is InvalidDataException || exception is IOException)
             {
                 throw new ApplicationException("Inflating failed", exception);
             }
