@@ -50,7 +50,7 @@ namespace Tests
         public void ListsThePartitionsBeforeAndAfterAScan()
         {
             foreach (object[] image in new[] {
-                new object[] { "disk", "mbr.E01", new long[] { 1048576, 3145728, 15204352, 52953088 } },
+                new object[] { "disk", "mbr.E01", new long[] { 1048576, 3145728, 15204352, 52953088, 58195968 } },
                 new object[] { "disk", "gpt.E01", new long[] { 1048576, 3145728 } },
                 new object[] { "disk", "linux-first.E01", new long[] { 2097152 } },
                 new object[] { "ntfs", "ntfs.E01", new long[] { 0 } } })
@@ -67,6 +67,13 @@ namespace Tests
         }
 
         [Fact]
+        public void TellsABareFat32VolumeFromFat16()
+        {
+            Assert.Equal(FileSystemType.FAT32, Open("fat", "fat32.E01").GetPartitions().Single().FileSystemType);
+            Assert.Equal(FileSystemType.FAT16, Open("fat", "fat16-4.E01").GetPartitions().Single().FileSystemType);
+        }
+
+        [Fact]
         public void ScanRaisesAndStoresEveryItemOnce()
         {
             List<int> percents = new List<int>();
@@ -74,16 +81,19 @@ namespace Tests
             reader.eUpdatePercent += percents.Add;
             Assert.True(reader.Scan(new FSReaderScanParams { ScanFilter = new SCAN_FILTER { ALL = true } }));
 
-            Assert.Equal(22 + 196 + 196 + 52, files.Count);
+            Assert.Equal(22 + 196 + 196 + 52 + 22, files.Count);
             Assert.Equal(files.Count, files.Select(file => file.FolderPath + "\\" + file.Name).Distinct().Count());
             Assert.Equal(folders.Count, folders.Select(folder => folder.FolderPath).Distinct().Count());
-            for (int partition = 0; partition < 4; partition++)
+            for (int partition = 0; partition < 5; partition++)
             {
                 string root = @"\mbr.E01\Device" + partition + @"\";
                 Assert.Contains(folders, folder => folder.FolderPath.StartsWith(root) && folder.FolderID.PartitionID.PartitionIdOrOffset == reader.GetPartitions()[partition].Offset);
+                SysFolder rootFolder = folders.First(folder => folder.FolderPath.StartsWith(root));
+                Assert.Equal(rootFolder.FolderPath + @"\Orphan", Folder("Orphan", partition).FolderPath);
             }
             Assert.All(files, file => Assert.Contains(folders, folder => folder.FolderPath == file.FolderPath));
             Assert.Equal(@"\mbr.E01\Device3\Device3\Root-Folder\Sub\Deeper", File("deep.txt", 3).FolderPath);
+            Assert.Equal(percents.OrderBy(percent => percent), percents);
             Assert.Equal(100, percents.Last());
 
             DataAccessLayerClass store = DataAccessLayerClass.Instance();
@@ -134,6 +144,9 @@ namespace Tests
 
             Assert.Equal(new[] { "Docs", "Many", "Orphan" }, reader.GetSubFolders(Folder("Root-Folder1", 1).FolderID).Select(folder => folder.Name).OrderBy(name => name));
             Assert.Equal(new[] { "Deeper" }, reader.GetSubFolders(Folder("Sub", 3).FolderID).Select(folder => folder.Name));
+            files.Clear();
+            Assert.True(reader.GetFolderFiles(Folder("Orphan", 4).FolderID, Folder("Orphan", 4).FolderPath));
+            Assert.Equal(new[] { "c.txt" }, files.Select(file => file.Name));
 
             files.Clear();
             reader.GetFolderFiles(Folder("Deeper", 3).FolderID);

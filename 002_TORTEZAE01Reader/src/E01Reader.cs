@@ -226,7 +226,7 @@ namespace TORTEZA.E01Reader
             ReadMBR(p_objFSReaderParams.BootSectorBlock, p_objFSReaderParams, p_objFSReaderManager, 0);
         }
 
-        private void ReadMBR(byte[] p_btMBR, FileSystemReaderParams p_objFSReaderParams, FileSystemReaderManager.FileSystemReaderManager p_objFSReaderManager, long p_lngOffset)
+        private void ReadMBR(byte[] p_btMBR, FileSystemReaderParams p_objFSReaderParams, FileSystemReaderManager.FileSystemReaderManager p_objFSReaderManager, long p_lngOffset, long p_lngExtendedOffset = 0)
         {
             long lngOffset = 0;
             long lngTotalSpace = 0;
@@ -277,9 +277,9 @@ namespace TORTEZA.E01Reader
                 // After the type byte come 3 skipped bytes, then the starting LBA as a 32-bit
                 // value. For example, LBA 2048 gives 2048 * 512 = 1048576 bytes.
                 lngOffset = (long)objBinaryReader.ReadInt32() * 512;
-                // Inside an extended partition the LBA is relative, so the base offset of the
-                // enclosing table is added.
-                lngOffset += p_lngOffset;   //this is very rare occurence, we might hit a valid extended partition
+                // Inside an extended partition the LBA is relative: a logical's to its own EBR, a
+                // link to the next EBR's to the start of the extended partition.
+                lngOffset += (btFileSystemID == 0x05 || btFileSystemID == 0x0F) && p_lngExtendedOffset != 0 ? p_lngExtendedOffset : p_lngOffset;   //this is very rare occurence, we might hit a valid extended partition
                                             //Partition id/offset value
                 tmpPartitionId.PartitionIdOrOffset = lngOffset;
                 tmpPartitionId.ReaderId = ReaderID;
@@ -324,9 +324,7 @@ namespace TORTEZA.E01Reader
                         btReadSector = new byte[512];
                         ImageStream.Seek(lngOffset, SeekOrigin.Begin);
                         ImageStream.Read(btReadSector, 0, 512);
-                        // For type 0x05 the nested table is read with this entry's own offset as
-                        // its base.
-                        ReadMBR(btReadSector, p_objFSReaderParams, p_objFSReaderManager, lngOffset);
+                        ReadMBR(btReadSector, p_objFSReaderParams, p_objFSReaderManager, lngOffset, p_lngExtendedOffset == 0 ? lngOffset : p_lngExtendedOffset);
                         LogFile.Debug("File System detected : " + FileSystemType.EXTENDED);
                         break;
                     //Extended partition table (LBA)
@@ -334,12 +332,7 @@ namespace TORTEZA.E01Reader
                         btReadSector = new byte[512];
                         ImageStream.Seek(lngOffset, SeekOrigin.Begin);
                         ImageStream.Read(btReadSector, 0, 512);
-                        // For type 0x0F nested more than one level deep, the base stays the offset
-                        // passed in, not this entry's offset.
-                        if (p_lngOffset == 0)
-                            ReadMBR(btReadSector, p_objFSReaderParams, p_objFSReaderManager, lngOffset);
-                        else
-                            ReadMBR(btReadSector, p_objFSReaderParams, p_objFSReaderManager, p_lngOffset);
+                        ReadMBR(btReadSector, p_objFSReaderParams, p_objFSReaderManager, lngOffset, p_lngExtendedOffset == 0 ? lngOffset : p_lngExtendedOffset);
                         LogFile.Debug("File System detected : " + FileSystemType.EXTENDED_LBA);
                         break;
                     //File in FAT XP set-up
@@ -821,8 +814,7 @@ namespace TORTEZA.E01Reader
                             objFSReader.eFolderFoundEvent += FileSystemReader_eFolderFoundEvent;
                             objFSReader.eUpdatePercent += FileSystemReader_eUpdatePercent;
 
-                            // The value is divided by the partition count, so with two or more
-                            // partitions 1 becomes 0.
+                            // The value is scaled into this partition's share of the whole scan.
                             FileSystemReader_eUpdatePercent(1);
 
                             if (objFSReader.NormalScan(p_objScanParams))
@@ -1305,10 +1297,10 @@ namespace TORTEZA.E01Reader
                         string ImageFilePath = tmpOrphanSysFile.FilePath[0];
                         string[] listSuchObjects = ImageFilePath.Split('\\');
                         string newPath = null;
-                        // "Orphan" is inserted after the first path segment. For example,
-                        // "\Users\a\x.txt" splits into "", "Users", "a", "x.txt" and becomes
-                        // "\Users\Orphan\a\x.txt".
-                        for (int i = 1; i < listSuchObjects.Length; i++)
+                        // "Orphan" is inserted after the root folder, the second path segment, as
+                        // the Orphan folder's path has it. For example, "Device0\Root-Folder0\x.txt"
+                        // becomes "\Device0\Root-Folder0\Orphan\x.txt".
+                        for (int i = 0; i < listSuchObjects.Length; i++)
                         {
                             if (i == 1)
                                 newPath = newPath + "\\" + listSuchObjects[i] + "\\Orphan";
@@ -1319,7 +1311,7 @@ namespace TORTEZA.E01Reader
                         ImageFilePath = tmpOrphanSysFile.FilePath[0];
                         string strTemp = "\\" + Path.GetFileName(this.FilePath);//Dummy Root Element
                         // The image file name and partition label are prefixed, and the file name
-                        // is dropped. This gives "\disk.E01\Device0\Users\Orphan\a".
+                        // is dropped. This gives "\disk.E01\Device0\Device0\Root-Folder0\Orphan".
                         ImageFilePath = strTemp + "\\" + this.m_strPartitionLevel + ImageFilePath;
                         ImageFilePath = ImageFilePath.Remove(ImageFilePath.LastIndexOf("\\"), ImageFilePath.Length - ImageFilePath.LastIndexOf("\\"));
                         tmpOrphanSysFile.FolderPath = ImageFilePath;
@@ -1339,7 +1331,7 @@ namespace TORTEZA.E01Reader
         private void FileSystemReader_eUpdatePercent(int Percent)
         {
             if (LstPartitions != null && LstPartitions.Count > 0)
-                Percent = Percent / LstPartitions.Count;
+                Percent = (m_i16ReadrIndex * 100 + Percent) / LstPartitions.Count;
 
             if (eUpdatePercent != null)
                 eUpdatePercent(Percent);

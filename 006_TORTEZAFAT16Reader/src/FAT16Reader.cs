@@ -386,7 +386,7 @@ namespace TORTEZA.FAT16Reader
                     int intFolderID = Convert.ToInt32(objRootFolderID.FolderNodeNumber);
                     SysFolder objRootUnderlying = FolderIDToFolderObjMap[intFolderID];
                     if (objRootUnderlying != null)
-                        objOrphanFolder.FolderPath = @"\" + objRootUnderlying.Name + @"\" + @"Orphan";
+                        objOrphanFolder.FolderPath = PartitionName + @"\" + objRootUnderlying.Name + @"\" + @"Orphan";
                 }
 
                 objOrphanFolder.Name = @"Orphan";
@@ -821,7 +821,8 @@ namespace TORTEZA.FAT16Reader
             ms = new MemoryStream(p_btBootSector);
             br = new BinaryReader(ms);
             retPartitionInfo = new PartitionInfo();
-            retPartitionInfo.FileSystemType = FileSystemType.FAT16;
+            // FAT32 has no fixed root area: its root entry count at 17 is 0.
+            retPartitionInfo.FileSystemType = BitConverter.ToInt16(p_btBootSector, 17) == 0 ? FileSystemType.FAT32 : FileSystemType.FAT16;
             retPartitionInfo.PartitionLabel = "Partition0";
             // Small volumes keep their sector count in the 16-bit field at 19, others at 32.
             ms.Position = 19;

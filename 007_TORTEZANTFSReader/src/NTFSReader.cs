@@ -305,7 +305,7 @@ namespace TORTEZA.NTFSReader
                         {
                             SysFolder p_objRootFolderKey = FolderIDToFolderObjMap[5];
                             if (p_objRootFolderKey != null)
-                                p_objOrphanFolder.FolderPath = @"\" + p_objRootFolderKey.Name + @"\Orphan";
+                                p_objOrphanFolder.FolderPath = PartitionName + @"\" + p_objRootFolderKey.Name + @"\Orphan";
                         }
                     }
                     p_objOrphanFolder.Name = "Orphan";

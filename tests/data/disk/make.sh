@@ -1,18 +1,20 @@
 #!/bin/sh
-# Makes the disk images of the E01Reader tests from the reader tests' volumes (Debian: ewf-tools, python3).
+# Makes the disk images of the E01Reader tests from the reader tests' volumes (Debian: ewf-tools, ntfs-3g, python3).
 set -e
 cd "$(dirname "$0")"
 work=$(mktemp -d)
 for v in ../ntfs/ntfs ../fat/fat16-4 ../fat/fat32 ../exfat/exfat-4k; do
   ewfexport -u -q -f raw -t "$work/$(basename $v)" $v.E01 > /dev/null 2>&1
 done
-python3 - "$work" <<'PY'
+# The third logical's copy of the NTFS volume loses the MFT record of Docs/Inner, so c.txt is an orphan.
+inner=$(ntfsls -i -p /Docs "$work/ntfs.raw" | awk '$2 == "Inner" { print $1 }')
+python3 - "$work" "$inner" <<'PY'
 import random, struct, sys, zlib
 work = sys.argv[1]
 vol = lambda name: open('%s/%s.raw' % (work, name), 'rb').read()
 def entry(kind, start, sectors):
     return struct.pack('<B3sB3sII', 0, b'', kind, b'', start, sectors)
-def table(sector, entries, code=b''):
+def table(entries, code=b''):
     return (code.ljust(446, b'\0') + b''.join(entries)).ljust(510, b'\0') + b'\x55\xaa'
 def disk(name, size, parts):
     image = bytearray(size * 512)
@@ -20,15 +22,17 @@ def disk(name, size, parts):
         image[lba * 512:lba * 512 + len(data)] = data
     open('%s/%s.raw' % (work, name), 'wb').write(image)
 
-# MBR: NTFS, FAT16, and an extended partition holding FAT32 and exFAT; 1.5 MiB of noise between.
-ext, ebr2 = 27648, 27648 + 73728
+# MBR: NTFS, FAT16, and an extended partition holding FAT32, exFAT and NTFS; 1.5 MiB of noise between.
+ext, ebr2, ebr3 = 27648, 27648 + 73728, 27648 + 73728 + 10240
 code = b'\xeb\xfe' + b'Missing operating system'
-disk('mbr', ebr2 + 10240, [
-    (0, table([entry(0x07, 2048, 4096), entry(0x06, 6144, 18432), entry(0x05, ext, ebr2 + 10240 - ext)], code)),
+disk('mbr', ebr3 + 6144, [
+    (0, table([entry(0x07, 2048, 4096), entry(0x06, 6144, 18432), entry(0x05, ext, ebr3 + 6144 - ext)], code)),
     (2048, vol('ntfs')), (6144, vol('fat16-4')),
     (24576, random.Random(3).getrandbits(8 * 1536 * 1024).to_bytes(1536 * 1024, 'little')),
     (ext, table([entry(0x0C, 2048, 69632), entry(0x05, 73728, 10240)])), (ext + 2048, vol('fat32')),
-    (ebr2, table([entry(0x07, 2048, 8192)])), (ebr2 + 2048, vol('exfat-4k'))])
+    (ebr2, table([entry(0x07, 2048, 8192), entry(0x05, ebr3 - ext, 6144)])), (ebr2 + 2048, vol('exfat-4k')),
+    (ebr3, table([entry(0x07, 2048, 4096)])), (ebr3 + 2048, vol('ntfs')),
+    (ebr3 + 2048 + struct.unpack_from('<Q', vol('ntfs'), 48)[0] * 2 + int(sys.argv[2]) * 2, bytes(1024))])
 
 # A first partition that no reader handles, then NTFS.
 disk('linux-first', 8192, [(0, table([entry(0x83, 2048, 2048), entry(0x07, 4096, 4096)])),
