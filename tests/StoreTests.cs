@@ -205,10 +205,59 @@ namespace Tests
             Assert.Equal(new[] { "c.ost" }, Names(store.getPageOfFilesForFolder(search)));
             search.From = Day.AddDays(32);
             search.To = Day.AddDays(33);
+            search.TextToSearch = " jp ";
             search.FilterType = SearchFilterType.SearchByAccessed;
             Assert.Equal(new[] { "d.jpg" }, Names(store.getPageOfFilesForFolder(search)));
             Assert.Equal(new[] { "d.jpg" }, Names(store.getPageOfFilesForFolder(0, 10, search)));
             Assert.Equal(1, store.getItemCount(search));
+        }
+
+        [Fact]
+        public void StoresAScanAfterALoadedOne()
+        {
+            DataAccessLayerClass store = NewStore();
+            Assert.True(store.isReaderIDPresent(Reader));
+            using (SQLiteConnection other = new SQLiteConnection("Data Source=Storage/Main_db;Default Timeout=0").OpenAndReturn())
+            using (SQLiteTransaction transaction = other.BeginTransaction())
+            {
+                new SQLiteCommand("delete from SysFile where Name = 'a.txt'", other, transaction).ExecuteNonQuery();
+                transaction.Commit();
+            }
+            Assert.False(store.CreateDataBase(default(ScanType), "Main_db"));
+            Assert.False(store.isReaderIDPresent("another reader"));
+            store.Insert(File(300, 11, "later.txt"), null);
+            store.commitTransaction();
+            Assert.Equal(6, store.getAllFilesCountFromDatabase());
+        }
+
+        [Fact]
+        public void FindsPathsAndNamesWithAnApostrophe()
+        {
+            DataAccessLayerClass store = NewStore();
+            SysFolder bobs = Folder(13, 5, "Bob's Files");
+            SysFile note = File(300, 13, "it's.txt");
+            note.FolderPath = bobs.FolderPath;
+            store.Insert(bobs, null);
+            store.Insert(note, null);
+            store.commitTransaction();
+            Assert.Equal(new[] { "its.txt" }, Names(store.getFolderFilesFromDataBase(Id(13), bobs.FolderPath, "2048")));
+            Assert.Equal(new[] { "its.txt" }, Names(store.getFileFromDataBase(note.FileID, note.FolderPath)));
+            Assert.Equal(new[] { "its.txt" }, Names(store.getFileFromDataBase(note.FileID, note.FolderPath, "2048")));
+            SearchReaderParams search = new SearchReaderParams { FilterType = SearchFilterType.SearchByName, TextToSearch = "it's", FoldersToSearch = new List<object> { bobs } };
+            Assert.Equal(new[] { "its.txt" }, Names(store.getPageOfFilesForFolder(search)));
+        }
+
+        [Fact]
+        public void AnswersEmptyListsWithNothing()
+        {
+            DataAccessLayerClass store = NewStore();
+            Assert.Equal(0, store.getFileCountForSelectedFileType(new List<long>()));
+            Assert.Equal(0, store.getFileCountForSelectedFileType(new List<KeyValuePair<string, long>>()));
+            Assert.Null(store.getPageOfFilesForSpecificMediaFileType(0, 5, new List<long>()));
+            Assert.Null(store.getPageOfFilesForSpecificMediaFileType(0, 5, new List<KeyValuePair<string, long>>()));
+            SearchReaderParams search = new SearchReaderParams { FilterType = SearchFilterType.SearchByName, TextToSearch = "a", FoldersToSearch = new List<object>() };
+            Assert.Null(store.getPageOfFilesForFolder(0, 5, search));
+            Assert.Equal(0, store.getItemCount(search));
         }
 
         [Fact]

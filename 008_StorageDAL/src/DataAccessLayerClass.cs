@@ -125,7 +125,9 @@ namespace StorageDAL
             // database are discarded, not committed.
             _lstInsertQuery = new List<string>();
             _lstUpdateQuery = new List<string>();
-            // The previous connection object is replaced without being closed here.
+            // The previous connection is closed before it is replaced.
+            if (_sqliteConnectionInstance != null)
+                _sqliteConnectionInstance.Close();
             _sqliteConnectionInstance = new SQLiteConnection(GetDatabaseConnectionString(strDataBaseFileName));
 
 
@@ -160,6 +162,8 @@ namespace StorageDAL
             this.m_isDataBaseExists = File.Exists(strDataBaseFileName);
             _lstInsertQuery = new List<string>();
             _lstUpdateQuery = new List<string>();
+            if (_sqliteConnectionInstance != null)
+                _sqliteConnectionInstance.Close();
             _sqliteConnectionInstance = new SQLiteConnection(GetDatabaseConnectionString(strDataBaseFileName));
 
 
@@ -1124,7 +1128,6 @@ namespace StorageDAL
             DataSet ds = null;
 
             // Unlike the other queries there is no try, so open or query errors reach the caller.
-            // The reader is left open on the connection.
             myConn = _sqliteConnectionInstance;
             if (myConn.State != ConnectionState.Open)
                 myConn.Open();
@@ -1133,12 +1136,9 @@ namespace StorageDAL
             // reports false.
             StringBuilder strQuery = new StringBuilder(@"select * from SysFolder where ReaderID = '" + EscapeSqlValue(readerID) + "'");
             myCommand = new SQLiteCommand(strQuery.ToString(), myConn);
-            SQLiteDataReader sqlReader = myCommand.ExecuteReader();
-
-            if (sqlReader.HasRows)
-                return true;
-            else
-                return false;
+            // The reader is closed before returning, so it holds no lock on the database.
+            using (SQLiteDataReader sqlReader = myCommand.ExecuteReader())
+                return sqlReader.HasRows;
         }
 
         /// <summary>
@@ -1201,7 +1201,7 @@ namespace StorageDAL
                 strQuery = new StringBuilder(@"select * from SysFile where FileNodeNumber = '" + fileId.FileNodeNumber + "'");
                 // This second assignment is the query that runs. It filters by node number, folder
                 // path, partition and reader.
-                strQuery = new StringBuilder(@"select * from SysFile where FileNodeNumber = '" + fileId.FileNodeNumber + "' and FolderPath = '" + EscapeSqlValue(FolderPath) + "'And PartitionID ='" + fileId.ParentFolderID.PartitionID.PartitionIdOrOffset + "' and ReaderID ='" + EscapeSqlValue(fileId.ParentFolderID.ReaderID) + "'");
+                strQuery = new StringBuilder(@"select * from SysFile where FileNodeNumber = '" + fileId.FileNodeNumber + "' and FolderPath = '" + StoredSqlValue(FolderPath) + "'And PartitionID ='" + fileId.ParentFolderID.PartitionID.PartitionIdOrOffset + "' and ReaderID ='" + EscapeSqlValue(fileId.ParentFolderID.ReaderID) + "'");
                 myCommand = new SQLiteCommand(strQuery.ToString(), myConn);
                 sda = new SQLiteDataAdapter(myCommand);
                 ds = new DataSet();
@@ -1243,7 +1243,7 @@ namespace StorageDAL
                 strQuery = new StringBuilder(@"select * from SysFile where FileNodeNumber = '" + fileId.FileNodeNumber + "'");
                 // PartitionOffset is compared as text, and the column's numeric affinity converts
                 // it, so it must hold digits only.
-                strQuery = new StringBuilder(@"select * from SysFile where FileNodeNumber = '" + fileId.FileNodeNumber + "' and FolderPath = '" + EscapeSqlValue(FolderPath) + "' and PartitionID = '" + EscapeSqlValue(PartitionOffset) + "'");
+                strQuery = new StringBuilder(@"select * from SysFile where FileNodeNumber = '" + fileId.FileNodeNumber + "' and FolderPath = '" + StoredSqlValue(FolderPath) + "' and PartitionID = '" + EscapeSqlValue(PartitionOffset) + "'");
                 myCommand = new SQLiteCommand(strQuery.ToString(), myConn);
                 sda = new SQLiteDataAdapter(myCommand);
                 ds = new DataSet();
@@ -1362,7 +1362,7 @@ namespace StorageDAL
                     myConn.Open();
                 // The scalar subquery uses only its first row. If no folder has this number and
                 // path, it yields NULL and no file rows match.
-                strQuery = new StringBuilder(@"select * from SysFile where ParentFolderNodeNumber = (select FolderNodeNumber from SysFolder where FolderNodeNumber = " + p_objFolderID.FolderNodeNumber + " and FolderPath = '" + EscapeSqlValue(Path) + "' )");
+                strQuery = new StringBuilder(@"select * from SysFile where ParentFolderNodeNumber = (select FolderNodeNumber from SysFolder where FolderNodeNumber = " + p_objFolderID.FolderNodeNumber + " and FolderPath = '" + StoredSqlValue(Path) + "' )");
                 myCommand = new SQLiteCommand(strQuery.ToString(), myConn);
                 sda = new SQLiteDataAdapter(myCommand);
                 ds = new DataSet();
@@ -1403,7 +1403,7 @@ namespace StorageDAL
                     myConn.Open();
                 // Each subquery yields at most one value. The first merely returns PartitionOffset
                 // when such a folder exists, so both act as existence checks.
-                strQuery = new StringBuilder(@"select * from SysFile where PartitionID= (select PartitionID from SysFolder where PartitionID= '" + EscapeSqlValue(PartitionOffset) + "' and FolderPath = '" + EscapeSqlValue(Path) + "') and ParentFolderNodeNumber = (select FolderNodeNumber from SysFolder where FolderNodeNumber = '" + p_objFolderID.FolderNodeNumber + "') and ReaderID = '" + EscapeSqlValue(p_objFolderID.ReaderID) + "';");
+                strQuery = new StringBuilder(@"select * from SysFile where PartitionID= (select PartitionID from SysFolder where PartitionID= '" + EscapeSqlValue(PartitionOffset) + "' and FolderPath = '" + StoredSqlValue(Path) + "') and ParentFolderNodeNumber = (select FolderNodeNumber from SysFolder where FolderNodeNumber = '" + p_objFolderID.FolderNodeNumber + "') and ReaderID = '" + EscapeSqlValue(p_objFolderID.ReaderID) + "';");
                 myCommand = new SQLiteCommand(strQuery.ToString(), myConn);
                 sda = new SQLiteDataAdapter(myCommand);
                 ds = new DataSet();
@@ -1586,8 +1586,10 @@ namespace StorageDAL
             finally
             {
                 strQuery = null;
-                myCommand.Dispose();
-                sda.Dispose();
+                if (myCommand != null)
+                    myCommand.Dispose();
+                if (sda != null)
+                    sda.Dispose();
             }
             return ds;
         }
@@ -1726,7 +1728,8 @@ namespace StorageDAL
             }
             finally
             {
-                myCommand.Dispose();
+                if (myCommand != null)
+                    myCommand.Dispose();
             }
             return count;
         }
@@ -1790,7 +1793,8 @@ namespace StorageDAL
             }
             finally
             {
-                myCommand.Dispose();
+                if (myCommand != null)
+                    myCommand.Dispose();
 
             }
             return count;
@@ -2606,7 +2610,7 @@ namespace StorageDAL
                         var strFolders = getFileNodeNumbersCommaSeperated(arrGetValue);
                         // Only quotes are escaped, so '%' and '_' typed by the user still act as
                         // LIKE wildcards. The text is trimmed at both ends first.
-                        sql = sql + "where  ReaderID = '" + EscapeSqlValue(key) + "' AND ParentFolderNodeNumber IN(" + strFolders + ") AND (Name LIKE '%" + EscapeSqlValue(p_ObjSearch.TextToSearch.TrimStart().TrimEnd()) + "%') UNION ALL Select * from SysFile ";
+                        sql = sql + "where  ReaderID = '" + EscapeSqlValue(key) + "' AND ParentFolderNodeNumber IN(" + strFolders + ") AND (Name LIKE '%" + StoredSqlValue(p_ObjSearch.TextToSearch.TrimStart().TrimEnd()) + "%') UNION ALL Select * from SysFile ";
                     }
                     // LIMIT after the last UNION ALL part applies to the combined result, not to
                     // each reader's part.
@@ -2624,7 +2628,7 @@ namespace StorageDAL
                         // From is inclusive and To is exclusive. Example: From 2020-01-01 00:00:00
                         // and To 2020-01-02 00:00:00 cover exactly one day. Both are compared as
                         // fixed-format text.
-                        sql = sql + "where  ReaderID = '" + EscapeSqlValue(key) + "' AND ParentFolderNodeNumber IN(" + strFolders +" ) AND Created >= '" + p_ObjSearch.From.ToString("yyyy-MM-dd HH:mm:ss") + "' AND Created < '" + p_ObjSearch.To.ToString("yyyy-MM-dd HH:mm:ss") + "' AND (Name LIKE '%" + EscapeSqlValue(p_ObjSearch.TextToSearch.TrimStart().TrimEnd()) + "%') UNION ALL Select * from SysFile ";
+                        sql = sql + "where  ReaderID = '" + EscapeSqlValue(key) + "' AND ParentFolderNodeNumber IN(" + strFolders +" ) AND Created >= '" + p_ObjSearch.From.ToString("yyyy-MM-dd HH:mm:ss") + "' AND Created < '" + p_ObjSearch.To.ToString("yyyy-MM-dd HH:mm:ss") + "' AND (Name LIKE '%" + StoredSqlValue(p_ObjSearch.TextToSearch.TrimStart().TrimEnd()) + "%') UNION ALL Select * from SysFile ";
                     }
                     string strFormat = sql.Substring(0, sql.LastIndexOf('U'));
 
@@ -2637,7 +2641,7 @@ namespace StorageDAL
                         string key = item.Key;
                         var arrGetValue = item.AsEnumerable().Select(r => r.Value).ToArray();
                         var strFolders = getFileNodeNumbersCommaSeperated(arrGetValue);
-                        sql = sql + "where  ReaderID = '" + EscapeSqlValue(key) + "' AND ParentFolderNodeNumber IN(" + strFolders + " ) AND LastAccess >= '" + p_ObjSearch.From.ToString("yyyy-MM-dd HH:mm:ss") + "' AND LastAccess < '" + p_ObjSearch.To.ToString("yyyy-MM-dd HH:mm:ss") + "' AND (Name LIKE '%" + EscapeSqlValue(p_ObjSearch.TextToSearch.TrimStart().TrimEnd()) + "%') UNION ALL Select * from SysFile ";
+                        sql = sql + "where  ReaderID = '" + EscapeSqlValue(key) + "' AND ParentFolderNodeNumber IN(" + strFolders + " ) AND LastAccess >= '" + p_ObjSearch.From.ToString("yyyy-MM-dd HH:mm:ss") + "' AND LastAccess < '" + p_ObjSearch.To.ToString("yyyy-MM-dd HH:mm:ss") + "' AND (Name LIKE '%" + StoredSqlValue(p_ObjSearch.TextToSearch.TrimStart().TrimEnd()) + "%') UNION ALL Select * from SysFile ";
                     }
                     string strFormat = sql.Substring(0, sql.LastIndexOf('U'));
                     // The paged search by access time follows the same pattern, with LIMIT on the
@@ -2651,7 +2655,7 @@ namespace StorageDAL
                         string key = item.Key;
                         var arrGetValue = item.AsEnumerable().Select(r => r.Value).ToArray();
                         var strFolders = getFileNodeNumbersCommaSeperated(arrGetValue);
-                        sql = sql + "where  ReaderID = '" + EscapeSqlValue(key) + "' AND ParentFolderNodeNumber IN(" + strFolders + " ) AND Modified >= '" + p_ObjSearch.From.ToString("yyyy-MM-dd HH:mm:ss") + "' AND Modified < '" + p_ObjSearch.To.ToString("yyyy-MM-dd HH:mm:ss") + "' AND (Name LIKE '%" + EscapeSqlValue(p_ObjSearch.TextToSearch.TrimStart().TrimEnd()) + "%') UNION ALL Select * from SysFile ";
+                        sql = sql + "where  ReaderID = '" + EscapeSqlValue(key) + "' AND ParentFolderNodeNumber IN(" + strFolders + " ) AND Modified >= '" + p_ObjSearch.From.ToString("yyyy-MM-dd HH:mm:ss") + "' AND Modified < '" + p_ObjSearch.To.ToString("yyyy-MM-dd HH:mm:ss") + "' AND (Name LIKE '%" + StoredSqlValue(p_ObjSearch.TextToSearch.TrimStart().TrimEnd()) + "%') UNION ALL Select * from SysFile ";
                     }
                     string strFormat = sql.Substring(0, sql.LastIndexOf('U'));
                     baseQuery = strFormat + " LIMIT " + lowerPageBoundary + "," + rowsPerPage;
@@ -2671,8 +2675,10 @@ namespace StorageDAL
             }
             finally
             {
-                myCommand.Dispose();
-                sda.Dispose();
+                if (myCommand != null)
+                    myCommand.Dispose();
+                if (sda != null)
+                    sda.Dispose();
             }
             return ds;
         }
@@ -2828,7 +2834,7 @@ namespace StorageDAL
                 // result is null.
                 SysFolder itemObj = (SysFolder)((List<object>)p_ObjSearch.FoldersToSearch)[0];
                 string strPartitionID = itemObj.FolderID.PartitionID.PartitionIdOrOffset.ToString();
-                string strSearchText = EscapeSqlValue(p_ObjSearch.TextToSearch.TrimStart().TrimEnd());
+                string strSearchText = StoredSqlValue(p_ObjSearch.TextToSearch.TrimStart().TrimEnd());
                 string strColName = SafeColumnName(p_strColName);
                 string strSortOrder = SafeSortOrder(strOrder);
                 if (p_ObjSearch.FilterType == SearchFilterType.SearchByName)
@@ -2879,14 +2885,14 @@ namespace StorageDAL
 
                 string strFolders = getFoldersCommaSeperated((List<object>)p_ObjSearch.FoldersToSearch);
                 if (p_ObjSearch.FilterType == SearchFilterType.SearchByName)
-                    baseQuery = @"select * from SysFile where   ParentFolderNodeNumber IN ( " + strFolders + " ) AND (Name LIKE '%" + EscapeSqlValue(p_ObjSearch.TextToSearch.TrimStart().TrimEnd()) + "%')";
+                    baseQuery = @"select * from SysFile where   ParentFolderNodeNumber IN ( " + strFolders + " ) AND (Name LIKE '%" + StoredSqlValue(p_ObjSearch.TextToSearch.TrimStart().TrimEnd()) + "%')";
                 else if (p_ObjSearch.FilterType == SearchFilterType.SearchByCreated)
-                    baseQuery = @"select * from SysFile where  ParentFolderNodeNumber IN ( " + strFolders + " ) AND Created >= '" + p_ObjSearch.From.ToString("yyyy-MM-dd HH:mm:ss") + "' AND Created < '" + p_ObjSearch.To.ToString("yyyy-MM-dd HH:mm:ss") + "' AND (Name LIKE '%" + EscapeSqlValue(p_ObjSearch.TextToSearch.TrimStart().TrimEnd()) + "%')";
+                    baseQuery = @"select * from SysFile where  ParentFolderNodeNumber IN ( " + strFolders + " ) AND Created >= '" + p_ObjSearch.From.ToString("yyyy-MM-dd HH:mm:ss") + "' AND Created < '" + p_ObjSearch.To.ToString("yyyy-MM-dd HH:mm:ss") + "' AND (Name LIKE '%" + StoredSqlValue(p_ObjSearch.TextToSearch.TrimStart().TrimEnd()) + "%')";
                 else if (p_ObjSearch.FilterType == SearchFilterType.SearchByAccessed)
-                    baseQuery = @"select * from SysFile where   ParentFolderNodeNumber IN ( " + strFolders + " ) AND LastAccess >= '" + p_ObjSearch.From.ToString("yyyy-MM-dd HH:mm:ss") + "' AND LastAccess < '" + p_ObjSearch.To.ToString("yyyy-MM-dd HH:mm:ss") + "' AND (Name LIKE '%" + EscapeSqlValue(p_ObjSearch.TextToSearch) + "%')";
+                    baseQuery = @"select * from SysFile where   ParentFolderNodeNumber IN ( " + strFolders + " ) AND LastAccess >= '" + p_ObjSearch.From.ToString("yyyy-MM-dd HH:mm:ss") + "' AND LastAccess < '" + p_ObjSearch.To.ToString("yyyy-MM-dd HH:mm:ss") + "' AND (Name LIKE '%" + StoredSqlValue(p_ObjSearch.TextToSearch.TrimStart().TrimEnd()) + "%')";
 
                 else if (p_ObjSearch.FilterType == SearchFilterType.SearchByModified)
-                    baseQuery = @"select * from SysFile where  ParentFolderNodeNumber IN ( " + strFolders + " ) AND Modified >= '" + p_ObjSearch.From.ToString("yyyy-MM-dd HH:mm:ss") + "' AND Modified < '" + p_ObjSearch.To.ToString("yyyy-MM-dd HH:mm:ss") + "' AND (Name LIKE '%" + EscapeSqlValue(p_ObjSearch.TextToSearch.TrimStart().TrimEnd()) + "%')";
+                    baseQuery = @"select * from SysFile where  ParentFolderNodeNumber IN ( " + strFolders + " ) AND Modified >= '" + p_ObjSearch.From.ToString("yyyy-MM-dd HH:mm:ss") + "' AND Modified < '" + p_ObjSearch.To.ToString("yyyy-MM-dd HH:mm:ss") + "' AND (Name LIKE '%" + StoredSqlValue(p_ObjSearch.TextToSearch.TrimStart().TrimEnd()) + "%')";
 
                 myCommand = new SQLiteCommand(baseQuery, myConn);
                 sda = new SQLiteDataAdapter(myCommand);
@@ -2963,13 +2969,13 @@ namespace StorageDAL
                 // This counts across folder numbers from every reader, like the matching unsorted
                 // search.
                 if (p_ObjSearch.FilterType == SearchFilterType.SearchByName)
-                    baseQuery = @"select count(CompleteId) from SysFile where ParentFolderNodeNumber IN ( " + strFolders + " ) AND (Name LIKE '%" + EscapeSqlValue(p_ObjSearch.TextToSearch.TrimStart().TrimEnd()) + "%')";
+                    baseQuery = @"select count(CompleteId) from SysFile where ParentFolderNodeNumber IN ( " + strFolders + " ) AND (Name LIKE '%" + StoredSqlValue(p_ObjSearch.TextToSearch.TrimStart().TrimEnd()) + "%')";
                 else if (p_ObjSearch.FilterType == SearchFilterType.SearchByCreated)
-                    baseQuery = @"select count(CompleteId) from SysFile where ParentFolderNodeNumber IN ( " + strFolders + " ) AND Created >= '" + p_ObjSearch.From.ToString("yyyy-MM-dd HH:mm:ss") + "' AND Created < '" + p_ObjSearch.To.ToString("yyyy-MM-dd HH:mm:ss") + "' AND (Name LIKE '%" + EscapeSqlValue(p_ObjSearch.TextToSearch.TrimStart().TrimEnd()) + "%')";
+                    baseQuery = @"select count(CompleteId) from SysFile where ParentFolderNodeNumber IN ( " + strFolders + " ) AND Created >= '" + p_ObjSearch.From.ToString("yyyy-MM-dd HH:mm:ss") + "' AND Created < '" + p_ObjSearch.To.ToString("yyyy-MM-dd HH:mm:ss") + "' AND (Name LIKE '%" + StoredSqlValue(p_ObjSearch.TextToSearch.TrimStart().TrimEnd()) + "%')";
                 else if (p_ObjSearch.FilterType == SearchFilterType.SearchByAccessed)
-                    baseQuery = @"select count(CompleteId) from SysFile where ParentFolderNodeNumber IN ( " + strFolders + " ) AND LastAccess >= '" + p_ObjSearch.From.ToString("yyyy-MM-dd HH:mm:ss") + "' AND LastAccess < '" + p_ObjSearch.To.ToString("yyyy-MM-dd HH:mm:ss") + "' AND (Name LIKE '%" + EscapeSqlValue(p_ObjSearch.TextToSearch.TrimStart().TrimEnd()) + "%')";
+                    baseQuery = @"select count(CompleteId) from SysFile where ParentFolderNodeNumber IN ( " + strFolders + " ) AND LastAccess >= '" + p_ObjSearch.From.ToString("yyyy-MM-dd HH:mm:ss") + "' AND LastAccess < '" + p_ObjSearch.To.ToString("yyyy-MM-dd HH:mm:ss") + "' AND (Name LIKE '%" + StoredSqlValue(p_ObjSearch.TextToSearch.TrimStart().TrimEnd()) + "%')";
                 else if (p_ObjSearch.FilterType == SearchFilterType.SearchByModified)
-                    baseQuery = @"select count(CompleteId) from SysFile where  ParentFolderNodeNumber IN ( " + strFolders + " ) AND Modified >= '" + p_ObjSearch.From.ToString("yyyy-MM-dd HH:mm:ss") + "' AND Modified < '" + p_ObjSearch.To.ToString("yyyy-MM-dd HH:mm:ss") + "' AND (Name LIKE '%" + EscapeSqlValue(p_ObjSearch.TextToSearch.TrimStart().TrimEnd()) + "%')";
+                    baseQuery = @"select count(CompleteId) from SysFile where  ParentFolderNodeNumber IN ( " + strFolders + " ) AND Modified >= '" + p_ObjSearch.From.ToString("yyyy-MM-dd HH:mm:ss") + "' AND Modified < '" + p_ObjSearch.To.ToString("yyyy-MM-dd HH:mm:ss") + "' AND (Name LIKE '%" + StoredSqlValue(p_ObjSearch.TextToSearch.TrimStart().TrimEnd()) + "%')";
 
                 myCommand = new SQLiteCommand(baseQuery, myConn);
                 object result = myCommand.ExecuteScalar();
@@ -2982,7 +2988,8 @@ namespace StorageDAL
             }
             finally
             {
-                myCommand.Dispose();
+                if (myCommand != null)
+                    myCommand.Dispose();
             }
             return itemsCount;
         }
@@ -3147,7 +3154,7 @@ namespace StorageDAL
                 // The partition list must not be empty, or building the string throws and the
                 // result is null.
                 string strPartitionID = getPartitionIdCommaSeperated(p_PartitionID);
-                string strSearchText = EscapeSqlValue(p_ObjSearch.TextToSearch.TrimStart().TrimEnd());
+                string strSearchText = StoredSqlValue(p_ObjSearch.TextToSearch.TrimStart().TrimEnd());
                 // The partition IN list and the folder IN list are combined with AND. A file must
                 // match both.
                 if (p_ObjSearch.FilterType == SearchFilterType.SearchByName)
@@ -3203,7 +3210,7 @@ namespace StorageDAL
 
                 string strFolders = getFoldersCommaSeperated((List<object>)p_ObjSearch.FoldersToSearch);
                 string strPartitionID = getPartitionIdCommaSeperated(p_PartitionID);
-                string strSearchText = EscapeSqlValue(p_ObjSearch.TextToSearch.TrimStart().TrimEnd());
+                string strSearchText = StoredSqlValue(p_ObjSearch.TextToSearch.TrimStart().TrimEnd());
                 string strColName = SafeColumnName(p_strColName);
                 string strSortOrder = SafeSortOrder(strOrder);
                 // Sorting and paging apply after all filters, so every page comes from one ordered
@@ -3276,7 +3283,7 @@ namespace StorageDAL
                         string key = item.Key;
                         var arrGetValue = item.AsEnumerable().Select(r => r.Value).ToArray();
                         var strFolders = getFileNodeNumbersCommaSeperated(arrGetValue);
-                        sql = sql + "where  ReaderID = '" + EscapeSqlValue(key) + "' AND ParentFolderNodeNumber IN(" + strFolders + ") AND (Name LIKE '%" + EscapeSqlValue(p_ObjSearch.TextToSearch.TrimStart().TrimEnd()) + "%') UNION ALL Select * from SysFile ";
+                        sql = sql + "where  ReaderID = '" + EscapeSqlValue(key) + "' AND ParentFolderNodeNumber IN(" + strFolders + ") AND (Name LIKE '%" + StoredSqlValue(p_ObjSearch.TextToSearch.TrimStart().TrimEnd()) + "%') UNION ALL Select * from SysFile ";
                     }
                     // The trailing tail is cut the same way as in the count method. No 'U' means
                     // the list was empty, and the result is null.
@@ -3291,7 +3298,7 @@ namespace StorageDAL
                         var strFolders = getFileNodeNumbersCommaSeperated(arrGetValue);
                         // The date bounds and the name filter are repeated in each reader's part
                         // of the chain.
-                        sql = sql + "where  ReaderID = '" + EscapeSqlValue(key) + "' AND ParentFolderNodeNumber IN(" + strFolders + " ) AND Created >= '" + p_ObjSearch.From.ToString("yyyy-MM-dd HH:mm:ss") + "' AND Created < '" + p_ObjSearch.To.ToString("yyyy-MM-dd HH:mm:ss") + "' AND (Name LIKE '%" + EscapeSqlValue(p_ObjSearch.TextToSearch.TrimStart().TrimEnd()) + "%') UNION ALL Select * from SysFile ";
+                        sql = sql + "where  ReaderID = '" + EscapeSqlValue(key) + "' AND ParentFolderNodeNumber IN(" + strFolders + " ) AND Created >= '" + p_ObjSearch.From.ToString("yyyy-MM-dd HH:mm:ss") + "' AND Created < '" + p_ObjSearch.To.ToString("yyyy-MM-dd HH:mm:ss") + "' AND (Name LIKE '%" + StoredSqlValue(p_ObjSearch.TextToSearch.TrimStart().TrimEnd()) + "%') UNION ALL Select * from SysFile ";
                     }
                     baseQuery = sql.Substring(0, sql.LastIndexOf('U'));
                 }
@@ -3302,7 +3309,7 @@ namespace StorageDAL
                         string key = item.Key;
                         var arrGetValue = item.AsEnumerable().Select(r => r.Value).ToArray();
                         var strFolders = getFileNodeNumbersCommaSeperated(arrGetValue);
-                        sql = sql + "where  ReaderID = '" + EscapeSqlValue(key) + "' AND ParentFolderNodeNumber IN(" + strFolders + " ) AND LastAccess >= '" + p_ObjSearch.From.ToString("yyyy-MM-dd HH:mm:ss") + "' AND LastAccess < '" + p_ObjSearch.To.ToString("yyyy-MM-dd HH:mm:ss") + "' AND (Name LIKE '%" + EscapeSqlValue(p_ObjSearch.TextToSearch.TrimStart().TrimEnd()) + "%') UNION ALL Select * from SysFile ";
+                        sql = sql + "where  ReaderID = '" + EscapeSqlValue(key) + "' AND ParentFolderNodeNumber IN(" + strFolders + " ) AND LastAccess >= '" + p_ObjSearch.From.ToString("yyyy-MM-dd HH:mm:ss") + "' AND LastAccess < '" + p_ObjSearch.To.ToString("yyyy-MM-dd HH:mm:ss") + "' AND (Name LIKE '%" + StoredSqlValue(p_ObjSearch.TextToSearch.TrimStart().TrimEnd()) + "%') UNION ALL Select * from SysFile ";
                     }
                     baseQuery = sql.Substring(0, sql.LastIndexOf('U'));
                 }
@@ -3313,7 +3320,7 @@ namespace StorageDAL
                         string key = item.Key;
                         var arrGetValue = item.AsEnumerable().Select(r => r.Value).ToArray();
                         var strFolders = getFileNodeNumbersCommaSeperated(arrGetValue);
-                        sql = sql + "where  ReaderID = '" + EscapeSqlValue(key) + "' AND ParentFolderNodeNumber IN(" + strFolders + " ) AND Modified >= '" + p_ObjSearch.From.ToString("yyyy-MM-dd HH:mm:ss") + "' AND Modified < '" + p_ObjSearch.To.ToString("yyyy-MM-dd HH:mm:ss") + "' AND (Name LIKE '%" + EscapeSqlValue(p_ObjSearch.TextToSearch.TrimStart().TrimEnd()) + "%') UNION ALL Select * from SysFile ";
+                        sql = sql + "where  ReaderID = '" + EscapeSqlValue(key) + "' AND ParentFolderNodeNumber IN(" + strFolders + " ) AND Modified >= '" + p_ObjSearch.From.ToString("yyyy-MM-dd HH:mm:ss") + "' AND Modified < '" + p_ObjSearch.To.ToString("yyyy-MM-dd HH:mm:ss") + "' AND (Name LIKE '%" + StoredSqlValue(p_ObjSearch.TextToSearch.TrimStart().TrimEnd()) + "%') UNION ALL Select * from SysFile ";
                     }
                     baseQuery = sql.Substring(0, sql.LastIndexOf('U'));
                 }
@@ -3428,7 +3435,7 @@ namespace StorageDAL
                         string key = item.Key;
                         var arrGetValue = item.AsEnumerable().Select(r => r.Value).ToArray();
                         var strFolders1 = getFileNodeNumbersCommaSeperated(arrGetValue);
-                        sql = sql + "where  ReaderID = '" + EscapeSqlValue(key) + "' AND ParentFolderNodeNumber IN(" + strFolders1 + ") AND (Name LIKE '%" + EscapeSqlValue(p_ObjSearch.TextToSearch.TrimStart().TrimEnd()) + "%') UNION ALL Select * from SysFile ";
+                        sql = sql + "where  ReaderID = '" + EscapeSqlValue(key) + "' AND ParentFolderNodeNumber IN(" + strFolders1 + ") AND (Name LIKE '%" + StoredSqlValue(p_ObjSearch.TextToSearch.TrimStart().TrimEnd()) + "%') UNION ALL Select * from SysFile ";
                     }
                     string strFormat = sql.Substring(0, sql.LastIndexOf('U'));
                     baseQuery = strFormat + ")";
@@ -3440,7 +3447,7 @@ namespace StorageDAL
                         string key = item.Key;
                         var arrGetValue = item.AsEnumerable().Select(r => r.Value).ToArray();
                         var strFolders1 = getFileNodeNumbersCommaSeperated(arrGetValue);
-                        sql = sql + "where  ReaderID = '" + EscapeSqlValue(key) + "' AND ParentFolderNodeNumber IN(" + strFolders1 + " ) AND Created >= '" + p_ObjSearch.From.ToString("yyyy-MM-dd HH:mm:ss") + "' AND Created < '" + p_ObjSearch.To.ToString("yyyy-MM-dd HH:mm:ss") + "' AND (Name LIKE '%" + EscapeSqlValue(p_ObjSearch.TextToSearch.TrimStart().TrimEnd()) + "%') UNION ALL Select * from SysFile ";
+                        sql = sql + "where  ReaderID = '" + EscapeSqlValue(key) + "' AND ParentFolderNodeNumber IN(" + strFolders1 + " ) AND Created >= '" + p_ObjSearch.From.ToString("yyyy-MM-dd HH:mm:ss") + "' AND Created < '" + p_ObjSearch.To.ToString("yyyy-MM-dd HH:mm:ss") + "' AND (Name LIKE '%" + StoredSqlValue(p_ObjSearch.TextToSearch.TrimStart().TrimEnd()) + "%') UNION ALL Select * from SysFile ";
                     }
                     string strFormat = sql.Substring(0, sql.LastIndexOf('U'));
                     baseQuery = strFormat + ")";
@@ -3453,7 +3460,7 @@ namespace StorageDAL
                         string key = item.Key;
                         var arrGetValue = item.AsEnumerable().Select(r => r.Value).ToArray();
                         var strFolders1 = getFileNodeNumbersCommaSeperated(arrGetValue);
-                        sql = sql + "where  ReaderID = '" + EscapeSqlValue(key) + "' AND ParentFolderNodeNumber IN(" + strFolders1 + " ) AND LastAccess >= '" + p_ObjSearch.From.ToString("yyyy-MM-dd HH:mm:ss") + "' AND LastAccess < '" + p_ObjSearch.To.ToString("yyyy-MM-dd HH:mm:ss") + "' AND (Name LIKE '%" + EscapeSqlValue(p_ObjSearch.TextToSearch.TrimStart().TrimEnd()) + "%') UNION ALL Select * from SysFile ";
+                        sql = sql + "where  ReaderID = '" + EscapeSqlValue(key) + "' AND ParentFolderNodeNumber IN(" + strFolders1 + " ) AND LastAccess >= '" + p_ObjSearch.From.ToString("yyyy-MM-dd HH:mm:ss") + "' AND LastAccess < '" + p_ObjSearch.To.ToString("yyyy-MM-dd HH:mm:ss") + "' AND (Name LIKE '%" + StoredSqlValue(p_ObjSearch.TextToSearch.TrimStart().TrimEnd()) + "%') UNION ALL Select * from SysFile ";
                     }
                     string strFormat = sql.Substring(0, sql.LastIndexOf('U'));
                     baseQuery = strFormat + ")";
@@ -3465,7 +3472,7 @@ namespace StorageDAL
                         string key = item.Key;
                         var arrGetValue = item.AsEnumerable().Select(r => r.Value).ToArray();
                         var strFolders1 = getFileNodeNumbersCommaSeperated(arrGetValue);
-                        sql = sql + "where  ReaderID = '" + EscapeSqlValue(key) + "' AND ParentFolderNodeNumber IN(" + strFolders1 + " ) AND Modified >= '" + p_ObjSearch.From.ToString("yyyy-MM-dd HH:mm:ss") + "' AND Modified < '" + p_ObjSearch.To.ToString("yyyy-MM-dd HH:mm:ss") + "' AND (Name LIKE '%" + EscapeSqlValue(p_ObjSearch.TextToSearch.TrimStart().TrimEnd()) + "%') UNION ALL Select * from SysFile ";
+                        sql = sql + "where  ReaderID = '" + EscapeSqlValue(key) + "' AND ParentFolderNodeNumber IN(" + strFolders1 + " ) AND Modified >= '" + p_ObjSearch.From.ToString("yyyy-MM-dd HH:mm:ss") + "' AND Modified < '" + p_ObjSearch.To.ToString("yyyy-MM-dd HH:mm:ss") + "' AND (Name LIKE '%" + StoredSqlValue(p_ObjSearch.TextToSearch.TrimStart().TrimEnd()) + "%') UNION ALL Select * from SysFile ";
                     }
                     // Each filter branch cuts the tail and closes the count(*) wrapper in the same
                     // way.
@@ -3514,13 +3521,13 @@ namespace StorageDAL
                 // column's numeric affinity converts it. The match therefore depends on what that
                 // method returns.
                 if (p_ObjSearch.FilterType == SearchFilterType.SearchByName)
-                    baseQuery = @"select count(CompleteId) from SysFile where  PartitionID='" + EscapeSqlValue(strPartitionID) + "' AND  ParentFolderNodeNumber IN ( " + strFolders + " ) AND (Name LIKE '%" + EscapeSqlValue(p_ObjSearch.TextToSearch.TrimStart().TrimEnd()) + "%')";
+                    baseQuery = @"select count(CompleteId) from SysFile where  PartitionID='" + EscapeSqlValue(strPartitionID) + "' AND  ParentFolderNodeNumber IN ( " + strFolders + " ) AND (Name LIKE '%" + StoredSqlValue(p_ObjSearch.TextToSearch.TrimStart().TrimEnd()) + "%')";
                 else if (p_ObjSearch.FilterType == SearchFilterType.SearchByCreated)
-                    baseQuery = @"select count(CompleteId) from SysFile where  PartitionID='" + EscapeSqlValue(strPartitionID) + "' AND  ParentFolderNodeNumber IN ( " + strFolders + " ) AND Created >= '" + p_ObjSearch.From.ToString("yyyy-MM-dd HH:mm:ss") + "' AND Created < '" + p_ObjSearch.To.ToString("yyyy-MM-dd HH:mm:ss") + "' AND (Name LIKE '%" + EscapeSqlValue(p_ObjSearch.TextToSearch.TrimStart().TrimEnd()) + "%')";
+                    baseQuery = @"select count(CompleteId) from SysFile where  PartitionID='" + EscapeSqlValue(strPartitionID) + "' AND  ParentFolderNodeNumber IN ( " + strFolders + " ) AND Created >= '" + p_ObjSearch.From.ToString("yyyy-MM-dd HH:mm:ss") + "' AND Created < '" + p_ObjSearch.To.ToString("yyyy-MM-dd HH:mm:ss") + "' AND (Name LIKE '%" + StoredSqlValue(p_ObjSearch.TextToSearch.TrimStart().TrimEnd()) + "%')";
                 else if (p_ObjSearch.FilterType == SearchFilterType.SearchByAccessed)
-                    baseQuery = @"select count(CompleteId) from SysFile where  PartitionID='" + EscapeSqlValue(strPartitionID) + "' AND  ParentFolderNodeNumber IN ( " + strFolders + " ) AND LastAccess >= '" + p_ObjSearch.From.ToString("yyyy-MM-dd HH:mm:ss") + "' AND LastAccess < '" + p_ObjSearch.To.ToString("yyyy-MM-dd HH:mm:ss") + "' AND (Name LIKE '%" + EscapeSqlValue(p_ObjSearch.TextToSearch.TrimStart().TrimEnd()) + "%')";
+                    baseQuery = @"select count(CompleteId) from SysFile where  PartitionID='" + EscapeSqlValue(strPartitionID) + "' AND  ParentFolderNodeNumber IN ( " + strFolders + " ) AND LastAccess >= '" + p_ObjSearch.From.ToString("yyyy-MM-dd HH:mm:ss") + "' AND LastAccess < '" + p_ObjSearch.To.ToString("yyyy-MM-dd HH:mm:ss") + "' AND (Name LIKE '%" + StoredSqlValue(p_ObjSearch.TextToSearch.TrimStart().TrimEnd()) + "%')";
                 else if (p_ObjSearch.FilterType == SearchFilterType.SearchByModified)
-                    baseQuery = @"select count(CompleteId) from SysFile where  PartitionID='" + EscapeSqlValue(strPartitionID) + "' AND  ParentFolderNodeNumber IN ( " + strFolders + " ) AND Modified >= '" + p_ObjSearch.From.ToString("yyyy-MM-dd HH:mm:ss") + "' AND Modified < '" + p_ObjSearch.To.ToString("yyyy-MM-dd HH:mm:ss") + "' AND (Name LIKE '%" + EscapeSqlValue(p_ObjSearch.TextToSearch.TrimStart().TrimEnd()) + "%')";
+                    baseQuery = @"select count(CompleteId) from SysFile where  PartitionID='" + EscapeSqlValue(strPartitionID) + "' AND  ParentFolderNodeNumber IN ( " + strFolders + " ) AND Modified >= '" + p_ObjSearch.From.ToString("yyyy-MM-dd HH:mm:ss") + "' AND Modified < '" + p_ObjSearch.To.ToString("yyyy-MM-dd HH:mm:ss") + "' AND (Name LIKE '%" + StoredSqlValue(p_ObjSearch.TextToSearch.TrimStart().TrimEnd()) + "%')";
 
                 myCommand = new SQLiteCommand(baseQuery, myConn);
                 object result = myCommand.ExecuteScalar();
@@ -3668,6 +3675,17 @@ namespace StorageDAL
             // Doubling quotes keeps a value inside its string literal. Example: O'Brien becomes
             // O''Brien. Only single quotes are changed.
             return text == null ? null : text.Replace("'", "''");
+        }
+
+        /// <summary>
+        /// to put a name, folder path or search text in a query in the form Insert stores names and
+        /// folder paths: without single quotes
+        /// </summary>
+        /// <param name="value">value to be placed in the query</param>
+        /// <returns>value with single quotes removed</returns>
+        private static string StoredSqlValue(string value)
+        {
+            return value == null ? null : value.Replace("'", "");
         }
 
         /// <summary>
@@ -3967,8 +3985,10 @@ namespace StorageDAL
             finally
             {
                 strQuery = null;
-                myCommand.Dispose();
-                sda.Dispose();
+                if (myCommand != null)
+                    myCommand.Dispose();
+                if (sda != null)
+                    sda.Dispose();
             }
             return ds;
         }
