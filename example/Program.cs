@@ -15,7 +15,7 @@ namespace Example
         static void Main(string[] args)
         {
             E01Reader reader = new E01Reader(new FileSystemReaderParams { DriveFilePath = args[0] });
-            foreach (PartitionInfo partition in reader.GetPartitions())
+            foreach (PartitionInfo partition in reader.GetPartitions() ?? new PartitionInfo[0])
                 Console.WriteLine("partition {0} at {1}, {2}", partition.PartitionLabel, partition.Offset, partition.FileSystemType);
 
             SysFile chosen = null;

@@ -44,7 +44,7 @@ namespace Tests
                 }
             };
             answerer.Start();
-            report = new ExportReport(new[] { @"C:\Mail\a,1.pst", "12", "0", @"D:\Out\a", @"C:\Mail\b.ost", "5", "2", @"D:\Out\b" });
+            report = new ExportReport(new[] { @"C:\Mail\a,1.pst", "12", "0", @"D:\Out\a", @"C:\Mail\b.ost", "5", "2", @"D:\Out\b", @"C:\Mail\c.pst", "0", "3", @"D:\Out\c" });
             report.Show();
             Application.DoEvents();
         }
@@ -71,7 +71,7 @@ namespace Tests
         public void ShowsTheSummaryWithLinksForCounts()
         {
             Assert.True(report.sysDataGridViewReport.Visible);
-            Assert.Equal(new[] { new[] { @"C:\Mail\a,1.pst", "12", "0" }, new[] { @"C:\Mail\b.ost", "5", "2" } }, Cells(report.sysDataGridViewReport));
+            Assert.Equal(new[] { new[] { @"C:\Mail\a,1.pst", "12", "0" }, new[] { @"C:\Mail\b.ost", "5", "2" }, new[] { @"C:\Mail\c.pst", "0", "3" } }, Cells(report.sysDataGridViewReport));
             Assert.IsType<DataGridViewLinkCell>(report.sysDataGridViewReport[1, 0]);
             Assert.IsType<DataGridViewTextBoxCell>(report.sysDataGridViewReport[2, 0]);
             Assert.IsType<DataGridViewLinkCell>(report.sysDataGridViewReport[2, 1]);
@@ -83,7 +83,7 @@ namespace Tests
             Click(1, 1);
             Assert.True(report.sysDataGridViewSuccessPath.Visible);
             Assert.False(report.sysDataGridViewReport.Visible);
-            Assert.Equal(new[] { new[] { @"C:\Mail\a,1.pst", @"D:\Out\a" }, new[] { @"C:\Mail\b.ost", @"D:\Out\b" } }, Cells(report.sysDataGridViewSuccessPath));
+            Assert.Equal(new[] { new[] { @"C:\Mail\a,1.pst", @"D:\Out\a" }, new[] { @"C:\Mail\b.ost", @"D:\Out\b" }, new[] { @"C:\Mail\c.pst", @"D:\Out\c" } }, Cells(report.sysDataGridViewSuccessPath));
         }
 
         [Fact]
@@ -94,6 +94,10 @@ namespace Tests
             Click(2, 1);
             Assert.True(report.sysDataGridViewFailedPath.Visible);
             Assert.Equal(new[] { new[] { @"C:\Mail\b.ost", @"D:\Out\b" } }, Cells(report.sysDataGridViewFailedPath));
+            report.Controls.OfType<Button>().Single(button => button.Text == "Back to report").PerformClick();
+            Click(2, 2);
+            Click(2, 2);
+            Assert.Equal(new[] { new[] { @"C:\Mail\c.pst", @"D:\Out\c" } }, Cells(report.sysDataGridViewFailedPath));
         }
 
         [Fact]
@@ -103,13 +107,15 @@ namespace Tests
             Button export = report.Controls.OfType<Button>().Single(button => button.Text == "Export in CSV");
             export.PerformClick();
             export.PerformClick();
-            Assert.Equal(new[] { "Source Path,Success Count,Fail Count", @"C:\Mail\a_1.pst,12,0", @"C:\Mail\b.ost,5,2" }, File.ReadAllLines(Path.Combine(folder, day + "_Report.csv")));
+            Assert.Equal(new[] { "Source Path,Success Count,Fail Count", @"C:\Mail\a_1.pst,12,0", @"C:\Mail\b.ost,5,2", @"C:\Mail\c.pst,0,3" }, File.ReadAllLines(Path.Combine(folder, day + "_Report.csv")));
             Assert.Equal(File.ReadAllLines(Path.Combine(folder, day + "_Report.csv")), File.ReadAllLines(Path.Combine(folder, day + "_Report(0).csv")));
             Assert.Equal(2, alerts);
 
             Click(1, 0);
             export.PerformClick();
-            Assert.Equal(new[] { "Source Path,Destination Path", @"C:\Mail\a_1.pst,D:\Out\a", @"C:\Mail\b.ost,D:\Out\b" }, File.ReadAllLines(Path.Combine(folder, day + "_SuccessReport.csv")));
+            Assert.Equal(new[] { "Source Path,Destination Path", @"C:\Mail\a_1.pst,D:\Out\a", @"C:\Mail\b.ost,D:\Out\b", @"C:\Mail\c.pst,D:\Out\c" }, File.ReadAllLines(Path.Combine(folder, day + "_SuccessReport.csv")));
+            report.Controls.OfType<Button>().Single(button => button.Text == "Back to report").PerformClick();
+            Click(2, 2);
             report.Controls.OfType<Button>().Single(button => button.Text == "Back to report").PerformClick();
             Click(2, 1);
             export.PerformClick();

@@ -142,17 +142,17 @@ namespace ExportModule
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void CallForFailReportDataGrid(string p_strSourcePath, string p_strDestinationPath)
         {
-            // Called for each failed file. The first call after a reset empties the fail tables
-            // and rebuilds their columns; later calls only append.
+            // Called for each Fail Count link. Every call empties the fail tables, so the list
+            // shows that source alone; the first call after a reset also builds their columns.
             string strFunctionName = "CallForFailReportDataGrid";
             try
             {
-                // Rows are cleared before the columns are rebuilt, because
+                // Rows are cleared before the columns are built, because
                 // DataColumnCollection.Clear throws while the table still holds rows.
+                m_FailDataTable.Rows.Clear();
+                m_FailCSVDataTable.Rows.Clear();
                 if (m_failReportCount == 1)
                 {
-                    m_FailDataTable.Rows.Clear();
-                    m_FailCSVDataTable.Rows.Clear();
                     AddColumnTosysDataGridViewFail();
                     m_failReportCount++;
                 }
