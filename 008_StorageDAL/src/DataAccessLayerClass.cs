@@ -2608,7 +2608,7 @@ namespace StorageDAL
                         string key = item.Key;
                         var arrGetValue = item.AsEnumerable().Select(r => r.Value).ToArray();
                         var strFolders = getFileNodeNumbersCommaSeperated(arrGetValue);
-                        // Only quotes are escaped, so '%' and '_' typed by the user still act as
+                        // Only quotes are removed, so '%' and '_' typed by the user still act as
                         // LIKE wildcards. The text is trimmed at both ends first.
                         sql = sql + "where  ReaderID = '" + EscapeSqlValue(key) + "' AND ParentFolderNodeNumber IN(" + strFolders + ") AND (Name LIKE '%" + StoredSqlValue(p_ObjSearch.TextToSearch.TrimStart().TrimEnd()) + "%') UNION ALL Select * from SysFile ";
                     }
