@@ -15,15 +15,7 @@ namespace Tests
         private static IFileSystemReader Scan(string image, long offset, List<SysFile> files, List<SysFolder> folders = null)
         {
             VolumeImage volume = new VolumeImage("exfat", image + (offset == 0 ? ".E01" : "-part.E01"));
-            IFileSystemReader reader = new EXFATReaderFactory().CreateInstance(volume.Params(offset));
-            reader.eGetBufferEvent += volume.GetBuffer;
-            reader.eFileFoundEvent += files.Add;
-            if (folders != null)
-            {
-                reader.eFolderFoundEvent += folders.Add;
-            }
-            Assert.True(reader.NormalScan(new FSReaderScanParams { ScanFilter = new SCAN_FILTER { ALL = true }, ReaderDetails = new List<ReaderDetails> { new ReaderDetails { strReaderName = "test", strFileExtension = "*.bin", Ftype = FileType.File } } }));
-            return reader;
+            return volume.Scan(new EXFATReaderFactory().CreateInstance(volume.Params(offset)), files, folders);
         }
 
         [Theory]

@@ -14,15 +14,7 @@ namespace Tests
         private static FAT16Reader Scan(string image, long offset, List<SysFile> files, List<SysFolder> folders = null)
         {
             VolumeImage volume = new VolumeImage("fat", image + (offset == 0 ? ".E01" : "-part.E01"));
-            FAT16Reader reader = image.StartsWith("fat32") ? new TORTEZA.FAT32Reader.FAT32Reader(volume.Params(offset)) : new FAT16Reader(volume.Params(offset));
-            reader.eGetBufferEvent += volume.GetBuffer;
-            reader.eFileFoundEvent += files.Add;
-            if (folders != null)
-            {
-                reader.eFolderFoundEvent += folders.Add;
-            }
-            Assert.True(reader.NormalScan(new FSReaderScanParams { ScanFilter = new SCAN_FILTER { ALL = true }, ReaderDetails = new List<ReaderDetails> { new ReaderDetails { strReaderName = "test", strFileExtension = "*.bin", Ftype = FileType.File } } }));
-            return reader;
+            return volume.Scan(image.StartsWith("fat32") ? new TORTEZA.FAT32Reader.FAT32Reader(volume.Params(offset)) : new FAT16Reader(volume.Params(offset)), files, folders);
         }
 
         private static string[] Names(object[] items)

@@ -6,6 +6,7 @@ using QUABEVIK.Libewfcs;
 using QUABEVIK.Libewfcs.StreamService;
 using TORTEZA.FileSystemItems;
 using TORTEZA.FileSystemReader;
+using Xunit;
 
 namespace Tests
 {
@@ -43,6 +44,22 @@ namespace Tests
                 PartitionID = new PartitionId { PartitionIdOrOffset = partitionOffset, ReaderId = "image reader" }
             };
             return new FileSystemReaderParams { BootSectorBlock = bootSector, PartitionInfo = partition, ReaderID = "image reader" };
+        }
+
+        /// <summary>
+        /// Wires the reader to this image and the lists, and scans the volume, *.bin being the
+        /// extension of the files to extract.
+        /// </summary>
+        internal T Scan<T>(T reader, List<SysFile> files, List<SysFolder> folders) where T : IFileSystemReader
+        {
+            reader.eGetBufferEvent += GetBuffer;
+            reader.eFileFoundEvent += files.Add;
+            if (folders != null)
+            {
+                reader.eFolderFoundEvent += folders.Add;
+            }
+            Assert.True(reader.NormalScan(new FSReaderScanParams { ScanFilter = new SCAN_FILTER { ALL = true }, ReaderDetails = new List<ReaderDetails> { new ReaderDetails { strReaderName = "test", strFileExtension = "*.bin", Ftype = FileType.File } } }));
+            return reader;
         }
 
         internal static SysFile Named(List<SysFile> files, string name)
