@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data.SQLite;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -107,14 +108,18 @@ namespace Tests
         {
             string readerId = Scanned().ReaderID;
             int count = files.Count, folderCount = folders.Count;
-            files.Clear();
-            folders.Clear();
-
-            E01Reader reader = new E01Reader(new FileSystemReaderParams { DriveFilePath = EwfImageTests.Data("disk", "mbr.E01") });
-            reader.ReaderID = readerId;
-            reader.eFileFound += files.Add;
-            reader.eFolderFound += folders.Add;
-            Assert.True(reader.Scan(new FSReaderScanParams { ScanFilter = new SCAN_FILTER { ALL = true } }));
+            Func<E01Reader> load = () =>
+            {
+                files.Clear();
+                folders.Clear();
+                E01Reader loaded = new E01Reader(new FileSystemReaderParams { DriveFilePath = EwfImageTests.Data("disk", "mbr.E01") });
+                loaded.ReaderID = readerId;
+                loaded.eFileFound += files.Add;
+                loaded.eFolderFound += folders.Add;
+                Assert.True(loaded.Scan(new FSReaderScanParams { ScanFilter = new SCAN_FILTER { ALL = true } }));
+                return loaded;
+            };
+            E01Reader reader = load();
             Assert.Equal(count, files.Count);
             Assert.Equal(folderCount, folders.Count);
 
@@ -127,6 +132,15 @@ namespace Tests
             }
             Assert.Equal(612, reader.Read(File("INNER.BIN", 2).FileID, out buffer, 0, 612));
             Assert.Equal(VolumeImage.Pattern(4, 612), buffer);
+
+            // A folder row that does not load is skipped, and the folders after it still load.
+            using (SQLiteConnection store = new SQLiteConnection("Data Source=Storage/Main_db").OpenAndReturn())
+            {
+                new SQLiteCommand("update SysFolder set FolderNodeNumber = (select FolderNodeNumber from SysFolder where rowid = 1) where rowid = 2", store).ExecuteNonQuery();
+            }
+            load();
+            Assert.Equal(folderCount, folders.Count);
+            Assert.Contains(files, file => file.Name == "c.txt");
         }
 
         [Fact]

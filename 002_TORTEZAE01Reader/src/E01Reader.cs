@@ -746,6 +746,9 @@ namespace TORTEZA.E01Reader
         public bool Scan(FSReaderScanParams p_objScanParams)
         {
             bool bReturn = false;
+            // The single reader of a bare volume, or null for a partitioned image: the loops
+            // below point FileSystemReader at each reader and finally gives it back.
+            IFileSystemReader objImageReader = FileSystemReader;
 
             if (ImageReader != null)
             {
@@ -790,9 +793,6 @@ namespace TORTEZA.E01Reader
 
                 // A reader ID already in the database means a prior scan, so results are loaded
                 // from the database instead of rescanning.
-                // The single reader of a bare volume, or null for a partitioned image: the loops
-                // below point FileSystemReader at each reader and it is given back afterwards.
-                IFileSystemReader objImageReader = FileSystemReader;
                 if (!m_DALInstance.isReaderIDPresent(ReaderID))
                 {
                     if (LstFileSystRedr != null && LstFileSystRedr.Count > 0)
@@ -880,7 +880,6 @@ namespace TORTEZA.E01Reader
                         bReturn = true;
                     }
                 }
-                FileSystemReader = objImageReader;
 
                 // The transaction is committed once, after all partitions.
                 m_DALInstance.commitTransaction();
@@ -895,6 +894,7 @@ namespace TORTEZA.E01Reader
             }
             finally
             {
+                FileSystemReader = objImageReader;
                 if (m_lstRaisedIds != null)
                 {
                     m_lstRaisedIds.Clear();
@@ -949,40 +949,50 @@ namespace TORTEZA.E01Reader
                         break;
                     }
 
-                    SysFolder objFolder = new SysFolder();
-                    objFolder.Attributes = (Int32)(row[0]);
-                    objFolder.Created = (DateTime)(row[1]);
-                    objFolder.Deleted = (Boolean)(row[2]);
-                    objFolder.FolderID = new FolderID();
-                    objFolder.FolderID.FolderNodeNumber = (Int64)(row[3]);
-                    objFolder.ParentFolderID = (Int64)(row[4]);
-                    objFolder.FolderID.PartitionID = new PartitionId();
-                    objFolder.FolderID.PartitionID.PartitionIdOrOffset = (Int64)(row[5]);
-                    objFolder.FolderID.PartitionID.ReaderId = (String)(row[6]);
-                    objFolder.FolderPath = (String)(row[7]);
-                    objFolder.LastAccess = (DateTime)(row[8]);
-                    objFolder.Modified = (DateTime)(row[9]);
-                    objFolder.Name = (String)(row[10]);
-                    objFolder.ShortName = (String)(row[11]);
-                    objFolder.ContainItems = (Boolean)(row[12]);
-                    // The folder's partition has its own reader; a bare volume has only one.
-                    FileSystemReader = LstFileSystRedr.FirstOrDefault(reader => reader.PartitionOffset == objFolder.FolderID.PartitionID.PartitionIdOrOffset) ?? FileSystemReader;
+                    // A row that does not load (a null column, a node number met again) is
+                    // logged and skipped; the other folders still load.
+                    try
+                    {
+                        SysFolder objFolder = new SysFolder();
+                        objFolder.Attributes = (Int32)(row[0]);
+                        objFolder.Created = (DateTime)(row[1]);
+                        objFolder.Deleted = (Boolean)(row[2]);
+                        objFolder.FolderID = new FolderID();
+                        objFolder.FolderID.FolderNodeNumber = (Int64)(row[3]);
+                        objFolder.ParentFolderID = (Int64)(row[4]);
+                        objFolder.FolderID.PartitionID = new PartitionId();
+                        objFolder.FolderID.PartitionID.PartitionIdOrOffset = (Int64)(row[5]);
+                        objFolder.FolderID.PartitionID.ReaderId = (String)(row[6]);
+                        objFolder.FolderPath = (String)(row[7]);
+                        objFolder.LastAccess = (DateTime)(row[8]);
+                        objFolder.Modified = (DateTime)(row[9]);
+                        objFolder.Name = (String)(row[10]);
+                        objFolder.ShortName = (String)(row[11]);
+                        objFolder.ContainItems = (Boolean)(row[12]);
+                        // The folder's partition has its own reader; a bare volume has only one.
+                        FileSystemReader = LstFileSystRedr.FirstOrDefault(reader => reader.PartitionOffset == objFolder.FolderID.PartitionID.PartitionIdOrOffset) ?? FileSystemReader;
 
-                    FileSystemReader_eFolderFoundLoadScanEvent(objFolder);
+                        FileSystemReader_eFolderFoundLoadScanEvent(objFolder);
 
-                    // Folder node numbers are cast to int as keys, in the maps of the folder's reader.
-                    if (FileSystemReader is TORTEZA.NTFSReader.NTFSReader)
-                        (FileSystemReader as TORTEZA.NTFSReader.NTFSReader).FolderIDToFolderObjMap.Add((int)objFolder.FolderID.FolderNodeNumber, objFolder);
-                    else if (FileSystemReader is TORTEZA.FAT32Reader.FAT32Reader)
-                        (FileSystemReader as TORTEZA.FAT32Reader.FAT32Reader).FolderIDToFolderObjMap.Add((int)objFolder.FolderID.FolderNodeNumber, objFolder);
-                    else if (FileSystemReader is TORTEZA.FAT16Reader.FAT16Reader)
-                        (FileSystemReader as TORTEZA.FAT16Reader.FAT16Reader).FolderIDToFolderObjMap.Add((int)objFolder.FolderID.FolderNodeNumber, objFolder);
-                    else if (FileSystemReader is TORTEZA.EXFATReader.exFATReader)
-                        (FileSystemReader as TORTEZA.EXFATReader.exFATReader).FolderIDToFolderObjMap.Add((int)objFolder.FolderID.FolderNodeNumber, objFolder);
+                        // Folder node numbers are cast to int as keys, in the maps of the folder's reader.
+                        if (FileSystemReader is TORTEZA.NTFSReader.NTFSReader)
+                            (FileSystemReader as TORTEZA.NTFSReader.NTFSReader).FolderIDToFolderObjMap.Add((int)objFolder.FolderID.FolderNodeNumber, objFolder);
+                        else if (FileSystemReader is TORTEZA.FAT32Reader.FAT32Reader)
+                            (FileSystemReader as TORTEZA.FAT32Reader.FAT32Reader).FolderIDToFolderObjMap.Add((int)objFolder.FolderID.FolderNodeNumber, objFolder);
+                        else if (FileSystemReader is TORTEZA.FAT16Reader.FAT16Reader)
+                            (FileSystemReader as TORTEZA.FAT16Reader.FAT16Reader).FolderIDToFolderObjMap.Add((int)objFolder.FolderID.FolderNodeNumber, objFolder);
+                        else if (FileSystemReader is TORTEZA.EXFATReader.exFATReader)
+                            (FileSystemReader as TORTEZA.EXFATReader.exFATReader).FolderIDToFolderObjMap.Add((int)objFolder.FolderID.FolderNodeNumber, objFolder);
 
-                    // Files are loaded folder by folder right after their folder, so a caller sees
-                    // each folder before its files.
-                    readFilesFromDataBaseandUpdateFileIDToFileObjMap(objFolder.FolderID, objFolder.FolderPath);
+                        // Files are loaded folder by folder right after their folder, so a caller sees
+                        // each folder before its files.
+                        readFilesFromDataBaseandUpdateFileIDToFileObjMap(objFolder.FolderID, objFolder.FolderPath);
+                    }
+                    catch (Exception ex)
+                    {
+                        LogFile.Error(ex.Message);
+                        LogFile.Error(ex.StackTrace);
+                    }
                 }
             }
             catch (Exception ex)
@@ -1986,9 +1996,9 @@ namespace TORTEZA.E01Reader
                             objPartition.PartitionID.ReaderId = ReaderID;
                             objPartition.PartitionID.PartitionIdOrOffset = objPartition.Offset;
 
-                            long lastOffset = BitConverter.ToInt64(dataBuffer, index) * 512;
                             // The last LBA is inclusive, so first 2048 and last 206847 give
-                            // 105905664 - 1048576 = 104857088 bytes.
+                            // 105906176 - 1048576 = 104857600 bytes.
+                            long lastOffset = (BitConverter.ToInt64(dataBuffer, index) + 1) * 512;
                             objPartition.TotalSpace = lastOffset - objPartition.Offset;
                             index += 8;
 
