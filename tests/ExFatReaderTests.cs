@@ -101,6 +101,58 @@ namespace Tests
             }
         }
 
+        [Theory]
+        [InlineData("exfat-4k.E01", 0, 4096)]
+        [InlineData("exfat-512-part.E01", 1048576, 512)]
+        public void FormattedScanRaisesEveryFolderAndFileOnce(string image, long offset, int clusterSize)
+        {
+            VolumeImage volume = new VolumeImage("exfat", image);
+            FileSystemReaderParams parameters = volume.Params(offset);
+            parameters.PartitionInfo.TotalSpace = 4 << 20;
+            exFATReader reader = (exFATReader)new EXFATReaderFactory().CreateInstance(parameters);
+            List<SysFile> files = new List<SysFile>();
+            List<SysFolder> folders = new List<SysFolder>();
+            reader.eGetBufferEvent += volume.GetBuffer;
+            reader.eFileFoundEvent += files.Add;
+            reader.eFolderFoundEvent += folders.Add;
+            Assert.True(reader.FormattedScan(new FSReaderScanParams { ScanFilter = new SCAN_FILTER { ALL = true } }));
+
+            string root = @"\Device0()\Partition(exFAT)";
+            Assert.Equal(new[] { root, root + @"\Many", root + @"\Orphan-Folder", root + @"\Sub", root + @"\Sub\Deeper" }, folders.Select(folder => folder.FolderPath).OrderBy(path => path));
+            Assert.Equal(8 + clusterSize / 96 + 2, files.Select(file => file.FolderPath).Distinct().Count());
+            Assert.Equal(files.Count, files.Select(file => file.FolderPath).Distinct().Count());
+            Assert.Equal(root + @"\Sub\Deeper\deep.txt", VolumeImage.Named(files, "deep.txt").FolderPath);
+            Assert.Equal(root + @"\Many\many 0.txt", VolumeImage.Named(files, "many 0.txt").FolderPath);
+            Assert.Equal(root + @"\hello.txt", VolumeImage.Named(files, "hello.txt").FolderPath);
+        }
+
+        [Fact]
+        public void ReportsAScanThatStopsOnABadTimestampAndSizesLargeClusters()
+        {
+            VolumeImage volume = new VolumeImage("exfat", "exfat-4k.E01");
+            FileSystemReaderParams parameters = volume.Params(0);
+            IFileSystemReader reader = new EXFATReaderFactory().CreateInstance(parameters);
+            byte[] name = Encoding.Unicode.GetBytes("hello.txt");
+            // hello.txt's file entry, two entries before its name, gets a creation time of 0 (month 0).
+            reader.eGetBufferEvent += (out byte[] buffer, long at, long size) =>
+            {
+                int read = volume.GetBuffer(out buffer, at, size);
+                for (int i = 64; i + 32 <= buffer.Length; i += 32)
+                {
+                    if (buffer[i] == 0xC1 && buffer.Skip(i + 2).Take(name.Length).SequenceEqual(name))
+                    {
+                        Array.Clear(buffer, i - 64 + 8, 4);
+                    }
+                }
+                return read;
+            };
+            Assert.False(reader.NormalScan(new FSReaderScanParams { ScanFilter = new SCAN_FILTER { ALL = true } }));
+
+            // A shift of 8 is 256 sectors a cluster: 128 KiB with 512-byte sectors.
+            parameters.BootSectorBlock[109] = 8;
+            Assert.Equal(131072, ((exFATReader)new EXFATReaderFactory().CreateInstance(parameters)).BytesPerCluster);
+        }
+
         [Fact]
         public void StopScanEndsTheScanForGood()
         {

@@ -189,8 +189,8 @@ namespace TORTEZA.FAT16Reader
         /// </summary>
         public byte SectorsPerCluster
         {
-            get { return m_objAppVar.m_btSectorsPerCluster; }
-            set { m_objAppVar.m_btSectorsPerCluster = value; }
+            get { return (byte)m_objAppVar.m_intSectorsPerCluster; }
+            set { m_objAppVar.m_intSectorsPerCluster = value; }
         }
 
         /// <summary>

@@ -15,7 +15,7 @@ namespace TORTEZA.EXFATReader
 		internal byte[] m_btBootSectorBlock;
 		internal Dictionary<long, List<object>> m_dictFolderToSubObjectsMap;
 		internal short m_shrtBytesPerSector;
-		internal byte m_btSectorsPerCluster;
+		internal int m_intSectorsPerCluster;
 		internal int m_intBytesPerCluster;
 		/// <summary>
 		/// Bytes per cluster should equal bytes per sector times sectors per cluster, e.g. 512 * 8

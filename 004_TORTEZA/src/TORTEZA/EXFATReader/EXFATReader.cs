@@ -252,10 +252,10 @@ namespace TORTEZA.EXFATReader
             set { this.m_objAppVar.m_intNoOfReservedSectors = value; }
         }
 
-        public Byte SectorsPerCluster
+        public Int32 SectorsPerCluster
         {
-            get { return this.m_objAppVar.m_btSectorsPerCluster; }
-            set { this.m_objAppVar.m_btSectorsPerCluster = value; }
+            get { return this.m_objAppVar.m_intSectorsPerCluster; }
+            set { this.m_objAppVar.m_intSectorsPerCluster = value; }
         }
 
         public Int32 BytesPerCluster
@@ -451,7 +451,7 @@ namespace TORTEZA.EXFATReader
                         //  Sectors Per cluster:
 
                         this.SectorsPerCluster = objBinaryReader.ReadByte();
-                        this.SectorsPerCluster = (Byte)(1 << this.SectorsPerCluster);
+                        this.SectorsPerCluster = 1 << this.SectorsPerCluster;
 
                         //  Number Of Fats: 1 for a standard exFAT volume, 2 for a volume with TexFAT enabled.
 
@@ -674,8 +674,10 @@ namespace TORTEZA.EXFATReader
                         if (blnResult)
                             blnResult = this.ProcessPendingFolders(this._allPendingFolders, this._allPendingFolderClusters);
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
+                        m_objHelper.LogError(ex);
+                        blnResult = false;
                     }
                 }
             }
@@ -1394,8 +1396,8 @@ namespace TORTEZA.EXFATReader
             objSysFolder.Name = "Orphan-Folder";
             objSysFolder.FolderPath = @"\" + PartitionName + @"\" + objSysFolder.Name;
             objSysFolder.FolderType = SysFolderType.RootFolder;
-            FolderID objFolderID = new FolderID(ReaderID, this.m_objAppVar.m_objPartition.PartitionID.PartitionIdOrOffset.ToString(), (12345).ToString());
-            objFolderID.FolderNodeNumber = 12345;
+            FolderID objFolderID = new FolderID(ReaderID, this.m_objAppVar.m_objPartition.PartitionID.PartitionIdOrOffset.ToString(), OrphanFolderNodeNumber.ToString());
+            objFolderID.FolderNodeNumber = OrphanFolderNodeNumber;
             objSysFolder.FolderID = objFolderID;
             objSysFolder.ParentFolderID = parentFolderNodeNumber;
             RaiseFolderFoundEventFormattedScan(objSysFolder);
@@ -1508,13 +1510,13 @@ namespace TORTEZA.EXFATReader
 
                 if (objFolder.ParentFolderID == this._rootDirectoryOffsetFormattedScan)
                 {
-                    if (objFolder.FolderID.FolderNodeNumber == RootFolderNodeNumberInexFAT)
+                    if (objFolder.FolderID.FolderNodeNumber == this._rootDirectoryOffsetFormattedScan)
                     {
                         objSysFile.FolderPath = @"\" + this._currentPartitionInfo.PartitionLabel + "(" + CurrentPartitionInfo.PartitionLetter + ")" + @"\" + "Partition(exFAT)" + @"\" + objSysFile.Name;
                     }
                     else
                     {
-                        objSysFile.FolderPath = @"\" + this._currentPartitionInfo.PartitionLabel + "(" + CurrentPartitionInfo.PartitionLetter + ")" + @"\" + "Partition(exFAT)" + @"\" + objSysFile.Name;
+                        objSysFile.FolderPath = @"\" + this._currentPartitionInfo.PartitionLabel + "(" + CurrentPartitionInfo.PartitionLetter + ")" + @"\" + "Partition(exFAT)" + @"\" + objFolder.Name + @"\" + objSysFile.Name;
                     }
                 }
                 else
@@ -1748,7 +1750,8 @@ namespace TORTEZA.EXFATReader
                 uint clusterAddressOfFirstDataBlock = previousClusterAddressOfFirstDataBlock;
                 long dataLength = previousDataLength;
                 string name = previousName;
-                Byte flag = 0;
+                // A set begun in the previous cluster goes on here, as in ReadAllEntries.
+                Byte flag = (Byte)(currentFile == null ? 0 : (nameLength > 0 ? 3 : 1));
 
                 while (intI + 32 <= buffer.Length)
                 {
@@ -1775,6 +1778,9 @@ namespace TORTEZA.EXFATReader
                     {
                         flag |= 2;
                         InitializeStreamExtensionDirectory(buffer, intI, out nameLength, out clusterAddressOfFirstDataBlock, out dataLength, true);
+                        // A NoFatChain directory is read whole, as in ReadAllEntries.
+                        if (currentFile is SysFolder && (buffer[intI + 1] & 0x02) == 0x02)
+                            _contiguousDirectoryLengths[clusterAddressOfFirstDataBlock] = dataLength;
                     }
                     else if (buffer[intI] == 0xC1 || buffer[intI] == 0x41)
                     {
@@ -1782,18 +1788,9 @@ namespace TORTEZA.EXFATReader
                         name = name.Replace("\0", String.Empty);
 
                         _partialName = name;
-                        if (nameLength > 0 && intI + 32 < buffer.Length)
-                        {
-                            bool IsConfirmedLFNPart = false;
-                            if (buffer[intI + 32] == 0xC1)
-                                IsConfirmedLFNPart = true;
-
-                            if (buffer[intI + 32] == 0x41)
-                                IsConfirmedLFNPart = true;
-
-                            if (IsConfirmedLFNPart == false)
-                                flag |= 4;
-                        }
+                        // The set ends with the name entry that completes the name.
+                        if (nameLength > 0 && name.Length >= nameLength)
+                            flag |= 4;
                     }
                     if ((flag & 7) == 7)
                     {
@@ -1826,6 +1823,13 @@ namespace TORTEZA.EXFATReader
 
                                 List<DataRunAttribute> dataRuns = null;
                                 objSysFile.VMReaderStream = dataRuns;
+
+                                if (this.AddFileFormattedScan(objSysFile, ref this._allFiles))
+                                {
+                                    this.AddObjectInCollection(objSysFile);
+                                    if (eFileFoundEvent != null)
+                                        eFileFoundEvent(objSysFile);
+                                }
                             }
                         }
                         currentFile = null;
@@ -1912,15 +1916,20 @@ namespace TORTEZA.EXFATReader
                         if (blnResult)
                         {
                             byte[] data = null;
+                            long lngLength;
+                            if (!_contiguousDirectoryLengths.TryGetValue(uintClusterNumber, out lngLength))
+                                lngLength = this.BytesPerCluster;
 
                             if (eGetBufferEvent != null)
-                                eGetBufferEvent(out data, lngDiskOffset, this.BytesPerCluster);
+                                eGetBufferEvent(out data, lngDiskOffset, lngLength);
 
                             if (_allProcessedDiskOffsets == null)
                                 _allProcessedDiskOffsets = new HashSet<long>();
 
-                            if (!(_allProcessedDiskOffsets.Contains(lngDiskOffset)))
-                                _allProcessedDiskOffsets.Add(lngDiskOffset);
+                            // Processed offsets are kept from the partition's start, as the root's
+                            // and the traversal's are; a contiguous directory marks each of its clusters.
+                            for (long lngRead = 0; lngRead < lngLength; lngRead += this.BytesPerCluster)
+                                _allProcessedDiskOffsets.Add(lngDiskOffset - this.PartitionOffset + lngRead);
 
                             blnResult = ReadAllEntriesFormattedScan(ref data, lng, uintClusterNumber, objSysFolder.Deleted);
                         }
@@ -1943,7 +1952,8 @@ namespace TORTEZA.EXFATReader
 
             long lngRemainingOffset = (long)lngParitionInternalOffset;
             //	Here we take volume end offset which is given by user for the current partition
-            long lngEndRemainingOffset = _currentPartitionInfo.Offset + _currentPartitionInfo.TotalSpace - this.BytesPerSector;
+            // Like lngRemainingOffset, it counts from the partition's start.
+            long lngEndRemainingOffset = _currentPartitionInfo.TotalSpace - this.BytesPerSector;
 
             // Read 32 MB per iteration.
             long numberOfBytesPerIteration = 33554432;
@@ -1952,8 +1962,10 @@ namespace TORTEZA.EXFATReader
             if (eUpdatePercent != null)
                 eUpdatePercent(intPercentage);
 
-            while (lngRemainingOffset + numberOfBytesPerIteration <= lngEndRemainingOffset)// till within current partition
+            while (lngRemainingOffset < lngEndRemainingOffset)// till within current partition
             {
+                // The last piece may be shorter than 32 MB.
+                numberOfBytesPerIteration = Math.Min(numberOfBytesPerIteration, lngEndRemainingOffset - lngRemainingOffset);
                 if (_isStopScan)
                     break;
 
@@ -1989,11 +2001,10 @@ namespace TORTEZA.EXFATReader
                         else
                             break;
 
-                        blnResult = ExamineClusterForNTFSFiles(ref blockUnit, lngRemainingOffset + intByteCounter);
+                        ExamineClusterForNTFSFiles(ref blockUnit, lngRemainingOffset + intByteCounter);
 
-                        blnResult = IsDirectoryClusterFound(ref blockUnit);
-
-                        if (blnResult)
+                        // Only a directory's read changes the result; other clusters are no failure.
+                        if (IsDirectoryClusterFound(ref blockUnit))
                         {
                             blnResult = ReadAllEntriesFormattedScan(ref blockUnit, OrphanFolderNodeNumber, _volumeBootRecord.Value.RootDirectoryFirstCluster, true);
                             if (blnResult)
