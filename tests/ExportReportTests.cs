@@ -22,6 +22,7 @@ namespace Tests
         private readonly string folder = StoreTests.NewWorkingFolder();
         private readonly ExportReport report;
         private DialogResult answer = DialogResult.OK;
+        private DialogResult folderAnswer = DialogResult.OK;
         private int alerts;
 
         public ExportReportTests()
@@ -34,7 +35,7 @@ namespace Tests
                     if (owner != null)
                     {
                         ((FolderBrowserDialog)owner.GetValue(form)).SelectedPath = folder;
-                        form.DialogResult = DialogResult.OK;
+                        form.DialogResult = folderAnswer;
                     }
                     else if (form.GetType().Name == "MessageBoxForm")
                     {
@@ -109,6 +110,12 @@ namespace Tests
             export.PerformClick();
             Assert.Equal(new[] { "Source Path,Success Count,Fail Count", @"C:\Mail\a_1.pst,12,0", @"C:\Mail\b.ost,5,2", @"C:\Mail\c.pst,0,3" }, File.ReadAllLines(Path.Combine(folder, day + "_Report.csv")));
             Assert.Equal(File.ReadAllLines(Path.Combine(folder, day + "_Report.csv")), File.ReadAllLines(Path.Combine(folder, day + "_Report(0).csv")));
+            Assert.Equal(2, alerts);
+            // A cancelled folder picker saves nothing.
+            folderAnswer = DialogResult.Cancel;
+            export.PerformClick();
+            folderAnswer = DialogResult.OK;
+            Assert.Equal(2, Directory.GetFiles(folder, "*.csv").Length);
             Assert.Equal(2, alerts);
 
             Click(1, 0);

@@ -180,26 +180,28 @@ namespace ExportModule
                 if (m_objExportReport.sysDataGridViewReport.Visible)
                 {
                     // The folder is asked for before the file name is built. If the dialog is
-                    // cancelled, m_strFolderPath keeps its previous value, which is null on the
-                    // first export.
+                    // cancelled, m_strFolderPath is null and nothing is saved.
                     LoadCSVSaveFolderPath();
                     // The date parts are not zero-padded. For example, day 5 of month 3 gives
                     // "5_3_<year>_Report.csv". Two exports of the same kind on the same day use
                     // the same file name.
                     string strSaveCSVFilePath = m_strFolderPath + "\\" + System.DateTime.Now.Day + "_" + System.DateTime.Now.Month + "_" + System.DateTime.Now.Year + "_Report.csv";
-                    objCSV.CreateCSVfile(m_ReportCSVDataTable, strSaveCSVFilePath, true);
+                    if (m_strFolderPath != null)
+                        objCSV.CreateCSVfile(m_ReportCSVDataTable, strSaveCSVFilePath, true);
                 }
                 else if (m_objExportReport.sysDataGridViewSuccessPath.Visible)
                 {
                     LoadCSVSaveFolderPath();
                     string strSaveCSVFilePath = m_strFolderPath + "\\" + System.DateTime.Now.Day + "_" + System.DateTime.Now.Month + "_" + System.DateTime.Now.Year + "_SuccessReport.csv";
-                    objCSV.CreateCSVfile(m_SuccessCSVDataTable, strSaveCSVFilePath, true);
+                    if (m_strFolderPath != null)
+                        objCSV.CreateCSVfile(m_SuccessCSVDataTable, strSaveCSVFilePath, true);
                 }
                 else
                 {
                     LoadCSVSaveFolderPath();
                     string strSaveCSVFilePath = m_strFolderPath + "\\" + System.DateTime.Now.Day + "_" + System.DateTime.Now.Month + "_" + System.DateTime.Now.Year + "_FailReport.csv";
-                    objCSV.CreateCSVfile(m_FailCSVDataTable, strSaveCSVFilePath, true);
+                    if (m_strFolderPath != null)
+                        objCSV.CreateCSVfile(m_FailCSVDataTable, strSaveCSVFilePath, true);
                 }
             }
             catch (Exception exp)
@@ -218,25 +220,28 @@ namespace ExportModule
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void LoadCSVSaveFolderPath()
         {
-            // Shows a folder picker and stores the chosen path in m_strFolderPath. The
-            // confirmation alert appears before the file is written, and it names only the folder.
+            // Shows a folder picker and stores the chosen path in m_strFolderPath, or null when it
+            // is cancelled. The confirmation alert appears before the file is written, and it
+            // names only the folder.
             string strFunctionName = "LoadCSVSaveFolderPath";
+            m_strFolderPath = null;
             try
             {
-                FolderBrowserDialog folderBrowser = new FolderBrowserDialog();
-
-                DialogResult showDialog = folderBrowser.ShowDialog();
-                if (showDialog == DialogResult.OK)
+                using (FolderBrowserDialog folderBrowser = new FolderBrowserDialog())
                 {
-                    // Get Selected folder path
-                    m_strFolderPath = folderBrowser.SelectedPath;
+                    DialogResult showDialog = folderBrowser.ShowDialog();
+                    if (showDialog == DialogResult.OK)
+                    {
+                        // Get Selected folder path
+                        m_strFolderPath = folderBrowser.SelectedPath;
 
-                    DialogResult objAlertMsg = SysUtil.ShowAlert(Common.COMPANY + " " + Common.ProductName, Common.SaveExportReport + m_strFolderPath + ".", Choice.OK, IconType.Information);
+                        DialogResult objAlertMsg = SysUtil.ShowAlert(Common.COMPANY + " " + Common.ProductName, Common.SaveExportReport + m_strFolderPath + ".", Choice.OK, IconType.Information);
 
-                    // The early return has no effect, because the method ends right after it
-                    // either way.
-                    if (objAlertMsg == DialogResult.OK)
-                        return;
+                        // The early return has no effect, because the method ends right after it
+                        // either way.
+                        if (objAlertMsg == DialogResult.OK)
+                            return;
+                    }
                 }
             }
             catch (Exception exp)

@@ -6,7 +6,7 @@ namespace ExportModule
 {
     /// <summary>
     /// Entry point that opens the export report window. Any exception escaping the form is caught
-    /// and dropped here, so the process ends without a message or a log entry.
+    /// and logged here.
     /// </summary>
     static class Program
     {
@@ -28,7 +28,8 @@ namespace ExportModule
             }
             catch (Exception exp)
             {
-
+                log4net.Config.XmlConfigurator.Configure();
+                log4net.LogManager.GetLogger("Program").Error(exp);
             }
         }
     }
