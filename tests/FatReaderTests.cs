@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Threading;
 using TORTEZA.FAT16Reader;
 using TORTEZA.FileSystemItems;
 using Xunit;
@@ -103,9 +104,29 @@ namespace Tests
             FAT16Reader reader = Scan(image, offset, files);
             string folder = StoreTests.NewWorkingFolder();
             SaveFileParam save = new SaveFileParam { m_objFile = VolumeImage.Named(files, "FRAG.BIN"), m_strTmpStoragePath = folder };
-            reader.SaveFile(save);
+            Assert.True(reader.SaveFile(save));
             Assert.Equal(Path.Combine(folder, "FRAG.BIN"), save.m_strSavedFilePath);
             Assert.Equal(VolumeImage.Pattern(7, 5 * clusterSize - 300), File.ReadAllBytes(save.m_strSavedFilePath));
+            // A second copy takes the first free numbered name.
+            Assert.True(reader.SaveFile(save));
+            Assert.Equal(Path.Combine(folder, "FRAG1.BIN"), save.m_strSavedFilePath);
+        }
+
+        [Fact]
+        public void ScansThousandsOfFoldersOnKilobyteSectors()
+        {
+            List<SysFile> files = new List<SysFile>();
+            List<SysFolder> folders = new List<SysFolder>();
+            Exception failure = null;
+            // A small stack: a scan whose stack grows with each folder runs out of it.
+            Thread scan = new Thread(() => { try { Scan("fat16-dirs", 0, files, folders); } catch (Exception e) { failure = e; } }, 256 * 1024);
+            scan.Start();
+            scan.Join();
+            Assert.Null(failure);
+            Assert.Equal(40 * 51 + 3, folders.Count);
+            Assert.Contains(folders, folder => folder.FolderPath == @"Device0\Root-Folder\F39\D49");
+            // Every name has a U+00FF, whose UTF-16 bytes are FF 00; the last ones are in the folder's second cluster.
+            Assert.Equal(Enumerable.Range(0, 20).Select(i => "name \u00FF " + i + ".txt").OrderBy(name => name), files.Select(file => file.Name).OrderBy(name => name));
         }
 
         [Theory]

@@ -246,6 +246,7 @@ namespace TORTEZA.FAT16Reader
         private FAT16AppVariables m_objAppVar;
         private FAT16Helper m_objHelper;
         private List<ReaderDetails> m_lstReaderDetails = null;
+        private bool m_blnIsProcessingChildNodes;
         public List<string> m_objListFilename = null;
         #endregion
 
@@ -543,8 +544,8 @@ namespace TORTEZA.FAT16Reader
                                     var extension = Path.GetExtension(objParam.m_objFile.Name);
                                     var filename1 = Path.GetFileNameWithoutExtension(objParam.m_objFile.Name);
 
-                                    while (File.Exists(objParam.m_strTmpStoragePath + Path.DirectorySeparatorChar + filename1 + i++ + extension))
-                                    { }
+                                    while (File.Exists(objParam.m_strTmpStoragePath + Path.DirectorySeparatorChar + filename1 + i + extension))
+                                    { i++; }
                                     strFilePath = objParam.m_strTmpStoragePath + Path.DirectorySeparatorChar + filename1 + i + extension;
                                 }
                                 blnEFound = true;
@@ -560,8 +561,8 @@ namespace TORTEZA.FAT16Reader
                                     var extension = Path.GetExtension(objParam.m_objFile.Name);
                                     var filename2 = Path.GetFileNameWithoutExtension(objParam.m_objFile.Name);
 
-                                    while (File.Exists(objParam.m_strTmpStoragePath + Path.DirectorySeparatorChar + filename2 + i++ + extension))
-                                    { }
+                                    while (File.Exists(objParam.m_strTmpStoragePath + Path.DirectorySeparatorChar + filename2 + i + extension))
+                                    { i++; }
                                     strFilePath = objParam.m_strTmpStoragePath + Path.DirectorySeparatorChar + filename2 + i + extension;
                                 }
                                 blnEFound = true;
@@ -586,8 +587,8 @@ namespace TORTEZA.FAT16Reader
                                     var extension = Path.GetExtension(objParam.m_objFile.Name);
                                     var filename3 = Path.GetFileNameWithoutExtension(objParam.m_objFile.Name);
 
-                                    while (File.Exists(folderpath + Path.DirectorySeparatorChar + filename3 + i++ + extension))
-                                    { }
+                                    while (File.Exists(folderpath + Path.DirectorySeparatorChar + filename3 + i + extension))
+                                    { i++; }
                                     strFilePath = folderpath + Path.DirectorySeparatorChar + filename3 + i + extension;
                                 }
                                 blnEFound = true;
@@ -630,8 +631,8 @@ namespace TORTEZA.FAT16Reader
                             var extension = Path.GetExtension(objParam.m_objFile.Name);
                             var filename = Path.GetFileNameWithoutExtension(objParam.m_objFile.Name);
 
-                            while (File.Exists(objParam.m_strTmpStoragePath + Path.DirectorySeparatorChar + filename + i++ + extension))
-                            { }
+                            while (File.Exists(objParam.m_strTmpStoragePath + Path.DirectorySeparatorChar + filename + i + extension))
+                            { i++; }
                             strFilePath = objParam.m_strTmpStoragePath + Path.DirectorySeparatorChar + filename + i + extension;
                         }
                     }
@@ -698,6 +699,7 @@ namespace TORTEZA.FAT16Reader
                         fs.Close();
                         fs = null;
                         objParam.m_strSavedFilePath = strFilePath;
+                        blnSuccess = true;
                     }
                 }
             }
@@ -832,7 +834,7 @@ namespace TORTEZA.FAT16Reader
                 ms.Position = 32;
                 TotalSectors = br.ReadUInt32();
             }
-            retPartitionInfo.TotalSpace = TotalSectors * BytesPerSector;            
+            retPartitionInfo.TotalSpace = TotalSectors * BitConverter.ToUInt16(p_btBootSector, 11);            
             retPartitionInfo.Offset = p_lngRelativeOffset;
             return retPartitionInfo;
         }
@@ -1714,9 +1716,9 @@ namespace TORTEZA.FAT16Reader
                             string strTmp =
                                     Encoding.Unicode.GetString
                                     (StringToByteArray
-                                    (BitConverter.ToString(objLongFileEntry.FileNameFirstPart).Replace("-", string.Empty).Replace("FF", string.Empty) +
-                                     BitConverter.ToString(objLongFileEntry.FileNameSecondPart).Replace("-", string.Empty).Replace("FF", string.Empty) +
-                                     BitConverter.ToString(objLongFileEntry.FileNameThirdPart).Replace("-", string.Empty).Replace("FF", string.Empty))).Replace("\0", string.Empty);
+                                    (BitConverter.ToString(objLongFileEntry.FileNameFirstPart).Replace("-", string.Empty) +
+                                     BitConverter.ToString(objLongFileEntry.FileNameSecondPart).Replace("-", string.Empty) +
+                                     BitConverter.ToString(objLongFileEntry.FileNameThirdPart).Replace("-", string.Empty))).Replace("\0", string.Empty).Replace("\uFFFF", string.Empty);
                             strLongFileName = strTmp + strLongFileName;
                             strTmp = null;
                         }
@@ -2037,9 +2039,9 @@ namespace TORTEZA.FAT16Reader
                             string strTmp =
                                     Encoding.Unicode.GetString
                                     (StringToByteArray
-                                    (BitConverter.ToString(objLongFileEntry.FileNameFirstPart).Replace("-", string.Empty).Replace("FF", string.Empty) +
-                                     BitConverter.ToString(objLongFileEntry.FileNameSecondPart).Replace("-", string.Empty).Replace("FF", string.Empty) +
-                                     BitConverter.ToString(objLongFileEntry.FileNameThirdPart).Replace("-", string.Empty).Replace("FF", string.Empty))).Replace("\0", string.Empty);
+                                    (BitConverter.ToString(objLongFileEntry.FileNameFirstPart).Replace("-", string.Empty) +
+                                     BitConverter.ToString(objLongFileEntry.FileNameSecondPart).Replace("-", string.Empty) +
+                                     BitConverter.ToString(objLongFileEntry.FileNameThirdPart).Replace("-", string.Empty))).Replace("\0", string.Empty).Replace("\uFFFF", string.Empty);
                             strLongFileName = strTmp + strLongFileName;
                             strTmp = null;
                         }
@@ -2049,9 +2051,10 @@ namespace TORTEZA.FAT16Reader
                         {
                             UInt32 uiTmpStartCluster = uintClusterNo;
                             UInt32 uiNextCluster = CalculateNextClusterNumberFromFAT(ref uiTmpStartCluster);
-                            Int64 lngTmpOffset = (int)(RootDirOffset + (((uiNextCluster) - 2) * BytesPerCluster));
+                            Int64 lngTmpOffset = GetClusterOffset(uiNextCluster);
                             DataExceedInNextCluster = true;
-                            ReadNode(lngTmpOffset, p_lngOffsetForRootDirectory, ref uiNextCluster, p_lngParentID);
+                            if (uiNextCluster != 0)
+                                ReadNode(lngTmpOffset, p_lngOffsetForRootDirectory, ref uiNextCluster, p_lngParentID);
                         }
                     }
                 }
@@ -2373,9 +2376,9 @@ namespace TORTEZA.FAT16Reader
                             string strTmp =
                                     Encoding.Unicode.GetString
                                     (StringToByteArray
-                                    (BitConverter.ToString(objLongFileEntry.FileNameFirstPart).Replace("-", string.Empty).Replace("FF", string.Empty) +
-                                     BitConverter.ToString(objLongFileEntry.FileNameSecondPart).Replace("-", string.Empty).Replace("FF", string.Empty) +
-                                     BitConverter.ToString(objLongFileEntry.FileNameThirdPart).Replace("-", string.Empty).Replace("FF", string.Empty))).Replace("\0", string.Empty);
+                                    (BitConverter.ToString(objLongFileEntry.FileNameFirstPart).Replace("-", string.Empty) +
+                                     BitConverter.ToString(objLongFileEntry.FileNameSecondPart).Replace("-", string.Empty) +
+                                     BitConverter.ToString(objLongFileEntry.FileNameThirdPart).Replace("-", string.Empty))).Replace("\0", string.Empty).Replace("\uFFFF", string.Empty);
                             strLongFileName = strTmp + strLongFileName;
                             strTmp = null;
                         }
@@ -2385,9 +2388,10 @@ namespace TORTEZA.FAT16Reader
                         {
                             UInt32 uiTmpStartCluster = uintClusterNo;
                             UInt32 uiNextCluster = CalculateNextClusterNumberFromFAT(ref uiTmpStartCluster);
-                            Int64 lngTmpOffset = (int)(RootDirOffset + (((uiNextCluster) - 2) * BytesPerCluster));
+                            Int64 lngTmpOffset = GetClusterOffset(uiNextCluster);
                             DataExceedInNextCluster = true;
-                            ReadNode(lngTmpOffset, p_lngOffsetForRootDirectory, ref uiNextCluster, p_lngParentID);
+                            if (uiNextCluster != 0)
+                                ReadNode(lngTmpOffset, p_lngOffsetForRootDirectory, ref uiNextCluster, p_lngParentID);
                         }
                     }
                 }
@@ -3083,19 +3087,32 @@ namespace TORTEZA.FAT16Reader
             bool blnRetVal = true;
             UInt32 uiClusterNumber = 0;
 
-            if (SubDirectories.Count == 0)
+            // The queue is drained here, one folder after another. A call made while it drains
+            // returns at once, so the stack does not grow with each folder.
+            if (SubDirectories.Count == 0 || m_blnIsProcessingChildNodes)
                 return retVal;
 
-            objFolder = (SysFolder)SubDirectories.Dequeue();
-            if (objFolder == null)
-                return retVal;
+            m_blnIsProcessingChildNodes = true;
+            try
+            {
+                while (SubDirectories.Count > 0)
+                {
+                    objFolder = (SysFolder)SubDirectories.Dequeue();
+                    if (objFolder == null)
+                        return retVal;
 
-            objFolderId = (FAT16CommonStructures.FAT16FolderID)objFolder.FolderID;
-            lngParentID = objFolder.ParentFolderID * BytesPerSector;
-            uiClusterNumber = (UInt32)objFolderId.FolderNodeNumber;
-            lngOffset = Convert.ToInt64(uiClusterNumber * BytesPerSector);
-            blnRetVal = ReadDirEntry(uiClusterNumber, lngOffset);
-            retVal = true;
+                    objFolderId = (FAT16CommonStructures.FAT16FolderID)objFolder.FolderID;
+                    lngParentID = objFolder.ParentFolderID * BytesPerSector;
+                    uiClusterNumber = (UInt32)objFolderId.FolderNodeNumber;
+                    lngOffset = Convert.ToInt64(uiClusterNumber * BytesPerSector);
+                    blnRetVal = ReadDirEntry(uiClusterNumber, lngOffset);
+                    retVal = true;
+                }
+            }
+            finally
+            {
+                m_blnIsProcessingChildNodes = false;
+            }
 
             return retVal;
         }
@@ -3134,7 +3151,7 @@ namespace TORTEZA.FAT16Reader
                         }
 
                         BytesPerCluster = BytesPerSector * SectorsPerCluster;
-                        RootDirOffset = (NoOfReservedSectors + (NoOfFATs * SectorsPerFAT)) * 512L;
+                        RootDirOffset = (NoOfReservedSectors + (NoOfFATs * SectorsPerFAT)) * (long)BytesPerSector;
                     }
                 }
             }
