@@ -11,9 +11,9 @@ namespace Tests
 {
     public class NtfsReaderTests
     {
-        private static NTFSReader Scan(long partitionOffset, List<SysFile> files, List<SysFolder> folders, List<int> percents = null)
+        private static NTFSReader Scan(long partitionOffset, List<SysFile> files, List<SysFolder> folders, List<int> percents = null, string name = "ntfs")
         {
-            VolumeImage image = new VolumeImage("ntfs", partitionOffset == 0 ? "ntfs.E01" : "ntfs-part.E01");
+            VolumeImage image = new VolumeImage("ntfs", name + (partitionOffset == 0 ? ".E01" : "-part.E01"));
             NTFSReader reader = new NTFSReader(image.Params(partitionOffset));
             reader.eGetBufferEvent += image.GetBuffer;
             reader.eFileFoundEvent += files.Add;
@@ -103,6 +103,21 @@ namespace Tests
             Assert.Equal(10, reader.Read(fragId, out buffer, 99990, 100));
             Assert.Equal(frag.Skip(99990), buffer.Take(10));
             Assert.Equal(0, reader.Read(new FileID { FileNodeNumber = 999 }, out buffer, 0, 10));
+        }
+
+        [Fact]
+        public void FindsPathsThroughAFragmentedMft()
+        {
+            List<SysFile> files = new List<SysFile>();
+            List<SysFolder> folders = new List<SysFolder>();
+            NTFSReader reader = Scan(1048576, files, folders, null, "ntfs-frag");
+            // /Late's record lies past the $MFT's first run.
+            Assert.Equal(@"Device0\Root-Folder\Late", folders.Single(folder => folder.Name == "Late").FolderPath);
+            Assert.Equal(new[] { @"Device0\Root-Folder\Late\late.txt" }, VolumeImage.Named(files, "late.txt").FilePath);
+            Assert.Equal(300, files.Count(file => file.FilePath[0].StartsWith(@"Device0\Root-Folder\Many\f")));
+            byte[] buffer;
+            Assert.Equal(10, reader.Read(VolumeImage.Named(files, "late.txt").FileID, out buffer, 0, 10));
+            Assert.Equal("Late text\n", Encoding.ASCII.GetString(buffer));
         }
 
         [Fact]

@@ -430,6 +430,8 @@ namespace TORTEZA.NTFSReader
                             intAbsoluteOffset = intAbsoluteOffset + 1024;
 
                             iActualBytesRead = eGetBufferEvent(out bytBuffer, intAbsoluteOffset + PartitionOffset, (long)1024);
+                            // Every record read counts toward the limit, FILE record or not.
+                            iCntrFiles++;
 
                             if (iActualBytesRead == 1024)
                             {
@@ -449,11 +451,6 @@ namespace TORTEZA.NTFSReader
                                     {
                                         int iProgress = 0;
 
-                                        // iCntrFiles only advances on a parsed record, so a record
-                                        // that is not a FILE record does not count toward the loop
-                                        // limit.
-                                        iCntrFiles++;
-
                                         iProgress = (int)((iCntrFiles * 100) / TotalMFTEntries);
                                         if (eUpdatePercent != null)
                                         {
@@ -467,7 +464,7 @@ namespace TORTEZA.NTFSReader
                                 }
                             }
 
-                            if (0 == iActualBytesRead)
+                            if (0 == iActualBytesRead || -1 == iActualBytesRead)
                             {
                                 LogFile.Error("Actual bytes read found 0...!!");
                                 break;
@@ -1622,8 +1619,9 @@ namespace TORTEZA.NTFSReader
                     p_objAttribListEntry.bytOffSetToName = brArrAttribList.ReadByte();
                     p_objAttribListEntry.ulVCN = brArrAttribList.ReadUInt64();
                     // Entry offset 16 is the start of the 8-byte reference to the record that
-                    // holds the attribute. After this read the reader is at entry offset 18.
-                    p_objAttribListEntry.uiUniqueRecID = brArrAttribList.ReadUInt16(); 
+                    // holds the attribute: a 48-bit record number, of which the low 32 bits are
+                    // kept, then the sequence number.
+                    p_objAttribListEntry.uiUniqueRecID = brArrAttribList.ReadUInt32();
                     
                     if (p_ActualUniqueRecID != p_objAttribListEntry.uiUniqueRecID)
                     {
@@ -1642,15 +1640,9 @@ namespace TORTEZA.NTFSReader
                         }
                     }
 
-                    // move to next attibute entry 
-                    if (p_objAttribListEntry.bytNameLen == 0)
-                        mStrmAttribList.Position = mStrmAttribList.Position + 14;
-                    else
-                    {
-                        // Named entries move by the start position plus twice the name offset,
-                        // added to the current position.
-                        mStrmAttribList.Position = mStrmAttribList.Position + intStartPos + p_objAttribListEntry.bytOffSetToName * 2;
-                    }
+                    // move to next attibute entry: the entry's length from its start, named or
+                    // not; an entry is never shorter than 0x20 bytes.
+                    mStrmAttribList.Position = intStartPos + Math.Max((int)p_objAttribListEntry.wLen, 0x20);
                 }
             }
             catch (System.Exception exp)
@@ -1694,14 +1686,14 @@ namespace TORTEZA.NTFSReader
                 foreach (KeyValuePair<UInt32, ArrayList> keyPair in dictInodeToAttribTypList)
                 {
                     if (eGetBufferEvent != null)
-                        eGetBufferEvent(out bytMftDescriptor, keyPair.Key * 1024L + m_objAppVar.m_intMFTStartOffset, (long)1024);
+                        eGetBufferEvent(out bytMftDescriptor, GetMFTRecordOffset(keyPair.Key), (long)1024);
 
                     mStrmRec = new MemoryStream(bytMftDescriptor);
                     brArrRec = new BinaryReader(mStrmRec);
                     p_objFile = new SysFile();
                     absObject = p_objFile;
 
-                    ReadRecords(brArrRec, ref absObject, (Int64)keyPair.Key * 1024 + m_objAppVar.m_intMFTStartOffset);
+                    ReadRecords(brArrRec, ref absObject, GetMFTRecordOffset(keyPair.Key));
 
                 }
 
@@ -1718,9 +1710,7 @@ namespace TORTEZA.NTFSReader
         #region CopyFieldsFrmAttribList 
         /// <summary>
         /// Reads each extension record listed in the attribute list into the same SysFile. A
-        /// record's byte position is its number * 1024 from the MFT start; for example, record 37
-        /// is 37,888 bytes in. No partition offset is added here, unlike in NormalScan and
-        /// GetParentName.
+        /// record's byte position comes from GetMFTRecordOffset.
         /// </summary>
         private void CopyFieldsFrmAttribList(Dictionary<UInt32, ArrayList> dictInodeToAttribTypList, ref SysFile p_objFile)
         {
@@ -1737,7 +1727,7 @@ namespace TORTEZA.NTFSReader
                     try
                     {
                         if (eGetBufferEvent != null)
-                            eGetBufferEvent(out bytMftDescriptor, keyPair.Key * 1024L + m_objAppVar.m_intMFTStartOffset, (long)1024);
+                            eGetBufferEvent(out bytMftDescriptor, GetMFTRecordOffset(keyPair.Key), (long)1024);
 
                         mStrmRec = new MemoryStream(bytMftDescriptor);
                         brArrRec = new BinaryReader(mStrmRec);
@@ -1748,7 +1738,7 @@ namespace TORTEZA.NTFSReader
                         brArrRec.BaseStream.Position = 0x14;
                         UInt16 ulOffsetToAttrib = brArrRec.ReadUInt16();
                         brArrRec.BaseStream.Position = ulOffsetToAttrib;
-                        ReadAttributes(brArrRec, ref absObject, (Int64)keyPair.Key * 1024 + m_objAppVar.m_intMFTStartOffset);
+                        ReadAttributes(brArrRec, ref absObject, GetMFTRecordOffset(keyPair.Key));
                     }
                     catch (System.Exception exp1)
                     {
@@ -1811,14 +1801,14 @@ namespace TORTEZA.NTFSReader
                 foreach (KeyValuePair<UInt32, ArrayList> keyPair in dictInodeToAttribTypList)
                 {
                     if (eGetBufferEvent != null)
-                        eGetBufferEvent(out bytMftDescriptor, keyPair.Key * 1024L + m_objAppVar.m_intMFTStartOffset, (long)1024);
+                        eGetBufferEvent(out bytMftDescriptor, GetMFTRecordOffset(keyPair.Key), (long)1024);
 
                     mStrmRec = new MemoryStream(bytMftDescriptor);
                     brArrRec = new BinaryReader(mStrmRec);
                     absObject = p_objFolder;
                     brArrRec.BaseStream.Position = 56;
 
-                    ReadRecords(brArrRec, ref absObject, (Int64)keyPair.Key * 1024 + m_objAppVar.m_intMFTStartOffset);
+                    ReadRecords(brArrRec, ref absObject, GetMFTRecordOffset(keyPair.Key));
                 }
 
 
@@ -2653,7 +2643,7 @@ namespace TORTEZA.NTFSReader
 
                             // A header byte above 127 is not taken as a run here. Its run fields
                             // are skipped when its decoded length nibble is zero, and the next
-                            // byte is read in its place.
+                            // byte is read in its place; otherwise it ends the run list.
                             while (dataStorageByte > 127)
                             {
                                 #region Handles Delataion of Fragmented chunks..
@@ -2667,6 +2657,8 @@ namespace TORTEZA.NTFSReader
                                     p_objReader.BaseStream.Position = p_objReader.BaseStream.Position + p_bytAllocClusterBytes + p_bytDataClustersBytes;
                                     dataStorageByte = p_objReader.ReadByte();
                                 }
+                                else
+                                    dataStorageByte = 0;
                                 #endregion
                             }
                             // A zero header byte ends the run list.
@@ -3067,9 +3059,29 @@ namespace TORTEZA.NTFSReader
         /// to id * 1024 past it, for example 5 gives 5120. Returns true if at least one name was
         /// added.
         /// </summary>
+        /// <summary>
+        /// The absolute offset of an MFT record. Once record 0 is read, the $MFT's own runs place
+        /// it, so a fragmented MFT is followed; before that the MFT is taken as one block.
+        /// </summary>
+        private long GetMFTRecordOffset(long p_lngRecordNumber)
+        {
+            long lngPosition = p_lngRecordNumber * 1024;
+            SysFile objMFTFile = m_objAppVar.m_objMFTFile;
+            if (objMFTFile != null && objMFTFile.Offsets != null && objMFTFile.Sizes != null)
+            {
+                for (int i = 0; i < objMFTFile.Offsets.Count && i < objMFTFile.Sizes.Count; i++)
+                {
+                    if (lngPosition < objMFTFile.Sizes[i])
+                        return objMFTFile.Offsets[i] + lngPosition;
+                    lngPosition -= objMFTFile.Sizes[i];
+                }
+            }
+            return p_lngRecordNumber * 1024 + MFTStartOffset + PartitionOffset;
+        }
+
         private bool GetParentName(int p_intParentID, ref string p_strName)
         {
-            UInt32 p_iOffSet = 0;
+            long p_iOffSet = 0;
             int p_iActualBytes = 0;
             byte[] p_bytMFTDescriptor = null;
             bool p_blRetVal = false;
@@ -3088,13 +3100,9 @@ namespace TORTEZA.NTFSReader
             int attribID = 0;
             try
             {
-                if (p_intParentID != 0)
-                    p_iOffSet = (UInt32)(p_intParentID * 1024) + MFTStartOffset;
-                else
-                    p_iOffSet = MFTStartOffset;
+                p_iOffSet = GetMFTRecordOffset(p_intParentID);
 
-
-                p_iActualBytes = eGetBufferEvent(out p_bytMFTDescriptor, p_iOffSet + PartitionOffset, (long)1024);
+                p_iActualBytes = eGetBufferEvent(out p_bytMFTDescriptor, p_iOffSet, (long)1024);
 
                 if (p_iActualBytes > 0)
                 {

@@ -28,12 +28,28 @@ printf 'Deleted text\n' > "$work/gone.txt"; put gone.txt /gone.txt
 "$work/ntfsops" "$vol" mkdir /OldDir
 "$work/ntfsops" "$vol" rm /gone.txt
 "$work/ntfsops" "$vol" rm /OldDir
-# The same volume inside an MBR partition at 1 MiB.
-disk=$work/ntfs-part.raw
-truncate -s 3M "$disk"
-python3 -c "import struct, sys; f = open(sys.argv[1], 'r+b'); f.seek(446); f.write(struct.pack('<B3sB3sII', 0, b'', 7, b'', 2048, 4096)); f.seek(510); f.write(b'\x55\xaa')" "$disk"
-dd if="$vol" of="$disk" bs=1M seek=1 conv=notrunc status=none
-rm -f ntfs.E01 ntfs-part.E01
+# part NAME MIB: the volume inside an MBR partition at 1 MiB.
+part() {
+  disk=$work/$1.raw
+  truncate -s $(($2 + 1))M "$disk"
+  python3 -c "import struct, sys; f = open(sys.argv[1], 'r+b'); f.seek(446); f.write(struct.pack('<B3sB3sII', 0, b'', 7, b'', 2048, int(sys.argv[2]) * 2048)); f.seek(510); f.write(b'\x55\xaa')" "$disk" $2
+  dd if="$vol" of="$disk" bs=1M seek=1 conv=notrunc status=none
+  rm -f $1.E01
+  ewfacquire -u -q -t $1 -c deflate:fast "$disk" > /dev/null
+}
+part ntfs-part 2
+rm -f ntfs.E01
 ewfacquire -u -q -t ntfs -c deflate:fast "$vol" > /dev/null
-ewfacquire -u -q -t ntfs-part -c deflate:fast "$disk" > /dev/null
+# A fragmented MFT: it grows into the holes left among data, and /Late's record is in a later run.
+vol=$work/frag.raw
+truncate -s 4M "$vol"
+mkntfs -q -F -Q -c 1024 "$vol"
+head -c 16384 /dev/zero > "$work/16k"
+i=0; while put 16k /g$i.bin 2> /dev/null; do i=$((i + 1)); done
+j=0; while [ $j -lt $i ]; do "$work/ntfsops" "$vol" rm /g$j.bin; j=$((j + 2)); done
+"$work/ntfsops" "$vol" mkdir /Many
+k=0; while [ $k -lt 300 ]; do put small.txt /Many/f$k.txt; k=$((k + 1)); done
+"$work/ntfsops" "$vol" mkdir /Late
+printf 'Late text\n' > "$work/late.txt"; put late.txt /Late/late.txt
+part ntfs-frag-part 4
 rm -rf "$work"
