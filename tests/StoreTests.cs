@@ -258,6 +258,12 @@ namespace Tests
             SearchReaderParams search = new SearchReaderParams { FilterType = SearchFilterType.SearchByName, TextToSearch = "a", FoldersToSearch = new List<object>() };
             Assert.Null(store.getPageOfFilesForFolder(0, 5, search));
             Assert.Equal(0, store.getItemCount(search));
+
+            // A database that no longer opens answers nothing, as a failed query does.
+            store.Stoptransaction();
+            Directory.Delete("Storage", true);
+            Assert.Null(store.getAllFoldersFromDatabase(Reader));
+            Assert.Null(store.getFolderFilesFromDataBase(Id(10), @"\img\Device0\f10", "2048"));
         }
 
         [Fact]
@@ -276,6 +282,10 @@ namespace Tests
             DataRow docs = store.getAllFoldersFromDatabase().Tables[0].Rows.Cast<DataRow>().Single(row => (string)row["Name"] == "Docs");
             Assert.True((bool)docs["IsContainsItem"]);
             Assert.Equal(new long[] { 10, -100 }, store.getAllFolderItemContent(Reader).Tables[0].Rows.Cast<DataRow>().Select(row => (long)row[0]));
+            // A later flush runs only what was queued after the last one.
+            store.InsertIntoFolderItem(11);
+            store.InsertIntoFolderItem(-100);
+            Assert.Equal(new long[] { 10, -100, 11, -100 }, store.getAllFolderItemContent(Reader).Tables[0].Rows.Cast<DataRow>().Select(row => (long)row[0]));
         }
 
         [Fact]

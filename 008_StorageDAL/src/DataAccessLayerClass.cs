@@ -194,9 +194,10 @@ namespace StorageDAL
             {
                 string strDataBaseFileName = GetDataBaseFileName(p_currentPartitionID, p_ScanType);
 
-                // Each call builds a fresh connection object, and the old one is not closed here.
-                // Open failures are logged only, so the field may hold an unopened connection
-                // afterwards.
+                // Each call builds a fresh connection object and closes the old one. Open failures
+                // are logged only, so the field may hold an unopened connection afterwards.
+                if (_sqliteConnectionInstance != null)
+                    _sqliteConnectionInstance.Close();
                 _sqliteConnectionInstance = new SQLiteConnection(GetDatabaseConnectionString(strDataBaseFileName));
                 if (_sqliteConnectionInstance.State != ConnectionState.Open)
                     _sqliteConnectionInstance.Open();
@@ -219,6 +220,8 @@ namespace StorageDAL
                 // The reader id alone names the file under the Storage folder.
                 string strDataBaseFileName = GetDataBaseFileName(p_ReaderID);
 
+                if (_sqliteConnectionInstance != null)
+                    _sqliteConnectionInstance.Close();
                 _sqliteConnectionInstance = new SQLiteConnection(GetDatabaseConnectionString(strDataBaseFileName));
                 if (_sqliteConnectionInstance.State != ConnectionState.Open)
                     _sqliteConnectionInstance.Open();
@@ -373,12 +376,13 @@ namespace StorageDAL
                     {
                         // Only these two exact SQLite messages abort the batch. The method then
                         // returns false without Commit. Any other per-statement error is
-                        // swallowed, and the loop goes on with the next statement, so one bad row
+                        // logged, and the loop goes on with the next statement, so one bad row
                         // does not stop the rest.
                         if (ex.Message.Equals("database is locked") || ex.Message.Equals("unable to open database file"))
                         {
                             return res;
                         }
+                        Logger.Error(ex.Message);
                     }
                 }
                 // Commit is reached even when some statements failed individually, so a batch can
@@ -402,10 +406,12 @@ namespace StorageDAL
             {
                 try
                 {
-                    // Only the command is disposed here. The connection stays open for later
-                    // batches and queries.
+                    // The command is disposed, and the transaction, which rolls back what was not
+                    // committed. The connection stays open for later batches and queries.
                     if (cmd != null)
                         cmd.Dispose();
+                    if (transaction != null)
+                        transaction.Dispose();
                 }
                 catch (Exception ex)
                 {
@@ -436,8 +442,9 @@ namespace StorageDAL
         {
             try
             {
-                // The result is not checked. Success or failure is seen only in the log.
-                Run_TransAction(this._lstInsertQuery);
+                // A batch that failed to commit is kept and tried again with the next commit.
+                if (Run_TransAction(this._lstInsertQuery))
+                    this._lstInsertQuery.Clear();
             }
             catch (Exception ex)
             {
@@ -446,9 +453,6 @@ namespace StorageDAL
             }
             finally
             {
-                // The batch is cleared in finally whatever Run_TransAction returned. A batch that
-                // failed to commit is dropped, not retried.
-                this._lstInsertQuery.Clear();
             }
         }
 
@@ -896,8 +900,8 @@ namespace StorageDAL
                 myConn = _sqliteConnectionInstance;
                 if (myConn.State != ConnectionState.Open)
                     myConn.Open();
-                // The first extension must exist, and an empty array throws here. This method's
-                // catch is empty, so it returns null without logging.
+                // The first extension must exist, and an empty array throws here; the error is
+                // logged and null is returned.
                 strQuery = "select * from SysFile where `Name` like '%." + EscapeSqlValue(p_fileExtension[0]) + "'";
 
                 for (int i = 1; i < p_fileExtension.Length; i++)
@@ -908,11 +912,17 @@ namespace StorageDAL
                 ds = new DataSet();
                 sda.Fill(ds);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Logger.Error(ex.StackTrace);
+                Logger.Error(ex.Message);
             }
             finally
             {
+                if (myCommand != null)
+                    myCommand.Dispose();
+                if (sda != null)
+                    sda.Dispose();
             }
             return ds;
         }
@@ -951,11 +961,12 @@ namespace StorageDAL
             finally
             {
                 strQuery = null;
-                // If Open or query building threw before the command existed, these Dispose calls
-                // throw from finally. That exception replaces the logged one and reaches the
-                // caller.
-                myCommand.Dispose();
-                sda.Dispose();
+                // If Open or query building threw before the command existed, there is nothing
+                // to dispose, and the logged error stands.
+                if (myCommand != null)
+                    myCommand.Dispose();
+                if (sda != null)
+                    sda.Dispose();
             }
             return ds;
 
@@ -992,7 +1003,8 @@ namespace StorageDAL
             finally
             {
                 strQuery = null;
-                myCommand.Dispose();
+                if (myCommand != null)
+                    myCommand.Dispose();
             }
             return count;
 
@@ -1030,8 +1042,10 @@ namespace StorageDAL
             finally
             {
                 strQuery = null;
-                myCommand.Dispose();
-                sda.Dispose();
+                if (myCommand != null)
+                    myCommand.Dispose();
+                if (sda != null)
+                    sda.Dispose();
             }
             return ds;
         }
@@ -1070,8 +1084,10 @@ namespace StorageDAL
             finally
             {
                 strQuery = null;
-                myCommand.Dispose();
-                sda.Dispose();
+                if (myCommand != null)
+                    myCommand.Dispose();
+                if (sda != null)
+                    sda.Dispose();
             }
             return ds;
         }
@@ -1109,8 +1125,10 @@ namespace StorageDAL
             finally
             {
                 strQuery = null;
-                myCommand.Dispose();
-                sda.Dispose();
+                if (myCommand != null)
+                    myCommand.Dispose();
+                if (sda != null)
+                    sda.Dispose();
             }
             return ds;
         }
@@ -1135,8 +1153,9 @@ namespace StorageDAL
             // Presence is decided by SysFolder rows only. A reader with files but no folders
             // reports false.
             StringBuilder strQuery = new StringBuilder(@"select * from SysFolder where ReaderID = '" + EscapeSqlValue(readerID) + "'");
-            myCommand = new SQLiteCommand(strQuery.ToString(), myConn);
-            // The reader is closed before returning, so it holds no lock on the database.
+            // The reader and command are closed before returning, so they hold no lock on the
+            // database.
+            using (myCommand = new SQLiteCommand(strQuery.ToString(), myConn))
             using (SQLiteDataReader sqlReader = myCommand.ExecuteReader())
                 return sqlReader.HasRows;
         }
@@ -1174,8 +1193,10 @@ namespace StorageDAL
             finally
             {
                 strQuery = null;
-                myCommand.Dispose();
-                sda.Dispose();
+                if (myCommand != null)
+                    myCommand.Dispose();
+                if (sda != null)
+                    sda.Dispose();
             }
             return ds;
         }
@@ -1215,8 +1236,10 @@ namespace StorageDAL
             finally
             {
                 strQuery = null;
-                myCommand.Dispose();
-                sda.Dispose();
+                if (myCommand != null)
+                    myCommand.Dispose();
+                if (sda != null)
+                    sda.Dispose();
             }
             return ds;
         }
@@ -1257,8 +1280,10 @@ namespace StorageDAL
             finally
             {
                 strQuery = null;
-                myCommand.Dispose();
-                sda.Dispose();
+                if (myCommand != null)
+                    myCommand.Dispose();
+                if (sda != null)
+                    sda.Dispose();
             }
             return ds;
         }
@@ -1297,8 +1322,10 @@ namespace StorageDAL
             finally
             {
                 strQuery = null;
-                myCommand.Dispose();
-                sda.Dispose();
+                if (myCommand != null)
+                    myCommand.Dispose();
+                if (sda != null)
+                    sda.Dispose();
             }
             return ds;
         }
@@ -1336,8 +1363,10 @@ namespace StorageDAL
             finally
             {
                 strQuery = null;
-                myCommand.Dispose();
-                sda.Dispose();
+                if (myCommand != null)
+                    myCommand.Dispose();
+                if (sda != null)
+                    sda.Dispose();
             }
             return ds;
         }
@@ -1376,8 +1405,10 @@ namespace StorageDAL
             finally
             {
                 strQuery = null;
-                myCommand.Dispose();
-                sda.Dispose();
+                if (myCommand != null)
+                    myCommand.Dispose();
+                if (sda != null)
+                    sda.Dispose();
             }
             return ds;
         }
@@ -1417,8 +1448,10 @@ namespace StorageDAL
             finally
             {
                 strQuery = null;
-                myCommand.Dispose();
-                sda.Dispose();
+                if (myCommand != null)
+                    myCommand.Dispose();
+                if (sda != null)
+                    sda.Dispose();
             }
             return ds;
         }
@@ -1462,8 +1495,10 @@ namespace StorageDAL
             finally
             {
                 strQuery = null;
-                myCommand.Dispose();
-                sda.Dispose();
+                if (myCommand != null)
+                    myCommand.Dispose();
+                if (sda != null)
+                    sda.Dispose();
             }
             return ds;
         }
@@ -1499,7 +1534,8 @@ namespace StorageDAL
             finally
             {
                 strQuery = null;
-                myCommand.Dispose();
+                if (myCommand != null)
+                    myCommand.Dispose();
             }
             return itemsCount;
         }
@@ -1536,7 +1572,8 @@ namespace StorageDAL
             finally
             {
                 strQuery = null;
-                myCommand.Dispose();
+                if (myCommand != null)
+                    myCommand.Dispose();
             }
             return itemsCount;
         }
@@ -1634,8 +1671,10 @@ namespace StorageDAL
             finally
             {
                 strQuery = null;
-                myCommand.Dispose();
-                sda.Dispose();        
+                if (myCommand != null)
+                    myCommand.Dispose();
+                if (sda != null)
+                    sda.Dispose();
             }
             return ds;
         }
@@ -1686,8 +1725,10 @@ namespace StorageDAL
             finally
             {
                 strQuery = null;
-                myCommand.Dispose();
-                sda.Dispose();
+                if (myCommand != null)
+                    myCommand.Dispose();
+                if (sda != null)
+                    sda.Dispose();
 
             }
             return ds;
@@ -1837,6 +1878,10 @@ namespace StorageDAL
             }
             finally
             {
+                if (myCommand != null)
+                    myCommand.Dispose();
+                if (sda != null)
+                    sda.Dispose();
             }
             return ds;
         }
@@ -1877,8 +1922,10 @@ namespace StorageDAL
             finally
             {
                 strQuery = null;
-                myCommand.Dispose();
-                sda.Dispose();
+                if (myCommand != null)
+                    myCommand.Dispose();
+                if (sda != null)
+                    sda.Dispose();
             }
             return ds;
         }
@@ -1921,8 +1968,10 @@ namespace StorageDAL
             finally
             {
                 strQuery = null;
-                myCommand.Dispose();
-                sda.Dispose();
+                if (myCommand != null)
+                    myCommand.Dispose();
+                if (sda != null)
+                    sda.Dispose();
             }
             return ds;
         }
@@ -1959,8 +2008,10 @@ namespace StorageDAL
             finally
             {
                 strQuery = null;
-                myCommand.Dispose();
-                sda.Dispose();
+                if (myCommand != null)
+                    myCommand.Dispose();
+                if (sda != null)
+                    sda.Dispose();
             }
             return ds;
         }
@@ -1996,8 +2047,10 @@ namespace StorageDAL
             finally
             {
                 strQuery = null;
-                myCommand.Dispose();
-                sda.Dispose();
+                if (myCommand != null)
+                    myCommand.Dispose();
+                if (sda != null)
+                    sda.Dispose();
             }
             return ds;
         }
@@ -2033,8 +2086,10 @@ namespace StorageDAL
             finally
             {
                 strQuery = null;
-                myCommand.Dispose();
-                sda.Dispose();
+                if (myCommand != null)
+                    myCommand.Dispose();
+                if (sda != null)
+                    sda.Dispose();
             }
             return ds;
         }
@@ -2059,17 +2114,15 @@ namespace StorageDAL
                 // queue order.
                 if (_lstUpdateQuery.Count == _TransactionSize)
                 {
-                    // Run_TransAction's result is ignored, and the list is cleared even if the
-                    // batch failed.
-                    Run_TransAction(_lstUpdateQuery);
-                    _lstUpdateQuery.Clear();
+                    // A batch that failed is kept and tried again with the next flush.
+                    if (Run_TransAction(_lstUpdateQuery))
+                        _lstUpdateQuery.Clear();
                 }
 
                 // A folder id of -100 forces the queued updates to run, including the UPDATE for
-                // -100 itself. The list is not cleared after this flush, so the same statements
-                // are queued again with the next call.
-                if (p_FolderID == -100)
-                    Run_TransAction(_lstUpdateQuery);
+                // -100 itself, and the list is cleared after them.
+                if (p_FolderID == -100 && Run_TransAction(_lstUpdateQuery))
+                    _lstUpdateQuery.Clear();
             }
             catch (Exception ex)
             {
@@ -2098,14 +2151,14 @@ namespace StorageDAL
 
                 if (_lstUpdateQuery.Count == _TransactionSize)
                 {
-                    Run_TransAction(_lstUpdateQuery);
-                    _lstUpdateQuery.Clear();
+                    if (Run_TransAction(_lstUpdateQuery))
+                        _lstUpdateQuery.Clear();
                 }
 
                 // The -100 sentinel behaves as in updateFolderTable. It flushes the shared update
-                // list, its own INSERT of -100 included, without clearing it.
-                if (p_FolderID == -100)
-                    Run_TransAction(_lstUpdateQuery);
+                // list, its own INSERT of -100 included, and clears it.
+                if (p_FolderID == -100 && Run_TransAction(_lstUpdateQuery))
+                    _lstUpdateQuery.Clear();
             }
             catch (Exception ex)
             {
@@ -2155,8 +2208,10 @@ namespace StorageDAL
             }
             finally
             {
-                myCommand.Dispose();
-                sda.Dispose();
+                if (myCommand != null)
+                    myCommand.Dispose();
+                if (sda != null)
+                    sda.Dispose();
             }
             return ds;
         }
@@ -2193,8 +2248,10 @@ namespace StorageDAL
             }
             finally
             {
-                myCommand.Dispose();
-                sda.Dispose();
+                if (myCommand != null)
+                    myCommand.Dispose();
+                if (sda != null)
+                    sda.Dispose();
             }
             return ds;
         }
@@ -2244,6 +2301,8 @@ namespace StorageDAL
             }
             finally
             {
+                if (myCommand != null)
+                    myCommand.Dispose();
             }
             return fdr;
         }
@@ -2288,6 +2347,8 @@ namespace StorageDAL
             }
             finally
             {
+                if (myCommand != null)
+                    myCommand.Dispose();
             }
             return fdr;
         }
@@ -2335,6 +2396,8 @@ namespace StorageDAL
             }
             finally
             {
+                if (myCommand != null)
+                    myCommand.Dispose();
             }
             return fdr;
         }
@@ -2379,6 +2442,8 @@ namespace StorageDAL
             }
             finally
             {
+                if (myCommand != null)
+                    myCommand.Dispose();
             }
             return fdr;
         }
@@ -2425,6 +2490,10 @@ namespace StorageDAL
             }
             finally
             {
+                if (myCommand != null)
+                    myCommand.Dispose();
+                if (sda != null)
+                    sda.Dispose();
             }
             return ds;
         }
@@ -2468,6 +2537,10 @@ namespace StorageDAL
             }
             finally
             {
+                if (myCommand != null)
+                    myCommand.Dispose();
+                if (sda != null)
+                    sda.Dispose();
             }
             return ds;
         }
@@ -2514,6 +2587,10 @@ namespace StorageDAL
             }
             finally
             {
+                if (myCommand != null)
+                    myCommand.Dispose();
+                if (sda != null)
+                    sda.Dispose();
             }
             return ds;
         }
@@ -2553,6 +2630,10 @@ namespace StorageDAL
             }
             finally
             {
+                if (myCommand != null)
+                    myCommand.Dispose();
+                if (sda != null)
+                    sda.Dispose();
             }
             return ds;
         }
@@ -2717,8 +2798,10 @@ namespace StorageDAL
             finally
             {
                 strQuery = null;
-                myCommand.Dispose();
-                sda.Dispose();
+                if (myCommand != null)
+                    myCommand.Dispose();
+                if (sda != null)
+                    sda.Dispose();
             }
             return ds;
         }
@@ -2757,8 +2840,10 @@ namespace StorageDAL
             finally
             {
                 strQuery = null;
-                myCommand.Dispose();
-                sda.Dispose();
+                if (myCommand != null)
+                    myCommand.Dispose();
+                if (sda != null)
+                    sda.Dispose();
             }
             return ds;
         }
@@ -2798,8 +2883,10 @@ namespace StorageDAL
             finally
             {
                 strQuery = null;
-                myCommand.Dispose();
-                sda.Dispose();
+                if (myCommand != null)
+                    myCommand.Dispose();
+                if (sda != null)
+                    sda.Dispose();
             }
             return ds;
         }
@@ -2858,8 +2945,10 @@ namespace StorageDAL
             }
             finally
             {
-                myCommand.Dispose();
-                sda.Dispose();
+                if (myCommand != null)
+                    myCommand.Dispose();
+                if (sda != null)
+                    sda.Dispose();
             }
             return ds;
         }
@@ -2906,8 +2995,10 @@ namespace StorageDAL
             }
             finally
             {
-                myCommand.Dispose();
-                sda.Dispose();
+                if (myCommand != null)
+                    myCommand.Dispose();
+                if (sda != null)
+                    sda.Dispose();
             }
             return ds;
         }
@@ -3032,8 +3123,10 @@ namespace StorageDAL
             finally
             {
                 strQuery = null;
-                myCommand.Dispose();
-                sda.Dispose();
+                if (myCommand != null)
+                    myCommand.Dispose();
+                if (sda != null)
+                    sda.Dispose();
             }
             return ds;
         }
@@ -3077,8 +3170,10 @@ namespace StorageDAL
             finally
             {
                 strQuery = null;
-                myCommand.Dispose();
-                sda.Dispose();
+                if (myCommand != null)
+                    myCommand.Dispose();
+                if (sda != null)
+                    sda.Dispose();
             }
             return ds;
         }
@@ -3122,8 +3217,10 @@ namespace StorageDAL
             finally
             {
                 strQuery = null;
-                myCommand.Dispose();
-                sda.Dispose();
+                if (myCommand != null)
+                    myCommand.Dispose();
+                if (sda != null)
+                    sda.Dispose();
             }
             return ds;
         }
@@ -3178,8 +3275,10 @@ namespace StorageDAL
             }
             finally
             {
-                myCommand.Dispose();
-                sda.Dispose();
+                if (myCommand != null)
+                    myCommand.Dispose();
+                if (sda != null)
+                    sda.Dispose();
             }
             return ds;
         }
@@ -3236,8 +3335,10 @@ namespace StorageDAL
             }
             finally
             {
-                myCommand.Dispose();
-                sda.Dispose();
+                if (myCommand != null)
+                    myCommand.Dispose();
+                if (sda != null)
+                    sda.Dispose();
             }
             return ds;
         }
@@ -3337,8 +3438,10 @@ namespace StorageDAL
             }
             finally
             {
-                myCommand.Dispose();
-                sda.Dispose();
+                if (myCommand != null)
+                    myCommand.Dispose();
+                if (sda != null)
+                    sda.Dispose();
             }
             return ds;
         }
@@ -3491,7 +3594,8 @@ namespace StorageDAL
             }
             finally
             {
-                myCommand.Dispose();
+                if (myCommand != null)
+                    myCommand.Dispose();
             }
             return itemsCount;
         }
@@ -3540,7 +3644,8 @@ namespace StorageDAL
             }
             finally
             {
-                myCommand.Dispose();
+                if (myCommand != null)
+                    myCommand.Dispose();
             }
             return itemsCount;
         }
@@ -3743,7 +3848,7 @@ namespace StorageDAL
                     myConn.Open();
 
                 // IsDeleted is stored as 1 or 0 by the insert builders, so this exact compare
-                // matches them. Errors are swallowed silently, and ds is null if the failure
+                // matches them. Errors are logged, and ds is null if the failure
                 // happened before it was made.
                 strQuery = "select * from SysFile where `IsDeleted` = 1";
                 myCommand = new SQLiteCommand(strQuery, myConn);
@@ -3751,11 +3856,17 @@ namespace StorageDAL
                 ds = new DataSet();
                 sda.Fill(ds);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Logger.Error(ex.StackTrace);
+                Logger.Error(ex.Message);
             }
             finally
             {
+                if (myCommand != null)
+                    myCommand.Dispose();
+                if (sda != null)
+                    sda.Dispose();
             }
             return ds;
         }
@@ -3786,11 +3897,17 @@ namespace StorageDAL
                 ds = new DataSet();
                 sda.Fill(ds);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Logger.Error(ex.StackTrace);
+                Logger.Error(ex.Message);
             }
             finally
             {
+                if (myCommand != null)
+                    myCommand.Dispose();
+                if (sda != null)
+                    sda.Dispose();
             }
             return ds;
         }
@@ -3821,11 +3938,17 @@ namespace StorageDAL
                 ds = new DataSet();
                 sda.Fill(ds);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Logger.Error(ex.StackTrace);
+                Logger.Error(ex.Message);
             }
             finally
             {
+                if (myCommand != null)
+                    myCommand.Dispose();
+                if (sda != null)
+                    sda.Dispose();
             }
             return ds;
         }
@@ -3854,11 +3977,17 @@ namespace StorageDAL
                 ds = new DataSet();
                 sda.Fill(ds);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Logger.Error(ex.StackTrace);
+                Logger.Error(ex.Message);
             }
             finally
             {
+                if (myCommand != null)
+                    myCommand.Dispose();
+                if (sda != null)
+                    sda.Dispose();
             }
             return ds;
         }
@@ -3888,11 +4017,17 @@ namespace StorageDAL
                 ds = new DataSet();
                 sda.Fill(ds);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Logger.Error(ex.StackTrace);
+                Logger.Error(ex.Message);
             }
             finally
             {
+                if (myCommand != null)
+                    myCommand.Dispose();
+                if (sda != null)
+                    sda.Dispose();
             }
             return ds;
         }
@@ -3921,11 +4056,17 @@ namespace StorageDAL
                 ds = new DataSet();
                 sda.Fill(ds);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Logger.Error(ex.StackTrace);
+                Logger.Error(ex.Message);
             }
             finally
             {
+                if (myCommand != null)
+                    myCommand.Dispose();
+                if (sda != null)
+                    sda.Dispose();
             }
             return ds;
         }
@@ -4049,8 +4190,10 @@ namespace StorageDAL
             finally
             {
                 strQuery = null;
-                myCommand.Dispose();
-                sda.Dispose();
+                if (myCommand != null)
+                    myCommand.Dispose();
+                if (sda != null)
+                    sda.Dispose();
             }
             return ds;
         }
