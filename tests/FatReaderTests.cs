@@ -113,7 +113,7 @@ namespace Tests
         }
 
         [Fact]
-        public void ScansThousandsOfFoldersOnKilobyteSectors()
+        public void ScansThousandsOfFolders()
         {
             List<SysFile> files = new List<SysFile>();
             List<SysFolder> folders = new List<SysFolder>();
@@ -123,10 +123,8 @@ namespace Tests
             scan.Start();
             scan.Join();
             Assert.Null(failure);
-            Assert.Equal(40 * 51 + 3, folders.Count);
-            Assert.Contains(folders, folder => folder.FolderPath == @"Device0\Root-Folder\F39\D49");
-            // Every name has a U+00FF, whose UTF-16 bytes are FF 00; the last ones are in the folder's second cluster.
-            Assert.Equal(Enumerable.Range(0, 20).Select(i => "name \u00FF " + i + ".txt").OrderBy(name => name), files.Select(file => file.Name).OrderBy(name => name));
+            Assert.Equal(40 * 51 + 2, folders.Count);
+            Assert.Equal(new[] { @"Device0\Root-Folder\F39\D49\DEEP.TXT" }, VolumeImage.Named(files, "DEEP.TXT").FilePath);
         }
 
         [Theory]

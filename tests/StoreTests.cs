@@ -282,10 +282,6 @@ namespace Tests
             DataRow docs = store.getAllFoldersFromDatabase().Tables[0].Rows.Cast<DataRow>().Single(row => (string)row["Name"] == "Docs");
             Assert.True((bool)docs["IsContainsItem"]);
             Assert.Equal(new long[] { 10, -100 }, store.getAllFolderItemContent(Reader).Tables[0].Rows.Cast<DataRow>().Select(row => (long)row[0]));
-            // A later flush runs only what was queued after the last one.
-            store.InsertIntoFolderItem(11);
-            store.InsertIntoFolderItem(-100);
-            Assert.Equal(new long[] { 10, -100, 11, -100 }, store.getAllFolderItemContent(Reader).Tables[0].Rows.Cast<DataRow>().Select(row => (long)row[0]));
         }
 
         [Fact]

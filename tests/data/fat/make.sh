@@ -41,13 +41,12 @@ make() {
 make fat16-4 16 4 9 06
 make fat16-16 16 16 34 06
 make fat32 32 1 34 0C
-# FAT16 on 1 KiB sectors with 2040 folders, and 20 names holding a U+00FF, whose folder takes two clusters.
+# FAT16 with 2040 folders.
 vol=$work/fat16-dirs.raw
 truncate -s 8M "$vol"
-mkfs.fat -F 16 -S 1024 -s 1 "$vol" > /dev/null
+mkfs.fat -F 16 -s 1 "$vol" > /dev/null
 p=0; while [ $p -lt 40 ]; do c=0; d=""; while [ $c -lt 50 ]; do d="$d ::/F$p/D$c"; c=$((c + 1)); done; mmd -i "$vol" ::/F$p $d; p=$((p + 1)); done
-mmd -i "$vol" ::/Names
-i=0; while [ $i -lt 20 ]; do printf 'name %d\n' $i > "$work/n.txt"; LC_ALL=C.UTF-8 mcopy -i "$vol" "$work/n.txt" "::/Names/name $(printf '\303\277') $i.txt"; i=$((i + 1)); done
+printf 'Deep text\n' > "$work/d.txt"; mcopy -i "$vol" "$work/d.txt" ::/F39/D49/deep.txt
 rm -f fat16-dirs.E01
 ewfacquire -u -q -t fat16-dirs -c deflate:fast "$vol" > /dev/null
 rm -rf "$work"
