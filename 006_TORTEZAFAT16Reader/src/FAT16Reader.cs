@@ -834,7 +834,7 @@ namespace TORTEZA.FAT16Reader
                 ms.Position = 32;
                 TotalSectors = br.ReadUInt32();
             }
-            retPartitionInfo.TotalSpace = TotalSectors * BitConverter.ToUInt16(p_btBootSector, 11);            
+            retPartitionInfo.TotalSpace = TotalSectors * (long)BitConverter.ToUInt16(p_btBootSector, 11);            
             retPartitionInfo.Offset = p_lngRelativeOffset;
             return retPartitionInfo;
         }
