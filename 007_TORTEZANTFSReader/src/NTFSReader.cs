@@ -3053,13 +3053,6 @@ namespace TORTEZA.NTFSReader
         #region GetParentName
 
         /// <summary>
-        /// Prepends the names of the folder p_intParentID and its ancestors to p_strName, reading
-        /// each parent's MFT record straight from disk. It recurses until a folder named "." (the
-        /// root) or one whose parent is itself. Record 0 maps to the MFT start; any other id maps
-        /// to id * 1024 past it, for example 5 gives 5120. Returns true if at least one name was
-        /// added.
-        /// </summary>
-        /// <summary>
         /// The absolute offset of an MFT record. Once record 0 is read, the $MFT's own runs place
         /// it, so a fragmented MFT is followed; before that the MFT is taken as one block.
         /// </summary>
@@ -3079,6 +3072,12 @@ namespace TORTEZA.NTFSReader
             return p_lngRecordNumber * 1024 + MFTStartOffset + PartitionOffset;
         }
 
+        /// <summary>
+        /// Prepends the names of the folder p_intParentID and its ancestors to p_strName, reading
+        /// each parent's MFT record straight from disk. It recurses until a folder named "." (the
+        /// root) or one whose parent is itself. Each record is found by GetMFTRecordOffset.
+        /// Returns true if at least one name was added.
+        /// </summary>
         private bool GetParentName(int p_intParentID, ref string p_strName)
         {
             long p_iOffSet = 0;
