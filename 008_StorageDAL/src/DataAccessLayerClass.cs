@@ -451,9 +451,6 @@ namespace StorageDAL
                 Logger.Error(ex.StackTrace);
                 Logger.Error(ex.Message);
             }
-            finally
-            {
-            }
         }
 
         /// <summary>
