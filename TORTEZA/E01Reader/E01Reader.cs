@@ -140,7 +140,7 @@ namespace TORTEZA.E01Reader
             {
                 try
                 {
-                    Random rm = new Random();
+                    Random objRandom = new Random();
                     m_objWatingFileCollection = new Dictionary<long, SysFile>();
                     LstPartitions = new List<PartitionInfo>();
 
@@ -149,7 +149,7 @@ namespace TORTEZA.E01Reader
                         PartitionID = new PartitionId()
                         {
                             ReaderId = ReaderID,
-                            PartitionIdOrOffset = Convert.ToInt64( rm.Next())//dummy in this case
+                            PartitionIdOrOffset = Convert.ToInt64( objRandom.Next())//dummy in this case
                         },
                         PartitionLabel = "Device" + m_shrtDeviceCountr++
                     };
@@ -539,14 +539,14 @@ namespace TORTEZA.E01Reader
                     try
                     {
                         if (FileSystemReader != null)
-                            objFilesFolders = FileSystemReader.GetFolderObjects((objFolder as SysFolder).FolderID);
+                            objFilesFolders = FileSystemReader.GetFolderObjects(objFolder.FolderID);
                         else if (LstFileSystRedr != null && LstFileSystRedr.Count > 0)
                         {
                             IFileSystemReader objTmpFSReader = null;
                             int intIndex = 0;
                             foreach (var item in LstPartitions)
                             {
-                                if (item.PartitionID.PartitionIdOrOffset == (objFolder as SysFolder).FolderID.PartitionID.PartitionIdOrOffset)
+                                if (item.PartitionID.PartitionIdOrOffset == objFolder.FolderID.PartitionID.PartitionIdOrOffset)
                                 {
                                     objTmpFSReader = LstFileSystRedr[intIndex];
                                     break;
@@ -554,7 +554,7 @@ namespace TORTEZA.E01Reader
                                 intIndex++;
                             }
                             //Selecting correct reader
-                            objFilesFolders = objTmpFSReader.GetFolderObjects((objFolder as SysFolder).FolderID);
+                            objFilesFolders = objTmpFSReader.GetFolderObjects(objFolder.FolderID);
                         }
 
                         if (objFilesFolders != null && objFilesFolders.Length > 0)
@@ -927,7 +927,7 @@ namespace TORTEZA.E01Reader
                     m_objImageReader = null;
                 }
 
-                // Setting this flag after the scan stops RaiseFileFoundFoundEvent and
+                // Setting this flag after the scan stops RaiseFileFoundEvent and
                 // RaiseFolderFoundEvent from inserting during later browsing.
                 m_isStopScan = true;
             }
@@ -1093,7 +1093,7 @@ namespace TORTEZA.E01Reader
         private bool ProcessWaitingFldrs()
         {
             bool bReturn = false;
-            int x = 0;
+            int intDeferredCount = 0;
 
             if (m_lstWaiting == null || m_lstWaiting.Count == 0)
                 return true;
@@ -1126,13 +1126,13 @@ namespace TORTEZA.E01Reader
                     }
                     else
                     {
-                        x++;
+                        intDeferredCount++;
                     }
                 }
 
                 // If every waiting folder was deferred, as with a parent cycle, all of them are
                 // raised at once so the recursion ends.
-                if (x == m_lstWaitingIds.Count)
+                if (intDeferredCount == m_lstWaitingIds.Count)
                 {
                     foreach (var val in m_lstWaiting)
                     {
@@ -1181,7 +1181,7 @@ namespace TORTEZA.E01Reader
         private bool ProcessWaitingFldrs(int p_intIndex)
         {
             bool bReturn = false;
-            int x = 0;
+            int intDeferredCount = 0;
 
             // The index is allowed to equal Count.
             if (p_intIndex < 0 || p_intIndex > LstFileSystRedr.Count)
@@ -1225,13 +1225,13 @@ namespace TORTEZA.E01Reader
                     }
                     else
                     {
-                        x++;
+                        intDeferredCount++;
                     }
                 }
 
                 // This is the same cycle break as the unindexed version, using this reader's
                 // collections.
-                if (x == objRC.m_lstWaitingIds.Count)
+                if (intDeferredCount == objRC.m_lstWaitingIds.Count)
                 {
                     foreach (var val in objRC.m_lstWaiting)
                     {
@@ -1286,14 +1286,14 @@ namespace TORTEZA.E01Reader
                 objRC = m_objReaderCollMap[LstFileSystRedr[m_i16ReadrIndex].ReaderID];
                 foreach (KeyValuePair<long, SysFile> itm in m_objWatingFileCollection)
                 {
-                    long l1 = itm.Value.FileID.ParentFolderID.FolderNodeNumber;
+                    long lngParentNodeNumber = itm.Value.FileID.ParentFolderID.FolderNodeNumber;
 
                     waitingCount++;
                     // A file whose parent folder was raised by the end of the scan is raised as it
                     // is.
-                    if (objRC.m_lstRaisedIds.Contains(l1))
+                    if (objRC.m_lstRaisedIds.Contains(lngParentNodeNumber))
                     {
-                        RaiseFileFoundFoundEvent(itm.Value);
+                        RaiseFileFoundEvent(itm.Value);
                         m_lngTotalFile++;
                     }
                     else
@@ -1326,7 +1326,7 @@ namespace TORTEZA.E01Reader
                         ImageFilePath = ImageFilePath.Remove(ImageFilePath.LastIndexOf("\\"), ImageFilePath.Length - ImageFilePath.LastIndexOf("\\"));
                         tmpOrphanSysFile.FolderPath = ImageFilePath;
 
-                        RaiseFileFoundFoundEvent(tmpOrphanSysFile);
+                        RaiseFileFoundEvent(tmpOrphanSysFile);
                         m_lngTotalFile++;
                     }
                 }
@@ -1556,11 +1556,11 @@ namespace TORTEZA.E01Reader
             {
                 if (m_objScanParam.ScanMode == SCAN_MODE.ScanOrSave)
                 {
-                    SaveFileParam p_objSaveFileParam = new SaveFileParam();
-                    p_objSaveFileParam.m_objFile = objFile;
-                    p_objSaveFileParam.m_strSavedFilePath = string.Empty;
-                    SaveFile(p_objSaveFileParam);
-                    objFile.SavedFilePath = p_objSaveFileParam.m_strSavedFilePath;
+                    SaveFileParam objSaveFileParam = new SaveFileParam();
+                    objSaveFileParam.m_objFile = objFile;
+                    objSaveFileParam.m_strSavedFilePath = string.Empty;
+                    SaveFile(objSaveFileParam);
+                    objFile.SavedFilePath = objSaveFileParam.m_strSavedFilePath;
                 }
                 SetFolderPath(objFile);
 
@@ -1571,7 +1571,7 @@ namespace TORTEZA.E01Reader
                     // ProcessWaitingFiles.
                     if (objRC.m_lstRaisedIds.Contains(objFile.ParentFolderIDs[0].FolderNodeNumber))
                     {
-                        RaiseFileFoundFoundEvent(objFile);
+                        RaiseFileFoundEvent(objFile);
                         m_lngTotalFile++;
                     }
                     else
@@ -1589,7 +1589,7 @@ namespace TORTEZA.E01Reader
                             eFileFound(objFile);
 
 
-                        // This path inserts directly rather than through RaiseFileFoundFoundEvent,
+                        // This path inserts directly rather than through RaiseFileFoundEvent,
                         // so the stop flag is not checked here.
                         if (!m_DALInstance.m_isDataBaseExists)
                             m_DALInstance.Insert(objFile, null);
@@ -1636,9 +1636,6 @@ namespace TORTEZA.E01Reader
             {
                 LogFile.Error(Ex.Message);
                 LogFile.Error(Ex.StackTrace);
-            }
-            finally
-            {
             }
         }
 
@@ -1716,7 +1713,7 @@ namespace TORTEZA.E01Reader
             return intReadDataSize;
         }
 
-        #region Not Implemented yet
+        #region Root Files and Stream
 
         public void GetRootDirectoryFiles()
         {
@@ -1802,7 +1799,7 @@ namespace TORTEZA.E01Reader
             }
         }
 
-        #endregion Not Implemented yet
+        #endregion Root Files and Stream
 
         #endregion Interface Methods
 
@@ -2007,7 +2004,7 @@ namespace TORTEZA.E01Reader
                             byte[] labelBytes = new byte[72];
                             Array.Copy(dataBuffer, index, labelBytes, 0, 72);
                             // The name is UTF-16LE; trailing NUL padding is removed.
-                            objPartition.PartitionLabel = UTF8Encoding.Unicode.GetString(labelBytes);
+                            objPartition.PartitionLabel = Encoding.Unicode.GetString(labelBytes);
                             objPartition.PartitionLabel = objPartition.PartitionLabel.Replace("\0", string.Empty);
 
                             if (lstPartitionInfo == null)
@@ -2338,7 +2335,7 @@ namespace TORTEZA.E01Reader
 
                     // Database rows are raised again with no insert, because the scan already set
                     // the stop flag.
-                    RaiseFileFoundFoundEvent(objFile);
+                    RaiseFileFoundEvent(objFile);
 
                 }
 
@@ -2360,7 +2357,7 @@ namespace TORTEZA.E01Reader
 
         #endregion FolderFiles
 
-        internal void RaiseFileFoundFoundEvent(SysFile p_objSysFile)
+        internal void RaiseFileFoundEvent(SysFile p_objSysFile)
         {
             if (eFileFound != null)
             {
