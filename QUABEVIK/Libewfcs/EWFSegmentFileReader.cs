@@ -27,26 +27,19 @@ namespace QUABEVIK.Libewfcs
             byte[] bytes,
             int offset)
         {
-            try
+            Stream stream = ewfSegmentStreamProvider.GetStream(segmentName);
+            stream.Seek(segmentFileOffset, SeekOrigin.Begin);
+            int read = stream.Read(bytes, offset, imageReadSize);
+            if (read != imageReadSize)
             {
-                Stream stream = ewfSegmentStreamProvider.GetStream(segmentName);
-                stream.Seek(segmentFileOffset, SeekOrigin.Begin);
-                int read = stream.Read(bytes, offset, imageReadSize);
-                if (read != imageReadSize)
-                {
-                    throw new EWFIOException("Segment File EOF read error: expected " + imageReadSize + " bytes but read "
-                        + read + " bytes",
-                        segmentName,
-                        segmentFileOffset,
-                        bytes,
-                        offset,
-                        read);
+                throw new EWFIOException("Segment File EOF read error: expected " + imageReadSize + " bytes but read "
+                    + read + " bytes",
+                    segmentName,
+                    segmentFileOffset,
+                    bytes,
+                    offset,
+                    read);
 
-                }
-            }
-            catch (Exception exception)
-            {
-                throw exception;
             }
         }
 

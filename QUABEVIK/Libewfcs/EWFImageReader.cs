@@ -56,12 +56,12 @@ namespace QUABEVIK.Libewfcs
         public int ReadImageBytes(long imageAddress, byte[] buffer, int offset, int count)
         {
             int numBytesRead = 0;
-            int firstChunkOffset = (int)(imageAddress % (long)ChunkSize);
+            int firstChunkOffset = (int)(imageAddress % ChunkSize);
             int len;
             // 1. Get first chunk bytes, if we have to start in the middle
             if (firstChunkOffset != 0)
             {
-                int chunkNumber = (int)(imageAddress / (long)ChunkSize);
+                int chunkNumber = (int)(imageAddress / ChunkSize);
                 int chunkLength = ewfChunkReader.ReadChunk(chunkNumber, tempBytes, 0);
 
                 len = chunkLength - firstChunkOffset;
@@ -73,7 +73,7 @@ namespace QUABEVIK.Libewfcs
             // 2. iterate over full chunks
             while ((numBytesRead < count) && (imageAddress + numBytesRead < ImageSize))
             {
-                int chunkNumber = (int)((imageAddress + numBytesRead) / (long)ChunkSize);
+                int chunkNumber = (int)((imageAddress + numBytesRead) / ChunkSize);
 
                 // 2.2 Must adjust expected length when remaining(count-numBytes)
                 // bytes are less than chunkLength
