@@ -1,11 +1,7 @@
-using System.Runtime.CompilerServices;
-
 namespace EXFATReader
 {
 	class Common
 	{
-		[MethodImpl(MethodImplOptions.NoInlining)]
-
 		public Common()
 		{
 		}
@@ -15,8 +11,6 @@ namespace EXFATReader
 		/// </summary>
 		public static bool IsExFATRootDirectoryStartClusterSet ;
 		public static long ExFATRootDirectoryStartCluster ;
-
-		[MethodImpl(MethodImplOptions.NoInlining)]
 
 		static Common()
 		{

@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.CompilerServices;
 using log4net;
 
 namespace TORTEZA.EXFATReader
@@ -13,16 +12,12 @@ namespace TORTEZA.EXFATReader
 		private static log4net.ILog m_objLogFile;
 		private static EXFATHelper m_objHelper;
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
-
 		private EXFATHelper()
 		{
 			// The logger field is static, so every instance writes through the logger fetched here
 			// under this name.
 			m_objLogFile = LogManager.GetLogger("FAT16 Reader");
 		}
-
-		[MethodImpl(MethodImplOptions.NoInlining)]
 
 		internal static EXFATHelper GetInstance()
 		{
@@ -33,8 +28,6 @@ namespace TORTEZA.EXFATReader
 			return m_objHelper;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
-
 		internal void LogError(System.Exception ex)
 		{
 			// Message and stack trace go out as two separate error records, so they can be split
@@ -42,8 +35,6 @@ namespace TORTEZA.EXFATReader
 			m_objLogFile.Error(ex.Message);
 			m_objLogFile.Error(ex.StackTrace);
 		}
-
-		[MethodImpl(MethodImplOptions.NoInlining)]
 
 		internal void LogDebug(string p_strMessage)
 		{

@@ -9,16 +9,6 @@ using PrinoVex.Storage.Core;
 using TORTEZA.FileSystemItems;
 using TORTEZA.FileSystemReader;
 
-// Type aliases for added clarity
-using DelFileFound = TORTEZA.FileSystemReader.DelFileFound;
-using DelFolderFound = TORTEZA.FileSystemReader.DelFolderFound;
-using SysFile = TORTEZA.FileSystemItems.SysFile;
-using SysFolder = TORTEZA.FileSystemItems.SysFolder;
-using FileID = TORTEZA.FileSystemItems.FileID;
-using FolderID = TORTEZA.FileSystemItems.FolderID;
-using DataRunAttribute = TORTEZA.FileSystemItems.DataRunAttribute;
-using DelGetBuffer = TORTEZA.FileSystemReader.DelGetBuffer;
-
 namespace TORTEZA.EXFATReader
 {
     [Serializable]
@@ -528,7 +518,6 @@ namespace TORTEZA.EXFATReader
                         FolderToSubObjectsMap[objFolder.ParentFolderID] = objList;
                     }
 
-                    objList = null;
                     objList = new List<object>();
 
                     if (!FolderToSubObjectsMap.ContainsKey(objFolder.FolderID.FolderNodeNumber))
@@ -575,7 +564,6 @@ namespace TORTEZA.EXFATReader
                     {
                         if (FolderToSubObjectsMap.ContainsKey(objSysFile.ParentFolderIDs[indx].FolderNodeNumber))
                         {
-                            p_objList = null;
                             p_objList = FolderToSubObjectsMap[objSysFile.ParentFolderIDs[indx].FolderNodeNumber];
                             p_objList.Add(objSysFile);
                             FolderToSubObjectsMap[objSysFile.ParentFolderIDs[indx].FolderNodeNumber] = p_objList;
@@ -591,23 +579,22 @@ namespace TORTEZA.EXFATReader
             else if (p_objGenericFileObj.GetType() == typeof(EDBFile))
             {
                 objEDBFile = (EDBFile)p_objGenericFileObj;
-                if (FileIDToFileObjMap.ContainsKey(((SysFile)objEDBFile).FileID.FileNodeNumber.ToString()) == false)
-                    FileIDToFileObjMap.Add(((SysFile)objEDBFile).FileID.FileNodeNumber.ToString(), objEDBFile);
-                if (((SysFile)objEDBFile).ParentFolderIDs != null)
+                if (FileIDToFileObjMap.ContainsKey(objEDBFile.FileID.FileNodeNumber.ToString()) == false)
+                    FileIDToFileObjMap.Add(objEDBFile.FileID.FileNodeNumber.ToString(), objEDBFile);
+                if (objEDBFile.ParentFolderIDs != null)
                 {
-                    for (int i = 0; i < ((SysFile)objEDBFile).ParentFolderIDs.Count; i++)
+                    for (int i = 0; i < objEDBFile.ParentFolderIDs.Count; i++)
                     {
-                        if (FolderToSubObjectsMap.ContainsKey(((SysFile)objEDBFile).ParentFolderIDs[i].FolderNodeNumber))
+                        if (FolderToSubObjectsMap.ContainsKey(objEDBFile.ParentFolderIDs[i].FolderNodeNumber))
                         {
-                            p_objList = null;
-                            p_objList = FolderToSubObjectsMap[((SysFile)objEDBFile).ParentFolderIDs[i].FolderNodeNumber];
+                            p_objList = FolderToSubObjectsMap[objEDBFile.ParentFolderIDs[i].FolderNodeNumber];
                             p_objList.Add(objEDBFile);
-                            FolderToSubObjectsMap[((SysFile)objEDBFile).ParentFolderIDs[i].FolderNodeNumber] = p_objList;
+                            FolderToSubObjectsMap[objEDBFile.ParentFolderIDs[i].FolderNodeNumber] = p_objList;
                         }
                         else
                         {
                             p_objList.Add(objEDBFile);
-                            FolderToSubObjectsMap.Add(((SysFile)objEDBFile).ParentFolderIDs[i].FolderNodeNumber, p_objList);
+                            FolderToSubObjectsMap.Add(objEDBFile.ParentFolderIDs[i].FolderNodeNumber, p_objList);
                         }
                     }
                 }
@@ -714,7 +701,7 @@ namespace TORTEZA.EXFATReader
             objSysFolder.Name = "Partition";
             objSysFolder.FolderPath = @"\" + PartitionName + @"\" + objSysFolder.Name + @"(exFAT)";
             objSysFolder.FolderType = SysFolderType.RootFolder;
-            FolderID objFolderID = new FolderID(ReaderID, this.m_objAppVar.m_objPartition.PartitionID.PartitionIdOrOffset.ToString(), (0).ToString());
+            FolderID objFolderID = new FolderID(ReaderID, this.m_objAppVar.m_objPartition.PartitionID.PartitionIdOrOffset.ToString(), "0");
             objFolderID.FolderNodeNumber = exFATReader.RootFolderNodeNumberInexFAT;
             objSysFolder.FolderID = objFolderID;
             objSysFolder.ParentFolderID = exFATReader.RootFolderNodeNumberInexFAT;
@@ -730,7 +717,7 @@ namespace TORTEZA.EXFATReader
             objSysFolder.Name = "Orphan-Folder";
             objSysFolder.FolderPath = @"\" + PartitionName + @"\" + objSysFolder.Name;
             objSysFolder.FolderType = SysFolderType.RootFolder;
-            FolderID objFolderID = new FolderID(ReaderID, this.m_objAppVar.m_objPartition.PartitionID.PartitionIdOrOffset.ToString(), (12345).ToString());
+            FolderID objFolderID = new FolderID(ReaderID, this.m_objAppVar.m_objPartition.PartitionID.PartitionIdOrOffset.ToString(), "12345");
             objFolderID.FolderNodeNumber = 12345;
             objSysFolder.FolderID = objFolderID;
             objSysFolder.ParentFolderID = exFATReader.RootFolderNodeNumberInexFAT;
@@ -1366,7 +1353,7 @@ namespace TORTEZA.EXFATReader
                 if(_allPendingFolderClusters != null)
                     _allPendingFolderClusters.Clear();
 				
-                blnResult = TraverseRemainingBlock_Improved();
+                blnResult = TraverseRemainingBlock();
             }
             return blnResult;
         }
@@ -1941,7 +1928,7 @@ namespace TORTEZA.EXFATReader
             return blnResult;
         }
 
-        private bool TraverseRemainingBlock_Improved()
+        private bool TraverseRemainingBlock()
         {
             bool blnResult = false;
 

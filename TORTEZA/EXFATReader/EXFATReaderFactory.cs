@@ -1,5 +1,4 @@
 using TORTEZA.FileSystemReader;
-using System.Runtime.CompilerServices;
 using TORTEZA.FileSystemItems;
 
 namespace TORTEZA.EXFATReader
@@ -11,14 +10,9 @@ namespace TORTEZA.EXFATReader
     internal class EXFATReaderFactory : IFileSystemReaderFactory
     {
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override IFileSystemReader CreateInstance(FileSystemReaderParams p_objFileSystemReaderParams)
 		{
-			IFileSystemReader objFileSystemReader = null;
-			exFATReader objEXFATReader = null;
-			objEXFATReader = new exFATReader(p_objFileSystemReaderParams);
-			objFileSystemReader = objEXFATReader;
-			return objFileSystemReader;
+			return new exFATReader(p_objFileSystemReaderParams);
 		}
 
 	}

@@ -1,6 +1,5 @@
 using TORTEZA.FileSystemItems;
 using System.Collections.Generic;
-using System.Runtime.CompilerServices;
 using System;
 
 namespace TORTEZA.EXFATReader
@@ -47,8 +46,6 @@ namespace TORTEZA.EXFATReader
 		/// </summary>
 		internal bool m_blStopScan;
 		internal PartitionInfo m_objPartition;
-
-		[MethodImpl(MethodImplOptions.NoInlining)]
 
 		public EXFATAppVariables()
 		{

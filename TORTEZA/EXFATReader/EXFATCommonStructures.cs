@@ -1,12 +1,9 @@
 using System.Runtime.InteropServices;
-using System.Runtime.CompilerServices;
 
 namespace TORTEZA.EXFATReader
 {
 	class EXFATCommonStructures
 	{
-		[MethodImpl(MethodImplOptions.NoInlining)]
-
 		public EXFATCommonStructures()
 		{
 		}
@@ -25,8 +22,6 @@ namespace TORTEZA.EXFATReader
 			public uint m_uiClusterNo;
 			public long m_lStartOffsetInBytes;
 			public bool m_bisDeleted;
-
-			[MethodImpl(MethodImplOptions.NoInlining)]
 
 			public DirectoryEntry()
 			{
@@ -51,18 +46,14 @@ namespace TORTEZA.EXFATReader
 
 			#region Properties
 
-			[MethodImpl(MethodImplOptions.NoInlining)]
-
 			public EXFATFolderID()
 			{
 			}
 
 			public int ClusterNo
 			{
-				[MethodImpl(MethodImplOptions.NoInlining)]
 				get { return m_intClusterNo; }
 
-				[MethodImpl(MethodImplOptions.NoInlining)]
 				set { m_intClusterNo = value; }
 			}
 
