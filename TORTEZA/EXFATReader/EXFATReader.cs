@@ -1026,7 +1026,7 @@ namespace TORTEZA.EXFATReader
 
         private bool AddFolder(SysFolder folder, ref Dictionary<long, Dictionary<long, object>> allFolders)
         {
-            bool flag = false;
+            bool blnResult = false;
             if (folder != null)
             {
                 if (allFolders == null)
@@ -1036,8 +1036,8 @@ namespace TORTEZA.EXFATReader
                     folder.Name = "Partition(exFAT)";
                 try
                 {
-                    object ojectFolder = folder;
-                    this.SetPath(ref ojectFolder);
+                    object objGenericFolder = folder;
+                    this.SetPath(ref objGenericFolder);
                 }
                 catch (Exception)
                 {
@@ -1057,14 +1057,14 @@ namespace TORTEZA.EXFATReader
                     allFolders[folder.FolderID.FolderNodeNumber] = new Dictionary<long, object>();
 
                 allFolders[folder.FolderID.FolderNodeNumber].Add(folder.FolderID.FolderNodeNumber, folder);
-                flag = true;
+                blnResult = true;
             }
-            return flag;
+            return blnResult;
         }
 
         private bool AddFile(SysFile file, ref HashSet<long> allFiles)
         {
-            bool flag = false;
+            bool blnResult = false;
             if (file != null)
             {
                 if (allFiles == null)
@@ -1075,8 +1075,8 @@ namespace TORTEZA.EXFATReader
 
                 try
                 {
-                    object ojectFile = file;
-                    this.SetPath(ref ojectFile);
+                    object objGenericFile = file;
+                    this.SetPath(ref objGenericFile);
                 }
                 catch (Exception)
                 {
@@ -1097,14 +1097,14 @@ namespace TORTEZA.EXFATReader
                 _allFolders[file.FileID.ParentFolderID.FolderNodeNumber].Add(file.FileID.FileNodeNumber, file);
 
                 _allFiles.Add(file.FileID.FileNodeNumber);
-                flag = true;
+                blnResult = true;
             }
-            return flag;
+            return blnResult;
         }
 
         private bool AddFolderToPendingState(SysFolder currentFolder, uint clusterNumber)
         {
-            bool flag = true;
+            bool blnResult = true;
             try
             {
                 if (this._allPendingFolders == null)
@@ -1119,7 +1119,7 @@ namespace TORTEZA.EXFATReader
                 LoggerInstance.Error(ex);
                 LoggerInstance.Error(currentFolder.Name);
             }
-            return flag;
+            return blnResult;
         }
 
         private bool ReadRootDirectory()
@@ -1145,52 +1145,52 @@ namespace TORTEZA.EXFATReader
         {
             bool blnResult = true;
             SysFolder objSysFolder = null;
-            long lng = -1;
+            long lngFolderNodeNumber = -1;
             uint uintClusterNumber = 0;
 
             int intI = 1;
             int intNoOfFolders = 1;
             if (pendingFolders != null && pendingFolders.Count > 0)
                 intNoOfFolders = pendingFolders.Count + 1;
-            int uintPercentage = 0;
+            int intPercentage = 0;
 
             while (pendingFolders != null && pendingFolders.Count > 0)
             {
                 if (_isStopScan)
                     break;
                 intI++;
-                uintPercentage = (int)((intI * 100D) / intNoOfFolders);
+                intPercentage = (int)((intI * 100D) / intNoOfFolders);
                 if (eUpdatePercent != null)
                 {
-                    if (uintPercentage >= 0 && uintPercentage <= 100)
+                    if (intPercentage >= 0 && intPercentage <= 100)
                     {
-                        if (uintPercentage == 100)
-                            uintPercentage = 90;
-                        eUpdatePercent(uintPercentage);
+                        if (intPercentage == 100)
+                            intPercentage = 90;
+                        eUpdatePercent(intPercentage);
                     }
                 }
 
-                lng = pendingFolders.Keys.ElementAt(pendingFolders.Keys.Count - 1);
+                lngFolderNodeNumber = pendingFolders.Keys.ElementAt(pendingFolders.Keys.Count - 1);
 
-                if (pendingFolders.ContainsKey(lng))
+                if (pendingFolders.ContainsKey(lngFolderNodeNumber))
                 {
-                    objSysFolder = pendingFolders[lng];
+                    objSysFolder = pendingFolders[lngFolderNodeNumber];
                     blnResult = pendingFolders.Remove(objSysFolder.FolderID.FolderNodeNumber);
                 }
 
-                if (pendingFoldersCluster != null && pendingFoldersCluster.Count > 0 && pendingFoldersCluster.ContainsKey(lng))
+                if (pendingFoldersCluster != null && pendingFoldersCluster.Count > 0 && pendingFoldersCluster.ContainsKey(lngFolderNodeNumber))
                 {
-                    uintClusterNumber = pendingFoldersCluster[lng];
-                    blnResult = pendingFoldersCluster.Remove(lng);
+                    uintClusterNumber = pendingFoldersCluster[lngFolderNodeNumber];
+                    blnResult = pendingFoldersCluster.Remove(lngFolderNodeNumber);
                 }
 
                 if (IsClusterChainEnd(uintClusterNumber) == false)
                 {
                     if (_allProcessedFolderNodeNumbers == null)
                         _allProcessedFolderNodeNumbers = new List<long>();
-                    if (_allProcessedFolderNodeNumbers.Contains(lng) == false)
+                    if (_allProcessedFolderNodeNumbers.Contains(lngFolderNodeNumber) == false)
                     {
-                        _allProcessedFolderNodeNumbers.Add(lng);
+                        _allProcessedFolderNodeNumbers.Add(lngFolderNodeNumber);
                         long lngDiskOffset = -1;
                         blnResult = GetDiskOffsetFrom(_volumeBootRecord, uintClusterNumber, out lngDiskOffset);
                         if (blnResult)
@@ -1203,7 +1203,7 @@ namespace TORTEZA.EXFATReader
                                 lngLength = this.BytesPerCluster;
                             if (eGetBufferEvent != null)
                                 intReadBytes = eGetBufferEvent(out data, lngDiskOffset, lngLength);
-                            blnResult = ReadAllEntries(ref data, lng, uintClusterNumber, objSysFolder.Deleted);
+                            blnResult = ReadAllEntries(ref data, lngFolderNodeNumber, uintClusterNumber, objSysFolder.Deleted);
                         }
                     }
                 }
@@ -1227,7 +1227,7 @@ namespace TORTEZA.EXFATReader
                 string name = previousName;
                 // A set begun in the previous cluster goes on here: its file entry, and its stream
                 // extension once the name length is known.
-                Byte flag = (Byte)(currentFile == null ? 0 : (nameLength > 0 ? 3 : 1));
+                Byte btEntriesRead = (Byte)(currentFile == null ? 0 : (nameLength > 0 ? 3 : 1));
 
                 while (intI + 32 <= buffer.Length)
                 {
@@ -1237,17 +1237,17 @@ namespace TORTEZA.EXFATReader
                     #region ValidationMayFail
                     if (buffer[intI] == 0x85)
                     {
-                        flag |= 1;
+                        btEntriesRead |= 1;
                         InitializeFileDirectoryEntry(buffer, intI, parentNodeNumber, ref currentFile, isDeleted, currentClusterNumber);
                     }
                     else if (buffer[intI] == 0x05)
                     {
-                        flag |= 1;
+                        btEntriesRead |= 1;
                         InitializeFileDirectoryEntry(buffer, intI, parentNodeNumber, ref currentFile, true, currentClusterNumber);
                     }
                     else if (buffer[intI] == 0xC0 || buffer[intI] == 0x40)
                     {
-                        flag |= 2;
+                        btEntriesRead |= 2;
                         InitializeStreamExtensionDirectory(buffer, intI, out nameLength, out clusterAddressOfFirstDataBlock, out dataLength, true);
                         // Bit 1 of the flags is NoFatChain: the clusters follow each other and the FAT holds nothing for them.
                         bool blnNoFatChain = (buffer[intI + 1] & 0x02) == 0x02;
@@ -1263,11 +1263,11 @@ namespace TORTEZA.EXFATReader
                         _partialName = name;
                         // The set ends with the name entry that completes the name.
                         if (nameLength > 0 && name.Length >= nameLength)
-                            flag |= 4;
+                            btEntriesRead |= 4;
                     }
                     #endregion
                     #region ValidationMustSucceed
-                    if ((flag & 7) == 7)
+                    if ((btEntriesRead & 7) == 7)
                     {
                         if (currentFile != null)
                         {
@@ -1303,11 +1303,11 @@ namespace TORTEZA.EXFATReader
                         clusterAddressOfFirstDataBlock = 0;
                         dataLength = 0;
                         name = "";
-                        flag = 0;
+                        btEntriesRead = 0;
                     }
                     #endregion
 
-                    if (buffer[intI] == 0 && flag == 0)
+                    if (buffer[intI] == 0 && btEntriesRead == 0)
                     {
                         break;
                     }
@@ -1738,7 +1738,7 @@ namespace TORTEZA.EXFATReader
                 long dataLength = previousDataLength;
                 string name = previousName;
                 // A set begun in the previous cluster goes on here, as in ReadAllEntries.
-                Byte flag = (Byte)(currentFile == null ? 0 : (nameLength > 0 ? 3 : 1));
+                Byte btEntriesRead = (Byte)(currentFile == null ? 0 : (nameLength > 0 ? 3 : 1));
 
                 while (intI + 32 <= buffer.Length)
                 {
@@ -1746,12 +1746,12 @@ namespace TORTEZA.EXFATReader
                         break;
                     if (buffer[intI] == 0x85)
                     {
-                        flag |= 1;
+                        btEntriesRead |= 1;
                         InitializeFileDirectoryEntry(buffer, intI, parentNodeNumber, ref currentFile, isDeleted, currentClusterNumber);
                     }
                     else if (buffer[intI] == 0x05)
                     {
-                        flag |= 1;
+                        btEntriesRead |= 1;
                         try
                         {
                             InitializeFileDirectoryEntry(buffer, intI, parentNodeNumber, ref currentFile, true, currentClusterNumber);
@@ -1763,7 +1763,7 @@ namespace TORTEZA.EXFATReader
                     }
                     else if (buffer[intI] == 0xC0 || buffer[intI] == 0x40)
                     {
-                        flag |= 2;
+                        btEntriesRead |= 2;
                         InitializeStreamExtensionDirectory(buffer, intI, out nameLength, out clusterAddressOfFirstDataBlock, out dataLength, true);
                         // A NoFatChain directory is read whole, as in ReadAllEntries.
                         if (currentFile is SysFolder && (buffer[intI + 1] & 0x02) == 0x02)
@@ -1777,9 +1777,9 @@ namespace TORTEZA.EXFATReader
                         _partialName = name;
                         // The set ends with the name entry that completes the name.
                         if (nameLength > 0 && name.Length >= nameLength)
-                            flag |= 4;
+                            btEntriesRead |= 4;
                     }
-                    if ((flag & 7) == 7)
+                    if ((btEntriesRead & 7) == 7)
                     {
                         if (currentFile != null)
                         {
@@ -1824,10 +1824,10 @@ namespace TORTEZA.EXFATReader
                         clusterAddressOfFirstDataBlock = 0;
                         dataLength = 0;
                         name = "";
-                        flag = 0;
+                        btEntriesRead = 0;
                     }
 
-                    if (buffer[intI] == 0 && flag == 0)
+                    if (buffer[intI] == 0 && btEntriesRead == 0)
                     {
                         break;
                     }
@@ -1860,14 +1860,14 @@ namespace TORTEZA.EXFATReader
         {
             bool blnResult = true;
             SysFolder objSysFolder = null;
-            long lng = -1;
+            long lngFolderNodeNumber = -1;
             uint uintClusterNumber = 0;
 
             int intI = 1;
             int intNoOfFolders = 1;
             if (pendingFolders != null && pendingFolders.Count > 0)
                 intNoOfFolders = pendingFolders.Count + 1;
-            int uintPercentage = 0;
+            int intPercentage = 0;
 
             while (pendingFolders != null && pendingFolders.Count > 0)
             {
@@ -1875,29 +1875,29 @@ namespace TORTEZA.EXFATReader
                     break;
 
                 intI++;
-                uintPercentage = (int)((intI * 100D) / intNoOfFolders);
+                intPercentage = (int)((intI * 100D) / intNoOfFolders);
 
-                lng = pendingFolders.Keys.ElementAt(0);
+                lngFolderNodeNumber = pendingFolders.Keys.ElementAt(0);
 
-                if (pendingFolders.ContainsKey(lng))
+                if (pendingFolders.ContainsKey(lngFolderNodeNumber))
                 {
-                    objSysFolder = pendingFolders[lng];
+                    objSysFolder = pendingFolders[lngFolderNodeNumber];
                     blnResult = pendingFolders.Remove(objSysFolder.FolderID.FolderNodeNumber);
                 }
 
-                if (pendingFoldersCluster != null && pendingFoldersCluster.Count > 0 && pendingFoldersCluster.ContainsKey(lng))
+                if (pendingFoldersCluster != null && pendingFoldersCluster.Count > 0 && pendingFoldersCluster.ContainsKey(lngFolderNodeNumber))
                 {
-                    uintClusterNumber = pendingFoldersCluster[lng];
-                    blnResult = pendingFoldersCluster.Remove(lng);
+                    uintClusterNumber = pendingFoldersCluster[lngFolderNodeNumber];
+                    blnResult = pendingFoldersCluster.Remove(lngFolderNodeNumber);
                 }
 
                 if (IsClusterChainEnd(uintClusterNumber) == false)
                 {
                     if (_allProcessedFolderNumbers == null)
                         _allProcessedFolderNumbers = new List<long>();
-                    if (_allProcessedFolderNumbers.Contains(lng) == false)
+                    if (_allProcessedFolderNumbers.Contains(lngFolderNodeNumber) == false)
                     {
-                        _allProcessedFolderNumbers.Add(lng);
+                        _allProcessedFolderNumbers.Add(lngFolderNodeNumber);
                         long lngDiskOffset = -1;
                         blnResult = GetDiskOffsetFrom(_volumeBootRecord, uintClusterNumber, out lngDiskOffset);
                         if (blnResult)
@@ -1918,7 +1918,7 @@ namespace TORTEZA.EXFATReader
                             for (long lngRead = 0; lngRead < lngLength; lngRead += this.BytesPerCluster)
                                 _allProcessedDiskOffsets.Add(lngDiskOffset - this.PartitionOffset + lngRead);
 
-                            blnResult = ReadAllEntriesFormattedScan(ref data, lng, uintClusterNumber, objSysFolder.Deleted);
+                            blnResult = ReadAllEntriesFormattedScan(ref data, lngFolderNodeNumber, uintClusterNumber, objSysFolder.Deleted);
                         }
                     }
                 }
@@ -2339,16 +2339,16 @@ namespace TORTEZA.EXFATReader
         /// </summary>
         private bool GetDiskOffsetFrom(exFATStructure.VolumeBootRecord? volumeBootRecord, UInt32 startClusterNumber, out long diskOffset)
         {
-            bool flag = false;
+            bool btEntriesRead = false;
             diskOffset = -1;
 
             if (volumeBootRecord != null)
             {
-                flag = GetClusterHeapOffsetInBytes(volumeBootRecord, out diskOffset);
-                if (flag)
+                btEntriesRead = GetClusterHeapOffsetInBytes(volumeBootRecord, out diskOffset);
+                if (btEntriesRead)
                     diskOffset += (this.m_objAppVar.m_objPartition.Offset + ((startClusterNumber - 2u) * this.BytesPerCluster));
             }
-            return flag;
+            return btEntriesRead;
         }
         #endregion
 
