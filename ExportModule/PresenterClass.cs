@@ -48,7 +48,6 @@ namespace ExportModule
         /// <summary>
         /// THis is a default cunstructor of Presenter class
         /// </summary>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public PresenterClass(ExportReport p_objExportReport)
         {
             // The class name is set before the try block so the catch can use it in its log
@@ -62,7 +61,7 @@ namespace ExportModule
                 m_objLogFile = LogManager.GetLogger("PresenterClass");
                 XmlConfigurator.Configure();
                 m_objExportReport = p_objExportReport;
-                m_ReportDataTable = new DataTable(); ;
+                m_ReportDataTable = new DataTable();
                 m_SuccessDataTable = new DataTable();
                 m_FailDataTable = new DataTable();
                 m_objDataTable = new DataTable();
@@ -102,12 +101,11 @@ namespace ExportModule
         /// <param name="p_sourcePath"></param>
         /// <param name="p_successCount"></param>
         /// <param name="p_Failcount"></param>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public void data(string p_sourcePath, int p_successCount, int p_Failcount, string p_destinationPath)
+        public void AddResult(string p_sourcePath, int p_successCount, int p_Failcount, string p_destinationPath)
         {
             // Called once per exported source. The first call builds the columns of all three
             // tables; each later call only adds rows.
-            string strFunctionName = "data";
+            string strFunctionName = "AddResult";
             try
             {
                 // Columns must exist before any NewRow call. Without this gate, later calls would
@@ -139,7 +137,6 @@ namespace ExportModule
         /// </summary>
         /// <param name="p_strSourcePath"></param>
         /// <param name="p_strDestinationPath"></param>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void CallForFailReportDataGrid(string p_strSourcePath, string p_strDestinationPath)
         {
             // Called for each Fail Count link. Every call empties the fail tables, so the list
@@ -168,7 +165,6 @@ namespace ExportModule
         /// This Method is called when export in csv button is clicked and call export in csv class
         /// to export data in CSV format.
         /// </summary>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void CSVExport()
         {
             // Saves the list the user is currently viewing. The Report grid is checked first, then
@@ -217,7 +213,6 @@ namespace ExportModule
         /// This method is called by CSV export 
         /// will get folder path where csv should be saved
         /// </summary>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void LoadCSVSaveFolderPath()
         {
             // Shows a folder picker and stores the chosen path in m_strFolderPath, or null when it
@@ -255,7 +250,6 @@ namespace ExportModule
         /// would add colommn to datatable object, so that further rowss could be added, which are 
         /// dispalyed on DataGridView
         /// </summary>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void AddColumnToDataTable()
         {
             // Schema of the path table: source, destination, and an int row index. The index
@@ -281,7 +275,6 @@ namespace ExportModule
         /// adds row to datatable, Which is later added to dataGridView for 
         /// success path
         /// </summary>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void AddRowsToDataGrid(string p_sourcePath, string p_destinationPath)
         {
             // The log label here names a different method, so log entries from this method show
@@ -311,7 +304,6 @@ namespace ExportModule
         /// this method would add columns and there dat to DataTable, which would later be 
         /// called by dataGridView object
         /// </summary>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void AddColumnTosysDataGridViewReport()
         {
             string strFunctionName = "AddColumnTosysDataGridViewReport";
@@ -341,7 +333,6 @@ namespace ExportModule
         /// this method would add columns and there dat to DataTable, which would later be 
         /// called by dataGridView object
         /// </summary>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void AddColumnTosysDataGridViewSuccess()
         {
             string strFunctionName = "AddColumnTosysDataGridViewSuccess";
@@ -369,7 +360,6 @@ namespace ExportModule
         /// this method would add columns and there dat to DataTable, which would later be 
         /// called by dataGridView object
         /// </summary>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void AddColumnTosysDataGridViewFail()
         {
             string strFunctionName = "AddColumnTosysDataGridViewFail";
@@ -396,7 +386,6 @@ namespace ExportModule
         /// add a source path, success count and fail count to the datatable object, 
         /// which would be displayed on dataGridView control
         /// </summary>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void AddRowsTosysDataGridViewReport(string p_sourcePath, int p_successCount, int p_FailCount)
         {
             // Appends one source's summary to the report grid and keeps a full copy for the CSV
@@ -438,11 +427,11 @@ namespace ExportModule
                         // The counts go through string parsing so they can be passed as the long
                         // argument of AddCellCheckingCnt. The value comes from an int column, so
                         // parsing succeeds.
-                        int lSuccessCnt = int.Parse(row[Common.ExtractReportCols.SUCCESS_CNT].ToString());
-                        AddCellCheckingCnt(row[Common.ExtractReportCols.SUCCESS_CNT], dataRow, lSuccessCnt);
+                        int intSuccessCnt = int.Parse(row[Common.ExtractReportCols.SUCCESS_CNT].ToString());
+                        AddCellCheckingCnt(row[Common.ExtractReportCols.SUCCESS_CNT], dataRow, intSuccessCnt);
 
-                        int lFailCnt = int.Parse(row[Common.ExtractReportCols.FAIL_CNT].ToString());
-                        AddCellCheckingCnt(row[Common.ExtractReportCols.FAIL_CNT], dataRow, lFailCnt);
+                        int intFailCnt = int.Parse(row[Common.ExtractReportCols.FAIL_CNT].ToString());
+                        AddCellCheckingCnt(row[Common.ExtractReportCols.FAIL_CNT], dataRow, intFailCnt);
 
                         // The grid is filled cell by cell instead of through DataSource binding,
                         // so it can mix link cells and text cells in one column.
@@ -466,7 +455,6 @@ namespace ExportModule
         /// <param name="p_RowData"></param>
         /// <param name="p_lItemCnt"></param>
         /// <returns></returns>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private bool AddCellCheckingCnt(object p_objValue, DataGridViewRow p_RowData, long p_lItemCnt)
         {
             // Returns true once a cell has been added and false if adding it threw. The callers
@@ -505,7 +493,6 @@ namespace ExportModule
         /// This method would fill the success dataGridView control with the 
         /// source path and destination path of every added file
         /// </summary>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void AddRowsTosysDataGridViewSuccess(int p_rowIndex)
         {
             // Rebuilds the whole success grid from every stored path row. The argument is not
@@ -563,7 +550,6 @@ namespace ExportModule
         /// this method would dispaly the source path and destination 
         /// path of the file on the dataGridView control
         /// </summary>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void AddRowsTosysDataGridViewFail(string p_strSourcePath, string p_strDestinationPath)
         {
             // Rows are added to the table and the grid is rebound. Unlike the report and success

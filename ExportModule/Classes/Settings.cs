@@ -48,7 +48,6 @@ namespace ExportModule.Classes
         /// </summary>
         /// <param name="keyName"></param>
         /// <returns>string</returns>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static string GetSettingValue(string keyName)
         {
             // Returns null when no settings were loaded, when the key is missing (its entry is
@@ -81,7 +80,6 @@ namespace ExportModule.Classes
         /// </summary>
         /// <param name="p_strSectName"></param>
         /// <returns></returns>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static bool encryptConfigSection(string p_strSectName)
         {
             // Returns false on any failure, such as a missing section or a read-only config file,
@@ -116,7 +114,6 @@ namespace ExportModule.Classes
         /// </summary>
         /// <param name="p_strSectName"></param>
         /// <returns>bool True or false</returns>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static bool decryptConfigSection(string p_strSectName)
         {
             // Decrypts only in memory. Save is never called, so the file on disk stays encrypted.
@@ -147,7 +144,6 @@ namespace ExportModule.Classes
         /// <param name="p_strSectName"></param>
         /// <param name="p_strExecutablePath"></param>
         /// <returns>bool True or false</returns>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static bool decryptConfigSection(string p_strSectName, string p_strExecutablePath)
         {
             try

@@ -11,7 +11,6 @@ namespace ExportModule.Classes
         /// <summary>
         /// Default Constructor for the ResourceMapper.
         /// </summary>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public ResourceMapper()
         {
         }

@@ -14,7 +14,6 @@ namespace ExportModule
         /// The main entry point for the application.
         /// </summary>
         [STAThread]
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         static void Main()
         {
             try

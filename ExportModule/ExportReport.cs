@@ -29,7 +29,7 @@ namespace ExportModule
             for (int i = 0; i + 3 < p_strArgs.Length; i += 4)
             {
                 m_lstResults.Add(new[] { p_strArgs[i], p_strArgs[i + 3] });
-                m_objPresenter.data(p_strArgs[i], int.Parse(p_strArgs[i + 1]), int.Parse(p_strArgs[i + 2]), p_strArgs[i + 3]);
+                m_objPresenter.AddResult(p_strArgs[i], int.Parse(p_strArgs[i + 1]), int.Parse(p_strArgs[i + 2]), p_strArgs[i + 3]);
             }
             ShowList(sysDataGridViewReport);
         }

@@ -18,38 +18,38 @@ namespace ExportModule
         public void CreateCSVfile(DataTable dtable, string strFilePath,Boolean append)
         {
             string l_strFuncName = "CreateCSVfile";
-            int temp = 0;
+            int intCopyNumber = 0;
             try
             {
                 m_objLogFile = LogManager.GetLogger("ExportInCsv");
                 string content = null;
                 
-                string strFilePath2 = Path.GetDirectoryName(strFilePath);
+                string strSavePath = Path.GetDirectoryName(strFilePath);
                 string fileName = Path.GetFileName(strFilePath);
-                while (System.IO.File.Exists(Path.Combine(strFilePath2, fileName)))
+                while (System.IO.File.Exists(Path.Combine(strSavePath, fileName)))
                 {
                     // Each retry rebuilds the name from the original path, so candidates are
                     // "name(0).ext", "name(1).ext" and so on, never "name(0)(1).ext".
                     fileName = Path.GetFileNameWithoutExtension(strFilePath);
                     var ext = Path.GetExtension(strFilePath);
-                    fileName = fileName + "(" + temp + ")" + ext;
-                    temp = temp + 1;
+                    fileName = fileName + "(" + intCopyNumber + ")" + ext;
+                    intCopyNumber = intCopyNumber + 1;
                 }
-                strFilePath2 = Path.Combine(strFilePath2, fileName);
+                strSavePath = Path.Combine(strSavePath, fileName);
                 // The loop only picks a name that does not exist yet, so append has no earlier
                 // content to add to here.
-                StreamWriter sw2 = new StreamWriter(strFilePath2, append);
+                StreamWriter swCsv = new StreamWriter(strSavePath, append);
                 int icolcount = dtable.Columns.Count;
                 for (int i = 0; i < icolcount; i++)
                 {
                     // A DataColumn writes as its ColumnName, giving the header line.
-                    sw2.Write(dtable.Columns[i]);
+                    swCsv.Write(dtable.Columns[i]);
                     if (i < icolcount - 1)
                     {
-                        sw2.Write(",");
+                        swCsv.Write(",");
                     }
                 }
-                sw2.Write(sw2.NewLine);
+                swCsv.Write(swCsv.NewLine);
                 foreach (DataRow drow in dtable.Rows)
                 {
                     for (int i = 0; i < icolcount; i++)
@@ -63,16 +63,16 @@ namespace ExportModule
                             // would shift every later column.
                             content = content.Replace(",", "_");
                            
-                            sw2.Write(content);
+                            swCsv.Write(content);
                         }
                         if (i < icolcount - 1)
                         {
-                            sw2.Write(",");
+                            swCsv.Write(",");
                         }
                     }
-                    sw2.Write(sw2.NewLine);
+                    swCsv.Write(swCsv.NewLine);
                 }
-                sw2.Close();
+                swCsv.Close();
             }
             catch (Exception ex)
             {
