@@ -92,7 +92,7 @@ namespace TORTEZA.FAT16Reader
             }
             set
             {
-                m_objAppVar.m_stScanFilter = (SCAN_FILTER)value;
+                m_objAppVar.m_stScanFilter = value;
             }
         }
 
@@ -512,18 +512,18 @@ namespace TORTEZA.FAT16Reader
                         if (!string.IsNullOrEmpty(item.strFileExtension))
                         {
                             var filter = item.strFileExtension.Split(',');
-                            var fil = new List<string>();
-                            foreach (var item1 in filter)
+                            var lstExtensions = new List<string>();
+                            foreach (var strPattern in filter)
                             {
-                                fil.Add(item1.ToUpper().TrimStart('*'));
+                                lstExtensions.Add(strPattern.ToUpper().TrimStart('*'));
                             }
                             try
                             {
                                 var ext = Path.GetExtension(objParam.m_objFile.Name);
                                 if (ext.ToUpper().StartsWith(".E"))
                                 {
-                                    var E = ext.ToUpper().Replace(".E", "");                                    
-                                    Int16 result = Convert.ToInt16(E);
+                                    var strSegmentNumber = ext.ToUpper().Replace(".E", "");                                    
+                                    Int16 result = Convert.ToInt16(strSegmentNumber);
 
                                     if (result > 0)
                                         m_objListFilename.Add(Path.GetFileNameWithoutExtension(objParam.m_objFile.Name));
@@ -542,34 +542,34 @@ namespace TORTEZA.FAT16Reader
                                 {
                                     int i = 1;
                                     var extension = Path.GetExtension(objParam.m_objFile.Name);
-                                    var filename1 = Path.GetFileNameWithoutExtension(objParam.m_objFile.Name);
+                                    var strBaseName = Path.GetFileNameWithoutExtension(objParam.m_objFile.Name);
 
-                                    while (File.Exists(objParam.m_strTmpStoragePath + Path.DirectorySeparatorChar + filename1 + i + extension))
+                                    while (File.Exists(objParam.m_strTmpStoragePath + Path.DirectorySeparatorChar + strBaseName + i + extension))
                                     { i++; }
-                                    strFilePath = objParam.m_strTmpStoragePath + Path.DirectorySeparatorChar + filename1 + i + extension;
+                                    strFilePath = objParam.m_strTmpStoragePath + Path.DirectorySeparatorChar + strBaseName + i + extension;
                                 }
                                 blnEFound = true;
                                 break;
                             }
 
-                            if (!string.IsNullOrEmpty(strExt) && fil != null && fil.Contains(strExt.ToUpper()) && item.Ftype == FileType.File)
+                            if (!string.IsNullOrEmpty(strExt) && lstExtensions != null && lstExtensions.Contains(strExt.ToUpper()) && item.Ftype == FileType.File)
                             {
                                 strFilePath = objParam.m_strTmpStoragePath + Path.DirectorySeparatorChar + objParam.m_objFile.Name;
                                 if (File.Exists(strFilePath))
                                 {
                                     int i = 1;
                                     var extension = Path.GetExtension(objParam.m_objFile.Name);
-                                    var filename2 = Path.GetFileNameWithoutExtension(objParam.m_objFile.Name);
+                                    var strBaseName = Path.GetFileNameWithoutExtension(objParam.m_objFile.Name);
 
-                                    while (File.Exists(objParam.m_strTmpStoragePath + Path.DirectorySeparatorChar + filename2 + i + extension))
+                                    while (File.Exists(objParam.m_strTmpStoragePath + Path.DirectorySeparatorChar + strBaseName + i + extension))
                                     { i++; }
-                                    strFilePath = objParam.m_strTmpStoragePath + Path.DirectorySeparatorChar + filename2 + i + extension;
+                                    strFilePath = objParam.m_strTmpStoragePath + Path.DirectorySeparatorChar + strBaseName + i + extension;
                                 }
                                 blnEFound = true;
                                 break;
                             }
 
-                            if (!string.IsNullOrEmpty(strExt) && fil != null && fil.Contains(strExt.ToUpper()) && item.Ftype == FileType.Evidence)
+                            if (!string.IsNullOrEmpty(strExt) && lstExtensions != null && lstExtensions.Contains(strExt.ToUpper()) && item.Ftype == FileType.Evidence)
                             {
 
                                 string spath = item.strReaderName.Replace('/', '_');
@@ -585,11 +585,11 @@ namespace TORTEZA.FAT16Reader
                                 {
                                     int i = 1;
                                     var extension = Path.GetExtension(objParam.m_objFile.Name);
-                                    var filename3 = Path.GetFileNameWithoutExtension(objParam.m_objFile.Name);
+                                    var strBaseName = Path.GetFileNameWithoutExtension(objParam.m_objFile.Name);
 
-                                    while (File.Exists(folderpath + Path.DirectorySeparatorChar + filename3 + i + extension))
+                                    while (File.Exists(folderpath + Path.DirectorySeparatorChar + strBaseName + i + extension))
                                     { i++; }
-                                    strFilePath = folderpath + Path.DirectorySeparatorChar + filename3 + i + extension;
+                                    strFilePath = folderpath + Path.DirectorySeparatorChar + strBaseName + i + extension;
                                 }
                                 blnEFound = true;
                                 break;
@@ -706,10 +706,6 @@ namespace TORTEZA.FAT16Reader
             catch (Exception ex)
             {
                 m_objHelper.LogError(ex);
-            }
-            finally
-            {
-
             }
             return blnSuccess;
         }
@@ -918,7 +914,6 @@ namespace TORTEZA.FAT16Reader
                     {
                         if (FolderToSubObjectsMap.ContainsKey(objFile.ParentFolderIDs[intIndex].FolderNodeNumber))
                         {
-                            p_objList = null; //clear the reference for reuse
                             p_objList = FolderToSubObjectsMap[objFile.ParentFolderIDs[intIndex].FolderNodeNumber];
                             p_objList.Add(objFile);
                             FolderToSubObjectsMap[objFile.ParentFolderIDs[intIndex].FolderNodeNumber] = p_objList;
@@ -934,24 +929,23 @@ namespace TORTEZA.FAT16Reader
             else if (p_objGenericFileObj.GetType() == typeof(EDBFile))
             {
                 objEdbFile = (EDBFile)p_objGenericFileObj;
-                if (!(FileIDToFileObjMap.ContainsKey(((SysFile)objEdbFile).FileID.FileNodeNumber.ToString())))
-                    FileIDToFileObjMap.Add(((SysFile)objEdbFile).FileID.FileNodeNumber.ToString(), objEdbFile);
+                if (!(FileIDToFileObjMap.ContainsKey(objEdbFile.FileID.FileNodeNumber.ToString())))
+                    FileIDToFileObjMap.Add(objEdbFile.FileID.FileNodeNumber.ToString(), objEdbFile);
 
-                if (((SysFile)objEdbFile).ParentFolderIDs != null)
+                if (objEdbFile.ParentFolderIDs != null)
                 {
-                    for (int intIndex = 0; intIndex < ((SysFile)objEdbFile).ParentFolderIDs.Count; intIndex++)
+                    for (int intIndex = 0; intIndex < objEdbFile.ParentFolderIDs.Count; intIndex++)
                     {
-                        if (FolderToSubObjectsMap.ContainsKey(((SysFile)objEdbFile).ParentFolderIDs[intIndex].FolderNodeNumber))
+                        if (FolderToSubObjectsMap.ContainsKey(objEdbFile.ParentFolderIDs[intIndex].FolderNodeNumber))
                         {
-                            p_objList = null; //clear the reference for reuse
-                            p_objList = FolderToSubObjectsMap[((SysFile)objEdbFile).ParentFolderIDs[intIndex].FolderNodeNumber];
+                            p_objList = FolderToSubObjectsMap[objEdbFile.ParentFolderIDs[intIndex].FolderNodeNumber];
                             p_objList.Add(objEdbFile);
-                            FolderToSubObjectsMap[((SysFile)objEdbFile).ParentFolderIDs[intIndex].FolderNodeNumber] = p_objList;
+                            FolderToSubObjectsMap[objEdbFile.ParentFolderIDs[intIndex].FolderNodeNumber] = p_objList;
                         }
                         else
                         {
                             p_objList.Add(objEdbFile);
-                            FolderToSubObjectsMap.Add(((SysFile)objEdbFile).ParentFolderIDs[intIndex].FolderNodeNumber, p_objList);
+                            FolderToSubObjectsMap.Add(objEdbFile.ParentFolderIDs[intIndex].FolderNodeNumber, p_objList);
                         }
                     }
                 }
@@ -2693,13 +2687,13 @@ namespace TORTEZA.FAT16Reader
         /// file name etc.
         /// </summary>
         /// <param name="p_objFile">SysFile</param>
-        /// <param name="p_objShrotFileEntry">FAT16CommonStructures.FATShortEntry</param>
+        /// <param name="p_objShortFileEntry">FAT16CommonStructures.FATShortEntry</param>
         /// <param name="p_lngOffsetForRootDirectory"> offset for RootDirectory</param>
         /// <param name="p_lngOffset">lngOffset</param>
         /// <param name="p_strFileName">Name of the file to be read from this offset</param>
         /// <param name="p_intParentClusterNo">parent cluster number</param>
         /// <returns>bool, true if sucessfully calculated file information</returns>
-        private bool CalculateFileInfo(out SysFile p_objFile, FAT16CommonStructures.FATShortEntry p_objShrotFileEntry, long p_lngOffsetForRootDirectory, long p_lngOffset, string p_strFileName, int p_intParentClusterNo)
+        private bool CalculateFileInfo(out SysFile p_objFile, FAT16CommonStructures.FATShortEntry p_objShortFileEntry, long p_lngOffsetForRootDirectory, long p_lngOffset, string p_strFileName, int p_intParentClusterNo)
         {
             UInt32 uintClusterNumber = 0;
             FileID objFileID = null;
@@ -2721,16 +2715,16 @@ namespace TORTEZA.FAT16Reader
                 //file id for actual file
                 p_objFile = new SysFile();
                 objFileID = new FileID();
-                p_objFile.Attributes = (int)p_objShrotFileEntry.FileAttributes;
+                p_objFile.Attributes = (int)p_objShortFileEntry.FileAttributes;
 
-                if (p_objShrotFileEntry.HighBit[0] != 0 || p_objShrotFileEntry.HighBit[1] != 0)
+                if (p_objShortFileEntry.HighBit[0] != 0 || p_objShortFileEntry.HighBit[1] != 0)
                 {
                     //Append the low part and the high part of the cluster no and make it one.
-                    uintClusterNumber = AddHigherByteToStartCluster(p_objShrotFileEntry.HighBit, p_objShrotFileEntry.Location);
+                    uintClusterNumber = AddHigherByteToStartCluster(p_objShortFileEntry.HighBit, p_objShortFileEntry.Location);
                 }
                 else
                 {
-                    uintClusterNumber = Convert.ToUInt32(p_objShrotFileEntry.Location);
+                    uintClusterNumber = Convert.ToUInt32(p_objShortFileEntry.Location);
                 }
                 p_strFileName = RemoveInvalidChars(p_strFileName);
 
@@ -2748,21 +2742,21 @@ namespace TORTEZA.FAT16Reader
                 objFolderID.PartitionID = m_objAppVar.m_objPartition.PartitionID;
                 p_objFile.ParentFolderIDs.Add(objFolderID);
 
-                if (p_objShrotFileEntry.FileName[0] == 0xE5)
+                if (p_objShortFileEntry.FileName[0] == 0xE5)
                     p_objFile.Deleted = true;
                 else
                     p_objFile.Deleted = false;
 
                 //Extract File Name and its Proper Attributes.
                 p_objFile.Name = p_strFileName;
-                p_objFile.LastAccess = GetDateTime(p_objShrotFileEntry.LastAccessDate, 0);
-                p_objFile.Modified = GetDateTime(p_objShrotFileEntry.ModifyDate, p_objShrotFileEntry.ModifyTime);
-                p_objFile.Created = GetDateTime(p_objShrotFileEntry.CreateDate, p_objShrotFileEntry.CreateTime);
-                p_objFile.ActualSize = p_objShrotFileEntry.SizeOfFile;
-                if (p_objShrotFileEntry.SizeOfFile == 0)
-                    p_objFile.SizeOnDisk = p_objShrotFileEntry.SizeOfFile;
+                p_objFile.LastAccess = GetDateTime(p_objShortFileEntry.LastAccessDate, 0);
+                p_objFile.Modified = GetDateTime(p_objShortFileEntry.ModifyDate, p_objShortFileEntry.ModifyTime);
+                p_objFile.Created = GetDateTime(p_objShortFileEntry.CreateDate, p_objShortFileEntry.CreateTime);
+                p_objFile.ActualSize = p_objShortFileEntry.SizeOfFile;
+                if (p_objShortFileEntry.SizeOfFile == 0)
+                    p_objFile.SizeOnDisk = p_objShortFileEntry.SizeOfFile;
                 else
-                    p_objFile.SizeOnDisk = (p_objShrotFileEntry.SizeOfFile / BytesPerCluster) * BytesPerCluster + BytesPerCluster;
+                    p_objFile.SizeOnDisk = (p_objShortFileEntry.SizeOfFile / BytesPerCluster) * BytesPerCluster + BytesPerCluster;
 
                 if (p_objFile.Offsets == null)
                     p_objFile.Offsets = new List<long>();
@@ -2783,7 +2777,7 @@ namespace TORTEZA.FAT16Reader
                 else
                     p_objFile.Offsets.Add(lngTmpOffset);
 
-                while (lngFileSizeToProcess < p_objShrotFileEntry.SizeOfFile)
+                while (lngFileSizeToProcess < p_objShortFileEntry.SizeOfFile)
                 {                    
                     ulntempclusternumber = uintClusterNumber;
                     ulong tempValueFromFAT = CalculateNextClusterNumberFromFAT(ref uintClusterNumber);
@@ -2827,7 +2821,7 @@ namespace TORTEZA.FAT16Reader
                 }
 
                 // The last run ends with the file.
-                p_objFile.Sizes.Add(p_objShrotFileEntry.SizeOfFile - p_objFile.Sizes.Sum());
+                p_objFile.Sizes.Add(p_objShortFileEntry.SizeOfFile - p_objFile.Sizes.Sum());
 
                 p_objFile.FileID = objFileID;
                 p_objFile.FileID.ParentFolderID = objFolderID;
@@ -2869,7 +2863,7 @@ namespace TORTEZA.FAT16Reader
         /// What cluster * bytesPerCluster + RootDirOffset exceeds a cluster's offset by: the data
         /// area starts after the root area, with cluster 2.
         /// </summary>
-        public int GetAdjistingValue(int sectorsPerCluster, int bytesPerCluster)
+        public int GetAdjustingValue(int sectorsPerCluster, int bytesPerCluster)
         {
             return 2 * bytesPerCluster - RootDirSectors * BytesPerSector;
         }
@@ -2889,7 +2883,7 @@ namespace TORTEZA.FAT16Reader
         {
             if (p_lngClusterNo == 0)
                 return RootDirOffset;
-            return p_lngClusterNo * BytesPerCluster + RootDirOffset - GetAdjistingValue(SectorsPerCluster, BytesPerCluster);
+            return p_lngClusterNo * BytesPerCluster + RootDirOffset - GetAdjustingValue(SectorsPerCluster, BytesPerCluster);
         }
 
         /// <summary>
@@ -2897,14 +2891,14 @@ namespace TORTEZA.FAT16Reader
         /// file name etc.
         /// </summary>
         /// <param name="p_objFile">SysFile</param>
-        /// <param name="p_objShrotFileEntry">FAT16CommonStructures.FATShortEntry</param>
+        /// <param name="p_objShortFileEntry">FAT16CommonStructures.FATShortEntry</param>
         /// <param name="p_lngOffsetForRootDirectory"> offset for RootDirectory</param>
         /// <param name="p_lngOffset">lngOffset</param>
         /// <param name="p_strFileName">Name of the file to be read from this offset</param>
         /// <param name="p_intParentClusterNo">parent cluster number</param>
         /// <param name="p_lngParentId">Parent ID</param>
         /// <returns>bool, true if sucessfully calculated file information</returns>
-        private bool CalculateFileInfo(out SysFile p_objFile, FAT16CommonStructures.FATShortEntry p_objShrotFileEntry, long p_lngOffsetForRootDirectory, long p_lngOffset, string p_strFileName, int p_intParentClusterNo, long p_lngParentId)
+        private bool CalculateFileInfo(out SysFile p_objFile, FAT16CommonStructures.FATShortEntry p_objShortFileEntry, long p_lngOffsetForRootDirectory, long p_lngOffset, string p_strFileName, int p_intParentClusterNo, long p_lngParentId)
         {
             UInt32 uintClusterNumber = 0;
             FileID objFileID = null;
@@ -2926,16 +2920,16 @@ namespace TORTEZA.FAT16Reader
                 //file id for actual file
                 p_objFile = new SysFile();
                 objFileID = new FileID();
-                p_objFile.Attributes = (int)p_objShrotFileEntry.FileAttributes;
+                p_objFile.Attributes = (int)p_objShortFileEntry.FileAttributes;
 
-                if (p_objShrotFileEntry.HighBit[0] != 0 || p_objShrotFileEntry.HighBit[1] != 0)
+                if (p_objShortFileEntry.HighBit[0] != 0 || p_objShortFileEntry.HighBit[1] != 0)
                 {
                     //Append the low part and the high part of the cluster no and make it one.
-                    uintClusterNumber = AddHigherByteToStartCluster(p_objShrotFileEntry.HighBit, p_objShrotFileEntry.Location);
+                    uintClusterNumber = AddHigherByteToStartCluster(p_objShortFileEntry.HighBit, p_objShortFileEntry.Location);
                 }
                 else
                 {
-                    uintClusterNumber = Convert.ToUInt32(p_objShrotFileEntry.Location);
+                    uintClusterNumber = Convert.ToUInt32(p_objShortFileEntry.Location);
                 }
                 p_strFileName = RemoveInvalidChars(p_strFileName);
 
@@ -2954,21 +2948,21 @@ namespace TORTEZA.FAT16Reader
                 objFolderID.PartitionID = m_objAppVar.m_objPartition.PartitionID;
                 p_objFile.ParentFolderIDs.Add(objFolderID);
 
-                if (p_objShrotFileEntry.FileName[0] == 0xE5)
+                if (p_objShortFileEntry.FileName[0] == 0xE5)
                     p_objFile.Deleted = true;
                 else
                     p_objFile.Deleted = false;
 
                 //Extract File Name and its Proper Attributes.
                 p_objFile.Name = p_strFileName;
-                p_objFile.LastAccess = GetDateTime(p_objShrotFileEntry.LastAccessDate, 0);
-                p_objFile.Modified = GetDateTime(p_objShrotFileEntry.ModifyDate, p_objShrotFileEntry.ModifyTime);
-                p_objFile.Created = GetDateTime(p_objShrotFileEntry.CreateDate, p_objShrotFileEntry.CreateTime);
-                p_objFile.ActualSize = p_objShrotFileEntry.SizeOfFile;
-                if (p_objShrotFileEntry.SizeOfFile == 0)
-                    p_objFile.SizeOnDisk = p_objShrotFileEntry.SizeOfFile;
+                p_objFile.LastAccess = GetDateTime(p_objShortFileEntry.LastAccessDate, 0);
+                p_objFile.Modified = GetDateTime(p_objShortFileEntry.ModifyDate, p_objShortFileEntry.ModifyTime);
+                p_objFile.Created = GetDateTime(p_objShortFileEntry.CreateDate, p_objShortFileEntry.CreateTime);
+                p_objFile.ActualSize = p_objShortFileEntry.SizeOfFile;
+                if (p_objShortFileEntry.SizeOfFile == 0)
+                    p_objFile.SizeOnDisk = p_objShortFileEntry.SizeOfFile;
                 else
-                    p_objFile.SizeOnDisk = (p_objShrotFileEntry.SizeOfFile / BytesPerCluster) * BytesPerCluster + BytesPerCluster;
+                    p_objFile.SizeOnDisk = (p_objShortFileEntry.SizeOfFile / BytesPerCluster) * BytesPerCluster + BytesPerCluster;
 
                 if (p_objFile.Offsets == null)
                     p_objFile.Offsets = new List<long>();
@@ -2978,7 +2972,7 @@ namespace TORTEZA.FAT16Reader
                 
                 p_objFile.IsDataResident = false;
 
-                lngOffset1 = Convert.ToInt64(uintClusterNumber * BytesPerCluster + RootDirOffset) + (PartitionOffset - GetAdjistingValue(SectorsPerCluster, BytesPerCluster));
+                lngOffset1 = Convert.ToInt64(uintClusterNumber * BytesPerCluster + RootDirOffset) + (PartitionOffset - GetAdjustingValue(SectorsPerCluster, BytesPerCluster));
 
                 if (eGetActualOffset != null)
                     lngOffset2 = eGetActualOffset(lngOffset1);
@@ -2988,7 +2982,7 @@ namespace TORTEZA.FAT16Reader
                 else
                     p_objFile.Offsets.Add(lngOffset1);
 
-                while (lngFileSizeToProcess < p_objShrotFileEntry.SizeOfFile)
+                while (lngFileSizeToProcess < p_objShortFileEntry.SizeOfFile)
                 {
                     ulntempclusternumber = uintClusterNumber;
                     ulong tempValueFromFAT = CalculateNextClusterNumberFromFAT(ref uintClusterNumber);
@@ -3001,7 +2995,7 @@ namespace TORTEZA.FAT16Reader
                     {
                         if (tempValueFromFAT - ulntempclusternumber != 1)
                         {
-                            lngOffset1 = Convert.ToInt64((long)tempValueFromFAT * BytesPerCluster + RootDirOffset) + (PartitionOffset - GetAdjistingValue(SectorsPerCluster, BytesPerCluster));
+                            lngOffset1 = Convert.ToInt64((long)tempValueFromFAT * BytesPerCluster + RootDirOffset) + (PartitionOffset - GetAdjustingValue(SectorsPerCluster, BytesPerCluster));
 
                             if (eGetActualOffset != null)
                                 lngOffset2 = eGetActualOffset(lngOffset1);
@@ -3034,7 +3028,7 @@ namespace TORTEZA.FAT16Reader
                 if (p_objFile.Sizes.Count != 0)
                     p_objFile.Sizes.Add(lngRunSize + BytesPerCluster);
                 else
-                    p_objFile.Sizes.Add(p_objShrotFileEntry.SizeOfFile);
+                    p_objFile.Sizes.Add(p_objShortFileEntry.SizeOfFile);
 
                 
                 p_objFile.FileID = objFileID;
@@ -3213,7 +3207,6 @@ namespace TORTEZA.FAT16Reader
                         lstSubNodes.Add(objFolder);
                         FolderToSubObjectsMap[objFolder.ParentFolderID] = lstSubNodes;
                     }
-                    lstSubNodes = null;
                     lstSubNodes = new List<object>();
                     if (!FolderToSubObjectsMap.ContainsKey(objFolder.FolderID.FolderNodeNumber))
                         FolderToSubObjectsMap.Add(objFolder.FolderID.FolderNodeNumber, lstSubNodes);
@@ -3428,7 +3421,7 @@ namespace TORTEZA.FAT16Reader
             {
                 byte[] byt = new byte[8];
                 byte[] temp = binRead.ReadBytes(p_ibytesToRead);
-                copyBytesReverse(byt, temp);
+                copyBytes(byt, temp);
                 ulgTmp = System.BitConverter.ToUInt64(byt, 0);
                 ulgTmp = ulgTmp * 0x1000;
             }
@@ -3439,8 +3432,8 @@ namespace TORTEZA.FAT16Reader
             return ulgTmp;
         }
 
-        //Copy reversed Bytes
-        private void copyBytesReverse(byte[] dest, byte[] source)
+        //Copies source into the start of dest
+        private void copyBytes(byte[] dest, byte[] source)
         {
             for (int intIndex = source.Length - 1; intIndex >= 0; intIndex--)
                 dest[intIndex] = source[intIndex];
