@@ -200,29 +200,29 @@ namespace TORTEZA.NTFSReader
         /// </summary>
         public List<SysFile> GetRootDirectoryFiles()
         {
-            List<SysFile> p_objListOfFilesFolders = null;
-            List<Object> p_objListCandidate = null;
-            SysFile p_objFileEvidenceInfoCandidate = null;
+            List<SysFile> objListOfFilesFolders = null;
+            List<Object> objListCandidate = null;
+            SysFile objFileEvidenceInfoCandidate = null;
 
             // look up the objects of the root folder
-            if (FolderToSubObjectsMap.TryGetValue(5, out p_objListCandidate))
+            if (FolderToSubObjectsMap.TryGetValue(5, out objListCandidate))
             {
-                foreach (Object objReadObjectIterator in p_objListCandidate)
+                foreach (Object objReadObjectIterator in objListCandidate)
                 {
                     if (objReadObjectIterator != null && objReadObjectIterator.GetType() == typeof(SysFile))
                     {
-                        p_objFileEvidenceInfoCandidate = ((SysFile)objReadObjectIterator);
+                        objFileEvidenceInfoCandidate = ((SysFile)objReadObjectIterator);
 
-                        if (p_objFileEvidenceInfoCandidate != null && !String.IsNullOrEmpty(p_objFileEvidenceInfoCandidate.Name) && !p_objFileEvidenceInfoCandidate.Name.StartsWith("$"))
+                        if (objFileEvidenceInfoCandidate != null && !String.IsNullOrEmpty(objFileEvidenceInfoCandidate.Name) && !objFileEvidenceInfoCandidate.Name.StartsWith("$"))
                         {
-                            if (p_objListOfFilesFolders == null) p_objListOfFilesFolders = new List<SysFile>();
-                            p_objListOfFilesFolders.Add(p_objFileEvidenceInfoCandidate);
+                            if (objListOfFilesFolders == null) objListOfFilesFolders = new List<SysFile>();
+                            objListOfFilesFolders.Add(objFileEvidenceInfoCandidate);
                         }
                     }
                 }
             }
 
-            return p_objListOfFilesFolders;
+            return objListOfFilesFolders;
         }
 
         #endregion
@@ -280,46 +280,46 @@ namespace TORTEZA.NTFSReader
                     MFTStartOffset = intRelativeOffset;
 
                     // read $MFT file which is the first file in MFT table
-                    iActualBytesRead = eGetBufferEvent(out bytBuffer, intRelativeOffset + PartitionOffset, (long)1024);
+                    iActualBytesRead = eGetBufferEvent(out bytBuffer, intRelativeOffset + PartitionOffset, 1024);
                     #region Creation of Root-Folder and Orphan
-                    SysFolder p_objRootFolder = new SysFolder();
-                    p_objRootFolder.FolderPath = @"\Root-Folder";
-                    p_objRootFolder.Name = @"Root-Folder";
-                    p_objRootFolder.FolderType = SysFolderType.PARTITION;
-                    FolderID p_objRootFID = new FolderID();
+                    SysFolder objRootFolder = new SysFolder();
+                    objRootFolder.FolderPath = @"\Root-Folder";
+                    objRootFolder.Name = @"Root-Folder";
+                    objRootFolder.FolderType = SysFolderType.PARTITION;
+                    FolderID objRootFID = new FolderID();
                     // Record 5 is the NTFS root directory, so children whose parent is 5 land
                     // under this folder.
-                    p_objRootFID.FolderNodeNumber = 5;
-                    p_objRootFID.PartitionID = (PartitionId)m_objAppVar.m_objPartition.PartitionID;
-                    p_objRootFolder.FolderID = p_objRootFID;
-                    p_objRootFolder.ParentFolderID = m_objAppVar.m_objPartition.PartitionID.PartitionIdOrOffset;
-                    AddObjectInCollection(p_objRootFolder);
+                    objRootFID.FolderNodeNumber = 5;
+                    objRootFID.PartitionID = m_objAppVar.m_objPartition.PartitionID;
+                    objRootFolder.FolderID = objRootFID;
+                    objRootFolder.ParentFolderID = m_objAppVar.m_objPartition.PartitionID.PartitionIdOrOffset;
+                    AddObjectInCollection(objRootFolder);
                     if (eFolderFoundEvent != null)
-                        eFolderFoundEvent(p_objRootFolder);
+                        eFolderFoundEvent(objRootFolder);
 
-                    SysFolder p_objOrphanFolder = new SysFolder();
-                    FolderID fIDOrpahan;
+                    SysFolder objOrphanFolder = new SysFolder();
+                    FolderID objOrphanFID;
                     if (FolderIDToFolderObjMap != null)
                     {
                         if (FolderIDToFolderObjMap.ContainsKey(5))
                         {
-                            SysFolder p_objRootFolderKey = FolderIDToFolderObjMap[5];
-                            if (p_objRootFolderKey != null)
-                                p_objOrphanFolder.FolderPath = PartitionName + @"\" + p_objRootFolderKey.Name + @"\Orphan";
+                            SysFolder objRootFolderKey = FolderIDToFolderObjMap[5];
+                            if (objRootFolderKey != null)
+                                objOrphanFolder.FolderPath = PartitionName + @"\" + objRootFolderKey.Name + @"\Orphan";
                         }
                     }
-                    p_objOrphanFolder.Name = "Orphan";
-                    p_objOrphanFolder.FolderType = SysFolderType.PARTITION;
-                    fIDOrpahan = new FolderID();
+                    objOrphanFolder.Name = "Orphan";
+                    objOrphanFolder.FolderType = SysFolderType.PARTITION;
+                    objOrphanFID = new FolderID();
                     // A fixed id for items with no known parent. It must not collide with a real
                     // record number used in FolderIDToFolderObjMap.
-                    fIDOrpahan.FolderNodeNumber = 12345;
-                    fIDOrpahan.PartitionID = (PartitionId)m_objAppVar.m_objPartition.PartitionID;
-                    p_objOrphanFolder.FolderID = fIDOrpahan;
-                    p_objOrphanFolder.ParentFolderID = 5;
-                    AddObjectInCollection(p_objOrphanFolder);
+                    objOrphanFID.FolderNodeNumber = 12345;
+                    objOrphanFID.PartitionID = m_objAppVar.m_objPartition.PartitionID;
+                    objOrphanFolder.FolderID = objOrphanFID;
+                    objOrphanFolder.ParentFolderID = 5;
+                    AddObjectInCollection(objOrphanFolder);
                     if (eFolderFoundEvent != null)
-                        eFolderFoundEvent(p_objOrphanFolder);
+                        eFolderFoundEvent(objOrphanFolder);
                    
                   #endregion
                     // Record 0 is $MFT itself. Parsing it sets m_objMFTFile, which selects the
@@ -334,32 +334,32 @@ namespace TORTEZA.NTFSReader
                     #region Modified MFT File Scan
                     if(m_objAppVar.m_objMFTFile != null)
                     {
-                        // Record 0 is read again with run 0 and skipped as a second $MFT. i counts
-                        // the bytes passed across all runs, for progress.
-                        long i = 1024;
-                        long intActualOffset_AfterFragmentation = 0;
+                        // Record 0 is read again with run 0 and skipped as a second $MFT.
+                        // lngBytesPassed counts the bytes passed across all runs, for progress.
+                        long lngBytesPassed = 1024;
+                        long lngReadSize = 0;
                         iCntrFiles = 0;
-                        long j = 0;
+                        long lngRunOffset = 0;
 
-                        foreach (long p_objFileSize in m_objAppVar.m_objMFTFile.Sizes)
+                        foreach (long lngRunSize in m_objAppVar.m_objMFTFile.Sizes)
                         {
-                            j = 0;
+                            lngRunOffset = 0;
                             // Records are read one 1024-byte chunk at a time. The last read in a
                             // run is shortened if the run's size is not a multiple of 1024, and
                             // such a short read is skipped by the size check below.
-                            intActualOffset_AfterFragmentation = 1024;
+                            lngReadSize = 1024;
 
                             // StopScan ends the pass at the next record.
-                            while (j < p_objFileSize && !m_objAppVar.m_blStopScan)
+                            while (lngRunOffset < lngRunSize && !m_objAppVar.m_blStopScan)
                             {
                                 try
                                 {
-                                    if ((j + intActualOffset_AfterFragmentation) > p_objFileSize)
-                                        intActualOffset_AfterFragmentation = p_objFileSize - j;
+                                    if ((lngRunOffset + lngReadSize) > lngRunSize)
+                                        lngReadSize = lngRunSize - lngRunOffset;
 
                                     // Offsets from ReadDataInfo already include the partition
                                     // start, so none is added here.
-                                    iActualBytesRead = eGetBufferEvent(out bytBuffer, j + m_objAppVar.m_objMFTFile.Offsets[iCntrFiles], (long)intActualOffset_AfterFragmentation);
+                                    iActualBytesRead = eGetBufferEvent(out bytBuffer, lngRunOffset + m_objAppVar.m_objMFTFile.Offsets[iCntrFiles], lngReadSize);
 
                                     if (iActualBytesRead == 1024)
                                     {
@@ -374,13 +374,13 @@ namespace TORTEZA.NTFSReader
                                             UpdateSequenceBytes(ref bytBuffer);
 
                                             /* Get MFT info and then read each file node in MFT | Offsets Modified Correct Offset*/
-                                            ReadFileNode(bytBuffer, j + m_objAppVar.m_objMFTFile.Offsets[iCntrFiles]);
+                                            ReadFileNode(bytBuffer, lngRunOffset + m_objAppVar.m_objMFTFile.Offsets[iCntrFiles]);
                                         }
 
                                         // Progress is the share of $MFT bytes passed. For example,
                                         // 512 KB into a 2 MB $MFT gives 25. Only increases are
                                         // reported, and the last record gives 100.
-                                        int iProgress = (int)Math.Min(100, (i * 100) / m_objAppVar.m_objMFTFile.ActualSize);
+                                        int iProgress = (int)Math.Min(100, (lngBytesPassed * 100) / m_objAppVar.m_objMFTFile.ActualSize);
                                         if (eUpdatePercent != null && iProgress > iCurrentProgress)
                                         {
                                             eUpdatePercent(iProgress);
@@ -398,8 +398,8 @@ namespace TORTEZA.NTFSReader
                                     if (-1 == iActualBytesRead)
                                         break;
 
-                                    i += iActualBytesRead;
-                                    j += iActualBytesRead;
+                                    lngBytesPassed += iActualBytesRead;
+                                    lngRunOffset += iActualBytesRead;
                                     bytBuffer = null;
                                 }
                                 catch
@@ -429,7 +429,7 @@ namespace TORTEZA.NTFSReader
                             // 1024-byte records that follows record 0.
                             intAbsoluteOffset = intAbsoluteOffset + 1024;
 
-                            iActualBytesRead = eGetBufferEvent(out bytBuffer, intAbsoluteOffset + PartitionOffset, (long)1024);
+                            iActualBytesRead = eGetBufferEvent(out bytBuffer, intAbsoluteOffset + PartitionOffset, 1024);
                             // Every record read counts toward the limit, FILE record or not.
                             iCntrFiles++;
 
@@ -586,26 +586,26 @@ namespace TORTEZA.NTFSReader
         /// </summary>
         public SysFile[] ReadFileNodes(FileID[] p_objFileIDs)
         {
-            SysFile[] p_objArySysFiles = null;
+            SysFile[] objArySysFiles = null;
             int intArrayIndex = 0;
             string strAbsPath = null;
 
-            p_objArySysFiles = new SysFile[p_objFileIDs.Length];
+            objArySysFiles = new SysFile[p_objFileIDs.Length];
 
-            foreach (FileID p_objFileID in p_objFileIDs)
+            foreach (FileID objFileID in p_objFileIDs)
             {
-                if (FileIDToFileObjMap.ContainsKey(p_objFileID.FileNodeNumber.ToString()))
+                if (FileIDToFileObjMap.ContainsKey(objFileID.FileNodeNumber.ToString()))
                 {
-                    SysFile p_objFileBuf = (SysFile)(FileIDToFileObjMap[p_objFileID.FileNodeNumber.ToString()]);
-                    p_objArySysFiles[intArrayIndex] = p_objFileBuf;
+                    SysFile objFileBuf = (SysFile)(FileIDToFileObjMap[objFileID.FileNodeNumber.ToString()]);
+                    objArySysFiles[intArrayIndex] = objFileBuf;
 
-                    for (int iCounter = 0; iCounter < p_objFileBuf.FilePath.Count; iCounter++)
+                    for (int iCounter = 0; iCounter < objFileBuf.FilePath.Count; iCounter++)
                     {
-                        strAbsPath = p_objFileBuf.Name;
-                        int iParentID = (int)p_objFileBuf.ParentFolderIDs[iCounter].FolderNodeNumber;
+                        strAbsPath = objFileBuf.Name;
+                        int iParentID = (int)objFileBuf.ParentFolderIDs[iCounter].FolderNodeNumber;
                         // Throws KeyNotFoundException when a parent id is missing from the folder
                         // map; the method has no catch.
-                        SysFolder objTmpFolder = FolderIDToFolderObjMap[(int)p_objFileBuf.ParentFolderIDs[iCounter].FolderNodeNumber];
+                        SysFolder objTmpFolder = FolderIDToFolderObjMap[(int)objFileBuf.ParentFolderIDs[iCounter].FolderNodeNumber];
                         while (FolderIDToFolderObjMap != null && FolderIDToFolderObjMap.ContainsKey(iParentID))
                         {
                             objTmpFolder = FolderIDToFolderObjMap[iParentID];
@@ -619,7 +619,7 @@ namespace TORTEZA.NTFSReader
                                 iParentID = (int)objTmpFolder.ParentFolderID;
                         }
 
-                        p_objFileBuf.FilePath[iCounter] = strAbsPath;
+                        objFileBuf.FilePath[iCounter] = strAbsPath;
                     }
                 }
                 else
@@ -629,7 +629,7 @@ namespace TORTEZA.NTFSReader
                 intArrayIndex++;
             }
 
-            return p_objArySysFiles;
+            return objArySysFiles;
         }
 
         #endregion
@@ -639,11 +639,11 @@ namespace TORTEZA.NTFSReader
         {
             object[] ret_value = null;
 
-            List<Object> p_lstTmpObjects = null;
+            List<Object> lstTmpObjects = null;
             if (p_objFolderID != null && FolderToSubObjectsMap != null && FolderToSubObjectsMap.ContainsKey(p_objFolderID.FolderNodeNumber))
             {
-                p_lstTmpObjects = FolderToSubObjectsMap[p_objFolderID.FolderNodeNumber];
-                ret_value = p_lstTmpObjects.ToArray();
+                lstTmpObjects = FolderToSubObjectsMap[p_objFolderID.FolderNodeNumber];
+                ret_value = lstTmpObjects.ToArray();
             }
 
             return ret_value;
@@ -669,7 +669,7 @@ namespace TORTEZA.NTFSReader
 
             byte[] bytBuffer = null;
             int intRetBytes = 0;
-            SaveFileParam p_objParamRead = (SaveFileParam)p_objParam;
+            SaveFileParam objParamRead = (SaveFileParam)p_objParam;
             long intActualArraySize = 0;
             // Copy chunk size: 1024 * 25600 = 26,214,400 bytes (25 MiB).
             long intActualBufferSize = 1024 * 25600;
@@ -683,14 +683,14 @@ namespace TORTEZA.NTFSReader
             try
             {
                 // Set the destination path and file name
-                string strFileName = Path.GetFileName(p_objParamRead.m_objFile.Name);
+                string strFileName = Path.GetFileName(objParamRead.m_objFile.Name);
                 if (ReaderDetails != null && ReaderDetails.Count > 0)
                 {
                     try
                     {
                         foreach (ReaderDetails objRdr in ReaderDetails)
                         {
-                            string strExtension = System.IO.Path.GetExtension(p_objParamRead.m_objFile.Name);
+                            string strExtension = System.IO.Path.GetExtension(objParamRead.m_objFile.Name);
                             if (!String.IsNullOrEmpty(objRdr.strFileExtension))
                             {
                                 string[] strExtensions = objRdr.strFileExtension.Split(',');
@@ -702,7 +702,7 @@ namespace TORTEZA.NTFSReader
                                 }
                                 try
                                 {
-                                    string strFileExetnsionForSave = System.IO.Path.GetExtension(p_objParamRead.m_objFile.Name);
+                                    string strFileExetnsionForSave = System.IO.Path.GetExtension(objParamRead.m_objFile.Name);
                                     // Extensions like .E01 or .E02 mark parts of a segmented set.
                                     // A number above 0 records the base name so every later part
                                     // keeps its real name next to the first part. A non-numeric
@@ -712,23 +712,23 @@ namespace TORTEZA.NTFSReader
                                         string strFileExetnsion = strFileExetnsionForSave.ToUpper().Replace(".E", "");
                                         short number = Convert.ToInt16(strFileExetnsion);
                                         if (number > 0)
-                                            m_objListFilename.Add(System.IO.Path.GetFileNameWithoutExtension(p_objParamRead.m_objFile.Name));
+                                            m_objListFilename.Add(System.IO.Path.GetFileNameWithoutExtension(objParamRead.m_objFile.Name));
                                     }
                                 }
                                 catch (Exception)
                                 {
                                 }
-                                string strFileNameWthOutExtension = System.IO.Path.GetFileNameWithoutExtension(p_objParamRead.m_objFile.Name);
+                                string strFileNameWthOutExtension = System.IO.Path.GetFileNameWithoutExtension(objParamRead.m_objFile.Name);
                                 if (m_objListFilename != null && m_objListFilename.Contains(strFileNameWthOutExtension))
                                 {
-                                    strModifiedPath = p_objParamRead.m_strTmpStoragePath + Path.DirectorySeparatorChar + strFileName;
+                                    strModifiedPath = objParamRead.m_strTmpStoragePath + Path.DirectorySeparatorChar + strFileName;
 
                                     if (File.Exists(strModifiedPath))
                                     {
                                         int iCnt = 1;
 
-                                        string strFileExt = System.IO.Path.GetExtension(p_objParamRead.m_objFile.Name);
-                                        string strOnlyFileName = System.IO.Path.GetFileNameWithoutExtension(p_objParamRead.m_objFile.Name);
+                                        string strFileExt = System.IO.Path.GetExtension(objParamRead.m_objFile.Name);
+                                        string strOnlyFileName = System.IO.Path.GetFileNameWithoutExtension(objParamRead.m_objFile.Name);
                                         string fileExists = null;
 
                                         do
@@ -737,37 +737,37 @@ namespace TORTEZA.NTFSReader
                                             // a.pst, a1.pst, a2.pst. The counter has already moved
                                             // one past the free name here, so the name set below
                                             // is the next number after it.
-                                            fileExists = p_objParamRead.m_strTmpStoragePath + Path.DirectorySeparatorChar + strOnlyFileName + iCnt++ + strFileExt;
+                                            fileExists = objParamRead.m_strTmpStoragePath + Path.DirectorySeparatorChar + strOnlyFileName + iCnt++ + strFileExt;
                                         }
                                         while (File.Exists(fileExists));
 
-                                        strModifiedPath = p_objParamRead.m_strTmpStoragePath + Path.DirectorySeparatorChar + strOnlyFileName + iCnt + strFileExt;
+                                        strModifiedPath = objParamRead.m_strTmpStoragePath + Path.DirectorySeparatorChar + strOnlyFileName + iCnt + strFileExt;
                                     }
                                     blCopyFilesUnderReaders = true;
                                     break;
                                 }
                                 else if (!String.IsNullOrEmpty(strExtension) && strExtlist != null && strExtlist.Contains(strExtension.ToUpper()) && objRdr.Ftype == FileType.File)
                                 {
-                                    strModifiedPath = p_objParamRead.m_strTmpStoragePath + Path.DirectorySeparatorChar + strFileName;
+                                    strModifiedPath = objParamRead.m_strTmpStoragePath + Path.DirectorySeparatorChar + strFileName;
 
                                     if (File.Exists(strModifiedPath))
                                     {
                                         int iCnt = 1;
                                         // Assign an alternative name for file
 
-                                        string strFileExt = System.IO.Path.GetExtension(p_objParamRead.m_objFile.Name);
-                                        string strOnlyFileName = System.IO.Path.GetFileNameWithoutExtension(p_objParamRead.m_objFile.Name);
+                                        string strFileExt = System.IO.Path.GetExtension(objParamRead.m_objFile.Name);
+                                        string strOnlyFileName = System.IO.Path.GetFileNameWithoutExtension(objParamRead.m_objFile.Name);
                                         if (strExtension.ToUpper() == ".E01")
                                             m_objListFilename.Add(strOnlyFileName);
                                         string fileExists = null;
 
                                         do
                                         {
-                                            fileExists = p_objParamRead.m_strTmpStoragePath + Path.DirectorySeparatorChar + strOnlyFileName + iCnt++ + strFileExt;
+                                            fileExists = objParamRead.m_strTmpStoragePath + Path.DirectorySeparatorChar + strOnlyFileName + iCnt++ + strFileExt;
                                         }
                                         while (File.Exists(fileExists));
 
-                                        strModifiedPath = p_objParamRead.m_strTmpStoragePath + Path.DirectorySeparatorChar + strOnlyFileName + iCnt + strFileExt;
+                                        strModifiedPath = objParamRead.m_strTmpStoragePath + Path.DirectorySeparatorChar + strOnlyFileName + iCnt + strFileExt;
                                     }
                                     blCopyFilesUnderReaders = true;
                                     break;
@@ -778,9 +778,9 @@ namespace TORTEZA.NTFSReader
                                     string str_strReaderName = (objRdr.strReaderName.Replace('/', '_'));
                                     // Folder-type readers get their own subfolder; "/" in the
                                     // reader name is replaced because it would split the path.
-                                    strModifiedPath = p_objParamRead.m_strTmpStoragePath + Path.DirectorySeparatorChar + str_strReaderName + Path.DirectorySeparatorChar + strFileName;
+                                    strModifiedPath = objParamRead.m_strTmpStoragePath + Path.DirectorySeparatorChar + str_strReaderName + Path.DirectorySeparatorChar + strFileName;
 
-                                    string strPathWithReader = p_objParamRead.m_strTmpStoragePath + Path.DirectorySeparatorChar + str_strReaderName;
+                                    string strPathWithReader = objParamRead.m_strTmpStoragePath + Path.DirectorySeparatorChar + str_strReaderName;
 
                                     if (!String.IsNullOrEmpty(strPathWithReader) && !System.IO.Directory.Exists(strPathWithReader))
                                         Directory.CreateDirectory(strPathWithReader);
@@ -788,8 +788,8 @@ namespace TORTEZA.NTFSReader
                                     if (File.Exists(strModifiedPath))
                                     {
                                         int iCnt = 1;
-                                        String strFileExt = Path.GetExtension(p_objParamRead.m_objFile.Name);
-                                        String strOnlyFileName = Path.GetFileNameWithoutExtension(p_objParamRead.m_objFile.Name);
+                                        String strFileExt = Path.GetExtension(objParamRead.m_objFile.Name);
+                                        String strOnlyFileName = Path.GetFileNameWithoutExtension(objParamRead.m_objFile.Name);
                                         string fileExists1 = null;
 
                                         do
@@ -813,8 +813,8 @@ namespace TORTEZA.NTFSReader
                             // chosen path is taken.
                             if (File.Exists(strModifiedPath))
                             {
-                                string strFileExt = Path.GetExtension(p_objParamRead.m_objFile.Name);
-                                string strOnlyFileName = System.IO.Path.GetFileNameWithoutExtension(p_objParamRead.m_objFile.Name);
+                                string strFileExt = Path.GetExtension(objParamRead.m_objFile.Name);
+                                string strOnlyFileName = System.IO.Path.GetFileNameWithoutExtension(objParamRead.m_objFile.Name);
 
                                 string strDirectoryName = Path.GetDirectoryName(strModifiedPath);
 
@@ -832,7 +832,7 @@ namespace TORTEZA.NTFSReader
                         // only the extension.
                         if (blCopyFilesUnderReaders == false)
                         {
-                            strModifiedPath = p_objParamRead.m_strTmpStoragePath + Path.DirectorySeparatorChar + System.Guid.NewGuid().ToString() + System.IO.Path.GetExtension(p_objParamRead.m_objFile.Name);
+                            strModifiedPath = objParamRead.m_strTmpStoragePath + Path.DirectorySeparatorChar + System.Guid.NewGuid().ToString() + System.IO.Path.GetExtension(objParamRead.m_objFile.Name);
                         }
                     }
                     catch (Exception exp)
@@ -848,36 +848,36 @@ namespace TORTEZA.NTFSReader
                 {
                     // With no readers configured, mail and database files keep their names; all
                     // others get GUID names.
-                    if ((!String.IsNullOrEmpty(p_objParamRead.m_objFile.Name) &&
+                    if ((!String.IsNullOrEmpty(objParamRead.m_objFile.Name) &&
                       (
-                      (p_objParamRead.m_objFile.Name.EndsWith(".edb", StringComparison.OrdinalIgnoreCase))
-                      || (p_objParamRead.m_objFile.Name.EndsWith(".pst", StringComparison.OrdinalIgnoreCase))
-                      || (p_objParamRead.m_objFile.Name.EndsWith(".ost", StringComparison.OrdinalIgnoreCase))
-                      || (p_objParamRead.m_objFile.Name.EndsWith(".stm", StringComparison.OrdinalIgnoreCase))
+                      (objParamRead.m_objFile.Name.EndsWith(".edb", StringComparison.OrdinalIgnoreCase))
+                      || (objParamRead.m_objFile.Name.EndsWith(".pst", StringComparison.OrdinalIgnoreCase))
+                      || (objParamRead.m_objFile.Name.EndsWith(".ost", StringComparison.OrdinalIgnoreCase))
+                      || (objParamRead.m_objFile.Name.EndsWith(".stm", StringComparison.OrdinalIgnoreCase))
                       )))
                     {
-                        strModifiedPath = p_objParamRead.m_strTmpStoragePath + Path.DirectorySeparatorChar + strFileName;
+                        strModifiedPath = objParamRead.m_strTmpStoragePath + Path.DirectorySeparatorChar + strFileName;
 
                         if (File.Exists(strModifiedPath))
                         {
                             int i = 1;
 
-                            string strFileExt = Path.GetExtension(p_objParamRead.m_objFile.Name);
-                            string strOnlyFileName = Path.GetFileNameWithoutExtension(p_objParamRead.m_objFile.Name);
+                            string strFileExt = Path.GetExtension(objParamRead.m_objFile.Name);
+                            string strOnlyFileName = Path.GetFileNameWithoutExtension(objParamRead.m_objFile.Name);
                             string fileExists = null;
 
                             do
                             {
-                                fileExists = p_objParamRead.m_strTmpStoragePath + Path.DirectorySeparatorChar + strOnlyFileName + i++ + strFileExt;
+                                fileExists = objParamRead.m_strTmpStoragePath + Path.DirectorySeparatorChar + strOnlyFileName + i++ + strFileExt;
                             }
                             while (File.Exists(fileExists));
 
-                            strModifiedPath = p_objParamRead.m_strTmpStoragePath + Path.DirectorySeparatorChar + strOnlyFileName + i + strFileExt;
+                            strModifiedPath = objParamRead.m_strTmpStoragePath + Path.DirectorySeparatorChar + strOnlyFileName + i + strFileExt;
                         }
                     }
                     else
                     {
-                        strModifiedPath = p_objParamRead.m_strTmpStoragePath + Path.DirectorySeparatorChar + System.Guid.NewGuid().ToString() + System.IO.Path.GetExtension(p_objParamRead.m_objFile.Name);
+                        strModifiedPath = objParamRead.m_strTmpStoragePath + Path.DirectorySeparatorChar + System.Guid.NewGuid().ToString() + System.IO.Path.GetExtension(objParamRead.m_objFile.Name);
                     }
                 }
 
@@ -885,7 +885,7 @@ namespace TORTEZA.NTFSReader
                 // if the file does not exist, write the data
                 if (!File.Exists(strModifiedPath))
                 {
-                    if (p_objParamRead.m_objFile != null && p_objParamRead.m_objFile.Offsets != null && p_objParamRead.m_objFile.Offsets.Count > 0)
+                    if (objParamRead.m_objFile != null && objParamRead.m_objFile.Offsets != null && objParamRead.m_objFile.Offsets.Count > 0)
                     {
                         intActualArraySize = 0;
                         intActualBufferSize = 1024 * 25600;
@@ -894,33 +894,33 @@ namespace TORTEZA.NTFSReader
                         fs = new FileStream(strModifiedPath, FileMode.Append, System.IO.FileAccess.Write);
                         if (eGetBufferEvent != null)
                         {
-                            long intActualOffset_AfterFragmentation = 0;
+                            long lngReadSize = 0;
                             int FileCount = 0;
-                            foreach (long p_objFileSize in p_objParamRead.m_objFile.Sizes)
+                            foreach (long lngRunSize in objParamRead.m_objFile.Sizes)
                             {
                                 intActualArraySize = 0;
                                 intActualBufferSize = 1024 * 25600;
-                                while (intActualArraySize < p_objFileSize)
+                                while (intActualArraySize < lngRunSize)
                                 {
                                     try
                                     {
-                                        if ((intActualArraySize + intActualBufferSize) > p_objFileSize)
-                                            intActualBufferSize = p_objFileSize - intActualArraySize;
+                                        if ((intActualArraySize + intActualBufferSize) > lngRunSize)
+                                            intActualBufferSize = lngRunSize - intActualArraySize;
                                         // Offsets from ReadDataInfo are absolute disk positions,
                                         // so none is added. Each run is copied in chunks of up to
                                         // 25 MiB.
-                                        intRetBytes = eGetBufferEvent(out bytBuffer, intActualArraySize + p_objParamRead.m_objFile.Offsets[FileCount], intActualBufferSize);
+                                        intRetBytes = eGetBufferEvent(out bytBuffer, intActualArraySize + objParamRead.m_objFile.Offsets[FileCount], intActualBufferSize);
                                         if (-1 == intRetBytes || 0 == intRetBytes)
                                             break;
 
                                         // The whole returned buffer is written, so the host must
                                         // return a buffer sized to the bytes read.
                                         fs.Write(bytBuffer, 0, bytBuffer.Length);
-                                        intActualOffset_AfterFragmentation += intRetBytes;
+                                        lngReadSize += intRetBytes;
                                         intActualArraySize += intRetBytes;
                                         bytBuffer = null;
                                         // Stops once the output is longer than the allocated size.
-                                        if (fs.Length > p_objParamRead.m_objFile.SizeOnDisk)
+                                        if (fs.Length > objParamRead.m_objFile.SizeOnDisk)
                                             break;
                                     }
                                     catch
@@ -933,7 +933,7 @@ namespace TORTEZA.NTFSReader
                         }
                         fs.Close();
                         fs = null;
-                        p_objParamRead.m_strSavedFilePath = strModifiedPath;
+                        objParamRead.m_strSavedFilePath = strModifiedPath;
                     }
                 }
             }
@@ -945,8 +945,8 @@ namespace TORTEZA.NTFSReader
             finally
             {
 
-                if (p_objParamRead.m_objDone != null)
-                    p_objParamRead.m_objDone.Set();
+                if (objParamRead.m_objDone != null)
+                    objParamRead.m_objDone.Set();
 
 
                 bytBuffer = null;
@@ -968,7 +968,7 @@ namespace TORTEZA.NTFSReader
             byte[] btTmpBuffer = null;
             MemoryStream memStream = null;
             BinaryReader binRead = null;
-            SysFile p_objFile = null;
+            SysFile objFile = null;
 
             Int64 intRunningFileSizeToCheckWithOffsetRequired = 0;
             int intReadBytesCount = 0;
@@ -985,46 +985,46 @@ namespace TORTEZA.NTFSReader
 
                 #region Read File
 
-                p_objFile = (SysFile)objReadInterfaceObject;
+                objFile = (SysFile)objReadInterfaceObject;
                 // EDB reads that would run past SizeOnDisk are refused and return 0.
-                if (p_objFile != null && p_objFile.Offsets != null && p_objFile.Sizes != null && !(p_objFile is EDBFile && (p_lngOffset + p_intSize) > p_objFile.SizeOnDisk))
+                if (objFile != null && objFile.Offsets != null && objFile.Sizes != null && !(objFile is EDBFile && (p_lngOffset + p_intSize) > objFile.SizeOnDisk))
                 {
-                    if (p_objFile.IsDataResident && p_objFile.Offsets.Count == 1)
+                    if (objFile.IsDataResident && objFile.Offsets.Count == 1)
                     {
                         // The offset is absolute; records are 1024-byte blocks of the volume.
-                        long lngInRecord = (p_objFile.Offsets[0] - PartitionOffset) % 1024;
+                        long lngInRecord = (objFile.Offsets[0] - PartitionOffset) % 1024;
                         if (eGetBufferEvent != null)
-                            eGetBufferEvent(out btTmpBuffer, p_objFile.Offsets[0] - lngInRecord, (long)1024);
+                            eGetBufferEvent(out btTmpBuffer, objFile.Offsets[0] - lngInRecord, 1024);
 
                         UpdateSequenceBytes(ref btTmpBuffer);
 
                         p_btBuffer = new byte[p_intSize];
-                        iActualBytesRead = (int)Math.Max(0, Math.Min(p_intSize, p_objFile.ActualSize - p_lngOffset));
+                        iActualBytesRead = (int)Math.Max(0, Math.Min(p_intSize, objFile.ActualSize - p_lngOffset));
                         if (iActualBytesRead > 0)
                             Array.Copy(btTmpBuffer, lngInRecord + p_lngOffset, p_btBuffer, 0, iActualBytesRead);
                     }
                     else
                     {
-                        for (int intCounter = 0; intCounter < p_objFile.Offsets.Count; intCounter++)
+                        for (int intCounter = 0; intCounter < objFile.Offsets.Count; intCounter++)
                         {
                             #region Chpater..
 
                             try
                             {
-                                if (p_objFile.Sizes[intCounter] < 0)
+                                if (objFile.Sizes[intCounter] < 0)
                                     continue;
 
                                 // Running end of the runs seen so far, compared with the next
                                 // byte wanted to find the run that holds it.
-                                intRunningFileSizeToCheckWithOffsetRequired = intRunningFileSizeToCheckWithOffsetRequired + p_objFile.Sizes[intCounter];
+                                intRunningFileSizeToCheckWithOffsetRequired = intRunningFileSizeToCheckWithOffsetRequired + objFile.Sizes[intCounter];
                                 #region First
 
                                 if (p_lngOffset + intReadBytesCount < intRunningFileSizeToCheckWithOffsetRequired)
                                 {
                                     // The next byte wanted lies this far into the run.
-                                    long lngInRun = p_lngOffset + intReadBytesCount - (intRunningFileSizeToCheckWithOffsetRequired - p_objFile.Sizes[intCounter]);
-                                    intOffset = p_objFile.Offsets[intCounter] + lngInRun;
-                                    long lngToRead = Math.Min(p_intSize - intReadBytesCount, p_objFile.Sizes[intCounter] - lngInRun);
+                                    long lngInRun = p_lngOffset + intReadBytesCount - (intRunningFileSizeToCheckWithOffsetRequired - objFile.Sizes[intCounter]);
+                                    intOffset = objFile.Offsets[intCounter] + lngInRun;
+                                    long lngToRead = Math.Min(p_intSize - intReadBytesCount, objFile.Sizes[intCounter] - lngInRun);
 
                                     // A request that fits in one run is read straight into the
                                     // caller's buffer.
@@ -1075,7 +1075,7 @@ namespace TORTEZA.NTFSReader
             }
             finally
             {
-                p_objFile = null;
+                objFile = null;
 
                 if (binRead != null) { binRead.Close(); binRead = null; }
                 if (memStream != null) { memStream.Close(); memStream = null; }
@@ -1130,8 +1130,8 @@ namespace TORTEZA.NTFSReader
         /// </summary>
         public void GetAllFiles()
         {
-            SysFile p_objTmpFile = null;
-            string p_strTmpFileExtension = null;
+            SysFile objTmpFile = null;
+            string strTmpFileExtension = null;
 
             if (FileIDToFileObjMap != null)
             {
@@ -1139,49 +1139,49 @@ namespace TORTEZA.NTFSReader
                 {
                     // This cast throws if the map holds an EDBFile, since an EDBFile is not cast
                     // to SysFile here.
-                    p_objTmpFile = (SysFile)FileIDToFileObjMap[objFileID];
-                    if (p_objTmpFile != null)
+                    objTmpFile = (SysFile)FileIDToFileObjMap[objFileID];
+                    if (objTmpFile != null)
                     {
-                        if (!String.IsNullOrEmpty(p_objTmpFile.Name) && p_objTmpFile.Name.Contains("."))
-                            p_strTmpFileExtension = p_objTmpFile.Name.Substring(p_objTmpFile.Name.LastIndexOf("."));
+                        if (!String.IsNullOrEmpty(objTmpFile.Name) && objTmpFile.Name.Contains("."))
+                            strTmpFileExtension = objTmpFile.Name.Substring(objTmpFile.Name.LastIndexOf("."));
                         else
-                            p_strTmpFileExtension = null;
+                            strTmpFileExtension = null;
 
-                        if (!String.IsNullOrEmpty(p_strTmpFileExtension))
+                        if (!String.IsNullOrEmpty(strTmpFileExtension))
                         {
                             #region Select Files
                             if (ScanFilter.ALL)
                             {
                                 if (eFileFoundEvent != null)
-                                    eFileFoundEvent(p_objTmpFile);
+                                    eFileFoundEvent(objTmpFile);
                             }
                             else if (ReaderDetails != null && ReaderDetails.Count > 0)
                             {
                                 foreach (ReaderDetails objRdr in ReaderDetails)
                                 {
-                                    if (objRdr.strFileExtension != null && objRdr.strFileExtension.ToUpper().Replace("*", "").Split(',').Contains(p_strTmpFileExtension.ToUpper()))
+                                    if (objRdr.strFileExtension != null && objRdr.strFileExtension.ToUpper().Replace("*", "").Split(',').Contains(strTmpFileExtension.ToUpper()))
                                     {
                                         if (eFileFoundEvent != null)
-                                            eFileFoundEvent(p_objTmpFile);
+                                            eFileFoundEvent(objTmpFile);
                                     }
                                 } 
                             }
                             else
                             {
                                 if (
-                                       (ScanFilter.EDB && p_strTmpFileExtension.Equals(".edb", StringComparison.OrdinalIgnoreCase))
-                                    || (ScanFilter.OST && p_strTmpFileExtension.Equals(".ost", StringComparison.OrdinalIgnoreCase))
-                                    || (ScanFilter.PST && p_strTmpFileExtension.Equals(".pst", StringComparison.OrdinalIgnoreCase))
-                                    || (ScanFilter.BAT && p_strTmpFileExtension.Equals(".bat", StringComparison.OrdinalIgnoreCase))
-                                    || (ScanFilter.DBX && p_strTmpFileExtension.Equals(".dbx", StringComparison.OrdinalIgnoreCase))
-                                    || (ScanFilter.EML && p_strTmpFileExtension.Equals(".eml", StringComparison.OrdinalIgnoreCase))
-                                    || (ScanFilter.MSG && p_strTmpFileExtension.Equals(".msg", StringComparison.OrdinalIgnoreCase))
-                                    || (ScanFilter.NSF && p_strTmpFileExtension.Equals(".nsf", StringComparison.OrdinalIgnoreCase))
-                                    || (ScanFilter.OLM && p_strTmpFileExtension.Equals(".olm", StringComparison.OrdinalIgnoreCase))
+                                       (ScanFilter.EDB && strTmpFileExtension.Equals(".edb", StringComparison.OrdinalIgnoreCase))
+                                    || (ScanFilter.OST && strTmpFileExtension.Equals(".ost", StringComparison.OrdinalIgnoreCase))
+                                    || (ScanFilter.PST && strTmpFileExtension.Equals(".pst", StringComparison.OrdinalIgnoreCase))
+                                    || (ScanFilter.BAT && strTmpFileExtension.Equals(".bat", StringComparison.OrdinalIgnoreCase))
+                                    || (ScanFilter.DBX && strTmpFileExtension.Equals(".dbx", StringComparison.OrdinalIgnoreCase))
+                                    || (ScanFilter.EML && strTmpFileExtension.Equals(".eml", StringComparison.OrdinalIgnoreCase))
+                                    || (ScanFilter.MSG && strTmpFileExtension.Equals(".msg", StringComparison.OrdinalIgnoreCase))
+                                    || (ScanFilter.NSF && strTmpFileExtension.Equals(".nsf", StringComparison.OrdinalIgnoreCase))
+                                    || (ScanFilter.OLM && strTmpFileExtension.Equals(".olm", StringComparison.OrdinalIgnoreCase))
                                     )
                                 {
                                     if (eFileFoundEvent != null)
-                                        eFileFoundEvent(p_objTmpFile);
+                                        eFileFoundEvent(objTmpFile);
                                 }
                             }
                            
@@ -1257,26 +1257,26 @@ namespace TORTEZA.NTFSReader
         /// </summary>
         private void CheckEDBFiles()
         {
-            List<Object> p_objListOfFilesFolders = null;
-            EDBFile p_objEDBFile = null;
+            List<Object> objListOfFilesFolders = null;
+            EDBFile objEDBFile = null;
 
             if (FolderToSubObjectsMap == null)
                 return;
 
             try
             {
-                foreach (long p_objFolderKey in FolderToSubObjectsMap.Keys)
+                foreach (long objFolderKey in FolderToSubObjectsMap.Keys)
                 {
                     // get the list of files and folders in parent folder
-                    p_objListOfFilesFolders = FolderToSubObjectsMap[p_objFolderKey];
-                    if (p_objListOfFilesFolders != null)
+                    objListOfFilesFolders = FolderToSubObjectsMap[objFolderKey];
+                    if (objListOfFilesFolders != null)
                     {
-                        foreach (object readObject in p_objListOfFilesFolders)
+                        foreach (object readObject in objListOfFilesFolders)
                         {
                             if (readObject != null && (readObject.GetType() == typeof(EDBFile)))
                             {
-                                p_objEDBFile = (EDBFile)readObject;
-                                UpdateEDBFile(ref p_objEDBFile, p_objListOfFilesFolders);
+                                objEDBFile = (EDBFile)readObject;
+                                UpdateEDBFile(ref objEDBFile, objListOfFilesFolders);
                             }
                         }
                     }
@@ -1298,7 +1298,7 @@ namespace TORTEZA.NTFSReader
         private void UpdateEDBFile(ref EDBFile p_objEDBFile, List<Object> p_objListOfFilesFolders)
         {
             string strWithoutExtension = null;
-            SysFile p_objSysFile = null;
+            SysFile objSysFile = null;
 
             if (p_objEDBFile == null || p_objListOfFilesFolders == null || String.IsNullOrEmpty(p_objEDBFile.Name))
                 return;
@@ -1314,19 +1314,19 @@ namespace TORTEZA.NTFSReader
                 {
                     if (readObject != null && (readObject.GetType() == typeof(SysFile)))
                     {
-                        p_objSysFile = (SysFile)readObject;
+                        objSysFile = (SysFile)readObject;
 
-                        if (p_objSysFile != null && !String.IsNullOrEmpty(p_objSysFile.Name) && p_objSysFile.Name.Contains(strWithoutExtension))
+                        if (objSysFile != null && !String.IsNullOrEmpty(objSysFile.Name) && objSysFile.Name.Contains(strWithoutExtension))
                         {
                             // update EDBFile properties here
-                            foreach (string name in p_objSysFile.FilePath)
+                            foreach (string name in objSysFile.FilePath)
                             {
                                 if (name.EndsWith(".stm"))
                                     p_objEDBFile.STMPath = name;
                             }
 
-                            p_objEDBFile.STMOffsets = p_objSysFile.Offsets;
-                            p_objEDBFile.STMSizes = p_objSysFile.Sizes;
+                            p_objEDBFile.STMOffsets = objSysFile.Offsets;
+                            p_objEDBFile.STMSizes = objSysFile.Sizes;
                             break;
                         }
                     }
@@ -1350,19 +1350,19 @@ namespace TORTEZA.NTFSReader
         {
             try
             {
-                Byte[] p_bMask = { 0, 0, 0, 0, 0, 0, 0, 0 };
+                Byte[] bMask = { 0, 0, 0, 0, 0, 0, 0, 0 };
                 // convert Offset to two's complement
                 p_ulOffset = ~p_ulOffset + 1;
 
                 // mask the unwanted bits so get only the relative offset
                 for (int i = 0; i < p_bOffset.Length; i++)
                 {
-                    p_bMask[i] = 0xFF;
+                    bMask[i] = 0xFF;
                 }
 
                 // Without the mask, the high bytes of the two's-complement result, which were zero
                 // before negation, would turn into 0xFF.
-                p_ulOffset = p_ulOffset & BitConverter.ToUInt64(p_bMask, 0);
+                p_ulOffset = p_ulOffset & BitConverter.ToUInt64(bMask, 0);
             }
             catch (System.Exception exp1)
             {
@@ -1437,10 +1437,10 @@ namespace TORTEZA.NTFSReader
         {
             MemoryStream memStream = null;
             BinaryReader binRead = null;
-            SysFile p_objFile = null;
-            FileID p_objFileID = null;
-            SysFolder p_objFolder = null;
-            FolderID p_objFolderID = null;
+            SysFile objFile = null;
+            FileID objFileID = null;
+            SysFolder objFolder = null;
+            FolderID objFolderID = null;
 
             UInt16 usFOaLA = 0;
             Boolean blIsFolder = false;
@@ -1533,27 +1533,27 @@ namespace TORTEZA.NTFSReader
                 #region File Read
                 if (blIsFolder == false)
                 {
-                    p_objFile = new SysFile();
-                    p_objFileID = new FileID();
-                    p_objFileID.FileNodeNumber = binRead.ReadInt32();
-                    p_objFile.FileID = p_objFileID;
+                    objFile = new SysFile();
+                    objFileID = new FileID();
+                    objFileID.FileNodeNumber = binRead.ReadInt32();
+                    objFile.FileID = objFileID;
                     // Parsing restarts at the first attribute so ReadRecords sees every attribute,
                     // not only those after FILE_NAME.
                     memStream.Position = usFOaLA;
-                    p_objFile.Attributes = (int)uiAttribFlags;
-                    absObject = p_objFile;
+                    objFile.Attributes = (int)uiAttribFlags;
+                    absObject = objFile;
                 }
                 #endregion
                 #region Folder Read
                 else
                 {
-                    p_objFolder = new SysFolder();
-                    p_objFolderID = new FolderID();
-                    p_objFolderID.FolderNodeNumber = binRead.ReadInt32();
-                    p_objFolderID.PartitionID = m_objAppVar.m_objPartition.PartitionID;
-                    p_objFolder.FolderID = p_objFolderID;
+                    objFolder = new SysFolder();
+                    objFolderID = new FolderID();
+                    objFolderID.FolderNodeNumber = binRead.ReadInt32();
+                    objFolderID.PartitionID = m_objAppVar.m_objPartition.PartitionID;
+                    objFolder.FolderID = objFolderID;
                     memStream.Position = usFOaLA;
-                    absObject = p_objFolder;
+                    absObject = objFolder;
                 }
                 #endregion
 
@@ -1577,10 +1577,10 @@ namespace TORTEZA.NTFSReader
                     memStream.Close();
                     memStream = null;
                 }
-                p_objFile = null;
-                p_objFileID = null;
-                p_objFolder = null;
-                p_objFolderID = null;
+                objFile = null;
+                objFileID = null;
+                objFolder = null;
+                objFolderID = null;
                 absObject = null;
             }
             return retVal;
@@ -1612,37 +1612,37 @@ namespace TORTEZA.NTFSReader
                     if ((mStrmAttribList.Position + 0x20) > mStrmAttribList.Length)
                         break;
                     Int64 intStartPos = mStrmAttribList.Position;
-                    NTFSCommonStructures.ATTRIB_LIST_ENTRY p_objAttribListEntry = new NTFSCommonStructures.ATTRIB_LIST_ENTRY();
-                    p_objAttribListEntry.dwType = brArrAttribList.ReadUInt32();
-                    p_objAttribListEntry.wLen = brArrAttribList.ReadUInt16();
-                    p_objAttribListEntry.bytNameLen = brArrAttribList.ReadByte();
-                    p_objAttribListEntry.bytOffSetToName = brArrAttribList.ReadByte();
-                    p_objAttribListEntry.ulVCN = brArrAttribList.ReadUInt64();
+                    NTFSCommonStructures.ATTRIB_LIST_ENTRY objAttribListEntry = new NTFSCommonStructures.ATTRIB_LIST_ENTRY();
+                    objAttribListEntry.dwType = brArrAttribList.ReadUInt32();
+                    objAttribListEntry.wLen = brArrAttribList.ReadUInt16();
+                    objAttribListEntry.bytNameLen = brArrAttribList.ReadByte();
+                    objAttribListEntry.bytOffSetToName = brArrAttribList.ReadByte();
+                    objAttribListEntry.ulVCN = brArrAttribList.ReadUInt64();
                     // Entry offset 16 is the start of the 8-byte reference to the record that
                     // holds the attribute: a 48-bit record number, of which the low 32 bits are
                     // kept, then the sequence number.
-                    p_objAttribListEntry.uiUniqueRecID = brArrAttribList.ReadUInt32();
+                    objAttribListEntry.uiUniqueRecID = brArrAttribList.ReadUInt32();
                     
-                    if (p_ActualUniqueRecID != p_objAttribListEntry.uiUniqueRecID)
+                    if (p_ActualUniqueRecID != objAttribListEntry.uiUniqueRecID)
                     {
 
-                        ArrayList p_arrAttribType = null;
-                        if (p_dictInodeToAttribTypList.TryGetValue(p_objAttribListEntry.uiUniqueRecID, out p_arrAttribType))
+                        ArrayList arrAttribType = null;
+                        if (p_dictInodeToAttribTypList.TryGetValue(objAttribListEntry.uiUniqueRecID, out arrAttribType))
                         {
-                            p_arrAttribType.Add(p_objAttribListEntry.dwType);
+                            arrAttribType.Add(objAttribListEntry.dwType);
                         }
                         else
                         {
-                            p_arrAttribType = new ArrayList();
-                            p_arrAttribType.Add(p_objAttribListEntry.dwType);
+                            arrAttribType = new ArrayList();
+                            arrAttribType.Add(objAttribListEntry.dwType);
 
-                            p_dictInodeToAttribTypList.Add(p_objAttribListEntry.uiUniqueRecID, p_arrAttribType);
+                            p_dictInodeToAttribTypList.Add(objAttribListEntry.uiUniqueRecID, arrAttribType);
                         }
                     }
 
                     // move to next attibute entry: the entry's length from its start, named or
                     // not; an entry is never shorter than 0x20 bytes.
-                    mStrmAttribList.Position = intStartPos + Math.Max((int)p_objAttribListEntry.wLen, 0x20);
+                    mStrmAttribList.Position = intStartPos + Math.Max((int)objAttribListEntry.wLen, 0x20);
                 }
             }
             catch (System.Exception exp)
@@ -1677,7 +1677,7 @@ namespace TORTEZA.NTFSReader
             BinaryReader brArrRec = null;
 
             byte[] bytMftDescriptor = null;
-            SysFile p_objFile = null;
+            SysFile objFile = null;
             Object absObject = null;
 
             try
@@ -1686,12 +1686,12 @@ namespace TORTEZA.NTFSReader
                 foreach (KeyValuePair<UInt32, ArrayList> keyPair in dictInodeToAttribTypList)
                 {
                     if (eGetBufferEvent != null)
-                        eGetBufferEvent(out bytMftDescriptor, GetMFTRecordOffset(keyPair.Key), (long)1024);
+                        eGetBufferEvent(out bytMftDescriptor, GetMFTRecordOffset(keyPair.Key), 1024);
 
                     mStrmRec = new MemoryStream(bytMftDescriptor);
                     brArrRec = new BinaryReader(mStrmRec);
-                    p_objFile = new SysFile();
-                    absObject = p_objFile;
+                    objFile = new SysFile();
+                    absObject = objFile;
 
                     ReadRecords(brArrRec, ref absObject, GetMFTRecordOffset(keyPair.Key));
 
@@ -1727,7 +1727,7 @@ namespace TORTEZA.NTFSReader
                     try
                     {
                         if (eGetBufferEvent != null)
-                            eGetBufferEvent(out bytMftDescriptor, GetMFTRecordOffset(keyPair.Key), (long)1024);
+                            eGetBufferEvent(out bytMftDescriptor, GetMFTRecordOffset(keyPair.Key), 1024);
 
                         mStrmRec = new MemoryStream(bytMftDescriptor);
                         brArrRec = new BinaryReader(mStrmRec);
@@ -1801,7 +1801,7 @@ namespace TORTEZA.NTFSReader
                 foreach (KeyValuePair<UInt32, ArrayList> keyPair in dictInodeToAttribTypList)
                 {
                     if (eGetBufferEvent != null)
-                        eGetBufferEvent(out bytMftDescriptor, GetMFTRecordOffset(keyPair.Key), (long)1024);
+                        eGetBufferEvent(out bytMftDescriptor, GetMFTRecordOffset(keyPair.Key), 1024);
 
                     mStrmRec = new MemoryStream(bytMftDescriptor);
                     brArrRec = new BinaryReader(mStrmRec);
@@ -1831,15 +1831,15 @@ namespace TORTEZA.NTFSReader
         private bool ReadRecords(BinaryReader p_objReader, ref Object p_objGeneric, long p_lngCurrentFileOffset)
         {
             bool blRetValue = false;
-            int p_intAttribType = 0;
-            int p_AttribLength = 0;
+            int intAttribType = 0;
+            int intAttribLength = 0;
             BinaryReader brArrRec = null;
-            SysFile p_objFile = null;
-            EDBFile p_objEDBFile = null;
-            SysFolder p_objFolder = null;
-            DateTime p_datetime = DateTime.MinValue;
+            SysFile objFile = null;
+            EDBFile objEDBFile = null;
+            SysFolder objFolder = null;
+            DateTime datetime = DateTime.MinValue;
             Int64 Position = 0;
-            String p_strExtension = null;
+            String strExtension = null;
             int attributes = 0;
             Int64 startPosition = 0;
             FolderID ParentFolderID = null;
@@ -1856,7 +1856,7 @@ namespace TORTEZA.NTFSReader
 
                     if (p_objGeneric.GetType() == typeof(SysFile))
                     {
-                        p_objFile = (SysFile)p_objGeneric;
+                        objFile = (SysFile)p_objGeneric;
                         startPosition = p_objReader.BaseStream.Position;
                         // Header offset 22 is the record flags; bit 0x01 means the record is in
                         // use. A clear bit marks the item as deleted, which lets deleted records
@@ -1864,9 +1864,9 @@ namespace TORTEZA.NTFSReader
                         p_objReader.BaseStream.Seek(22, SeekOrigin.Begin);
                         attributes = p_objReader.ReadInt16();
                         if (Convert.ToBoolean(attributes & 0x01))
-                            p_objFile.Deleted = false;
+                            objFile.Deleted = false;
                         else
-                            p_objFile.Deleted = true;
+                            objFile.Deleted = true;
                         // After the 2-byte flags the reader is at 24, so 20 more reaches 44, the
                         // record's own number. Attribute-list entries whose record number differs
                         // from it point to extension records.
@@ -1874,13 +1874,13 @@ namespace TORTEZA.NTFSReader
                         AttribID = p_objReader.ReadUInt32();
                         p_objReader.BaseStream.Position = startPosition;
 
-                        while (!(-1 == (p_intAttribType = brArrRec.ReadInt32()))) // if the item is file its end of the attribute
+                        while (!(-1 == (intAttribType = brArrRec.ReadInt32()))) // if the item is file its end of the attribute
                         {
-                            p_AttribLength = brArrRec.ReadInt32();
+                            intAttribLength = brArrRec.ReadInt32();
 
                             // Attribute lengths outside 1 to 1024 cannot fit in a 1024-byte
                             // record, so parsing stops and keeps what was read so far.
-                            if (p_AttribLength > 1024 || !(p_AttribLength > 0))
+                            if (intAttribLength > 1024 || !(intAttribLength > 0))
                             {
                                 break;
                             }
@@ -1888,9 +1888,9 @@ namespace TORTEZA.NTFSReader
                             // End of this attribute, found from its start (8 bytes back) plus its
                             // length. Every case below may leave the reader anywhere, so this seek
                             // is what keeps the walk in step.
-                            Position = brArrRec.BaseStream.Position - 8 + p_AttribLength;
+                            Position = brArrRec.BaseStream.Position - 8 + intAttribLength;
 
-                            switch (p_intAttribType)
+                            switch (intAttribType)
                             {
                                 case ATTRIB_LIST: // Composite Attribute
                                     {
@@ -1902,12 +1902,12 @@ namespace TORTEZA.NTFSReader
                                             // header.
                                             brArrRec.BaseStream.Position = brArrRec.BaseStream.Position + 16;
                                             byte[] bytArrAttribList = null;
-                                            bytArrAttribList = brArrRec.ReadBytes(p_AttribLength - 24);
+                                            bytArrAttribList = brArrRec.ReadBytes(intAttribLength - 24);
 
-                                            Dictionary<uint, ArrayList> p_dictInodeToAttribTypList;
-                                            ReadAttribListEntry(bytArrAttribList, out p_dictInodeToAttribTypList, AttribID);
+                                            Dictionary<uint, ArrayList> dictInodeToAttribTypList;
+                                            ReadAttribListEntry(bytArrAttribList, out dictInodeToAttribTypList, AttribID);
 
-                                            CopyFieldsFrmAttribList(p_dictInodeToAttribTypList, ref p_objFile);
+                                            CopyFieldsFrmAttribList(dictInodeToAttribTypList, ref objFile);
                                         }
                                         catch (System.Exception exp)
                                         {
@@ -1920,17 +1920,17 @@ namespace TORTEZA.NTFSReader
                                     }
                                 case STANDARD_INFO:
                                     {
-                                        ReadStandardFileInfo(brArrRec, ref p_objFile);
+                                        ReadStandardFileInfo(brArrRec, ref objFile);
                                         break;
                                     }
                                 case FILE_NAME:
                                     {
-                                        ReadFileNameInfo(brArrRec, ref p_objFile, ref ParentFolderID);
+                                        ReadFileNameInfo(brArrRec, ref objFile, ref ParentFolderID);
                                         break;
                                     }
                                 case DATA:
                                     {
-                                        ReadDataInfo(p_lngCurrentFileOffset, brArrRec, ref p_objFile);
+                                        ReadDataInfo(p_lngCurrentFileOffset, brArrRec, ref objFile);
                                         break;
                                     }
                             }
@@ -1938,44 +1938,44 @@ namespace TORTEZA.NTFSReader
                             brArrRec.BaseStream.Seek(Position, SeekOrigin.Begin);
                         }
                         #region Update TotalMFTEntries if it is actomatically not available
-                        if (p_objFile != null && !String.IsNullOrEmpty(p_objFile.Name) && p_objFile.Name.Equals("$MFT") && p_objFile.SizeOnDisk > 0 && TotalMFTEntries == 0)
+                        if (objFile != null && !String.IsNullOrEmpty(objFile.Name) && objFile.Name.Equals("$MFT") && objFile.SizeOnDisk > 0 && TotalMFTEntries == 0)
                         {
                             // When the MFT record count is still unknown, it is taken from the
                             // $MFT size at 1024 bytes per record. For example, 262,144 bytes gives
                             // 256 records.
-                            TotalMFTEntries = (int)p_objFile.SizeOnDisk / 1024;
+                            TotalMFTEntries = (int)objFile.SizeOnDisk / 1024;
                         }
                         #endregion
                         // Once $MFT has been seen, later $MFT records are not filtered or
                         // announced again.
-                        if (p_objFile != null && !String.IsNullOrEmpty(p_objFile.Name) && p_objFile.Name.Equals("$MFT") && m_objAppVar.m_objMFTFile != null)
+                        if (objFile != null && !String.IsNullOrEmpty(objFile.Name) && objFile.Name.Equals("$MFT") && m_objAppVar.m_objMFTFile != null)
                             return blRetValue;
                         
                         SetPath(ref p_objGeneric);
                         #region Formatted & selected File Scan
-                        if (p_objFile != null)
+                        if (objFile != null)
                         {
                             if (!ScanFilter.ALL)
                             {
-                                ApplyFilter(p_objFile, ref p_objEDBFile, ref p_strExtension);
+                                ApplyFilter(objFile, ref objEDBFile, ref strExtension);
                             }
                             else
                             {
                                 // A record number of 0 would collide in FileIDToFileObjMap, so it
                                 // is replaced by 8 bytes of a new GUID taken as a long.
-                                if(p_objFile.FileID.FileNodeNumber == 0)
+                                if(objFile.FileID.FileNodeNumber == 0)
                                 {
-                                    p_objFile.FileID.FileNodeNumber =  BitConverter.ToInt64(Guid.NewGuid().ToByteArray(), 0);
+                                    objFile.FileID.FileNodeNumber =  BitConverter.ToInt64(Guid.NewGuid().ToByteArray(), 0);
                                 }
-                                p_objEDBFile = RaiseFileEvent(p_objFile, p_objEDBFile);
+                                objEDBFile = RaiseFileEvent(objFile, objEDBFile);
                             }
                         }
                         #endregion
                         #region Detect MFT File
                         // The first $MFT found is kept; its runs drive the fragmented scan in
                         // NormalScan.
-                        if (p_objFile != null && !String.IsNullOrEmpty(p_objFile.Name) && p_objFile.Name.Equals("$MFT"))
-                            m_objAppVar.m_objMFTFile = p_objFile;
+                        if (objFile != null && !String.IsNullOrEmpty(objFile.Name) && objFile.Name.Equals("$MFT"))
+                            m_objAppVar.m_objMFTFile = objFile;
                         #endregion
                     }
                     #endregion
@@ -1983,38 +1983,38 @@ namespace TORTEZA.NTFSReader
                     #region GettingFolder
                     else if (p_objGeneric.GetType() == typeof(SysFolder))
                     {
-                        p_objFolder = (SysFolder)p_objGeneric;
+                        objFolder = (SysFolder)p_objGeneric;
                         startPosition = p_objReader.BaseStream.Position;
                         p_objReader.BaseStream.Seek(22, SeekOrigin.Begin);
                         attributes = p_objReader.ReadInt16();
                         // Same in-use test as for files.
                         if (Convert.ToBoolean(attributes & 0x01))
-                            p_objFolder.Deleted = false;
+                            objFolder.Deleted = false;
                         else
-                            p_objFolder.Deleted = true;
+                            objFolder.Deleted = true;
                         p_objReader.BaseStream.Position = startPosition;
 
-                        while (-1 != (p_intAttribType = brArrRec.ReadInt32())) // if the item is folder then its an END_MARKER
+                        while (-1 != (intAttribType = brArrRec.ReadInt32())) // if the item is folder then its an END_MARKER
                         {
-                            p_AttribLength = brArrRec.ReadInt32();
+                            intAttribLength = brArrRec.ReadInt32();
 
-                            if (p_AttribLength > 1024 || !(p_AttribLength > 0))
+                            if (intAttribLength > 1024 || !(intAttribLength > 0))
                             {
                                 break;
                             }
 
-                            Position = brArrRec.BaseStream.Position - 8 + p_AttribLength;
+                            Position = brArrRec.BaseStream.Position - 8 + intAttribLength;
 
-                            switch (p_intAttribType)
+                            switch (intAttribType)
                             {
                                 case STANDARD_INFO:
                                     {
-                                        ReadStandardFolderInfo(brArrRec, ref p_objFolder);
+                                        ReadStandardFolderInfo(brArrRec, ref objFolder);
                                         break;
                                     }
                                 case FILE_NAME:
                                     {
-                                        ReadFolderNameInfo(brArrRec, ref p_objFolder);
+                                        ReadFolderNameInfo(brArrRec, ref objFolder);
                                         break;
                                     }
 
@@ -2025,15 +2025,15 @@ namespace TORTEZA.NTFSReader
                         }
 
                         SetPath(ref p_objGeneric);
-                        AddObjectInCollection(p_objFolder);
+                        AddObjectInCollection(objFolder);
                         if (m_objAppVar.m_objPartition.PartitionID != null)
                         {
-                            p_objFolder.FolderID.PartitionID = m_objAppVar.m_objPartition.PartitionID;
+                            objFolder.FolderID.PartitionID = m_objAppVar.m_objPartition.PartitionID;
                         }
-                        if (p_objFolder.Name != ".")
+                        if (objFolder.Name != ".")
                         {
                             if (eFolderFoundEvent != null)
-                                eFolderFoundEvent(p_objFolder);
+                                eFolderFoundEvent(objFolder);
                         }
                     }
                     #endregion
@@ -2047,8 +2047,8 @@ namespace TORTEZA.NTFSReader
                 }
                 finally
                 {
-                    p_objFile = null;
-                    p_objFolder = null;
+                    objFile = null;
+                    objFolder = null;
                 }
                 #endregion
 
@@ -2068,12 +2068,12 @@ namespace TORTEZA.NTFSReader
         private bool ReadAttributes(BinaryReader p_objReader, ref Object p_objGeneric, long p_lngCurrentFileOffset)
         {
             bool blRetValue = false;
-            int p_intAttribType = 0;
-            int p_AttribLength = 0;
+            int intAttribType = 0;
+            int intAttribLength = 0;
             BinaryReader brArrRec = null;
-            SysFile p_objFile = null;
-            SysFolder p_objFolder = null;
-            DateTime p_datetime = DateTime.MinValue;
+            SysFile objFile = null;
+            SysFolder objFolder = null;
+            DateTime datetime = DateTime.MinValue;
             Int64 Position = 0;
             int attributes = 0;
             Int64 startPosition = 0;
@@ -2091,34 +2091,34 @@ namespace TORTEZA.NTFSReader
 
                     if (p_objGeneric.GetType() == typeof(SysFile))
                     {
-                        p_objFile = (SysFile)p_objGeneric;
+                        objFile = (SysFile)p_objGeneric;
                         startPosition = p_objReader.BaseStream.Position;
                         p_objReader.BaseStream.Seek(22, SeekOrigin.Begin);
                         attributes = p_objReader.ReadInt16();
                         if (Convert.ToBoolean(attributes & 0x01))
-                            p_objFile.Deleted = false;
+                            objFile.Deleted = false;
                         else
-                            p_objFile.Deleted = true;
+                            objFile.Deleted = true;
                         // Reads the record number at offset 44, as in ReadRecords, to tell the
                         // base record from extension records.
                         p_objReader.BaseStream.Seek(20, SeekOrigin.Current);
                         uiAttribID = p_objReader.ReadUInt32();
                         p_objReader.BaseStream.Position = startPosition;
 
-                        while (!(-1 == (p_intAttribType = brArrRec.ReadInt32()))) // if the item is file its end of the attribute
+                        while (!(-1 == (intAttribType = brArrRec.ReadInt32()))) // if the item is file its end of the attribute
                         {
                             try
                             {
-                                p_AttribLength = brArrRec.ReadInt32();
+                                intAttribLength = brArrRec.ReadInt32();
 
-                                if (p_AttribLength > 1024 || !(p_AttribLength > 0))
+                                if (intAttribLength > 1024 || !(intAttribLength > 0))
                                 {
                                     break;
                                 }
 
-                                Position = brArrRec.BaseStream.Position - 8 + p_AttribLength;
+                                Position = brArrRec.BaseStream.Position - 8 + intAttribLength;
 
-                                switch (p_intAttribType)
+                                switch (intAttribType)
                                 {
                                     case ATTRIB_LIST: // Composite Attribute
                                         {
@@ -2126,12 +2126,12 @@ namespace TORTEZA.NTFSReader
                                             {
                                                 brArrRec.BaseStream.Position = brArrRec.BaseStream.Position + 16;
                                                 byte[] bytArrAttribList = null;
-                                                bytArrAttribList = brArrRec.ReadBytes(p_AttribLength - 24);
+                                                bytArrAttribList = brArrRec.ReadBytes(intAttribLength - 24);
 
-                                                Dictionary<uint, ArrayList> p_dictInodeToAttribTypList;
-                                                ReadAttribListEntry(bytArrAttribList, out p_dictInodeToAttribTypList, uiAttribID);
+                                                Dictionary<uint, ArrayList> dictInodeToAttribTypList;
+                                                ReadAttribListEntry(bytArrAttribList, out dictInodeToAttribTypList, uiAttribID);
 
-                                                CopyFieldsFrmAttribList(p_dictInodeToAttribTypList, ref p_objFile);
+                                                CopyFieldsFrmAttribList(dictInodeToAttribTypList, ref objFile);
                                             }
                                             catch (System.Exception exp)
                                             {
@@ -2143,17 +2143,17 @@ namespace TORTEZA.NTFSReader
                                         }
                                     case STANDARD_INFO:
                                         {
-                                            ReadStandardFileInfo(brArrRec, ref p_objFile);
+                                            ReadStandardFileInfo(brArrRec, ref objFile);
                                             break;
                                         }
                                     case FILE_NAME:
                                         {
-                                            ReadFileNameInfo(brArrRec, ref p_objFile, ref ParentFolderID);
+                                            ReadFileNameInfo(brArrRec, ref objFile, ref ParentFolderID);
                                             break;
                                         }
                                     case DATA:
                                         {
-                                            ReadDataInfo(p_lngCurrentFileOffset, brArrRec, ref p_objFile);
+                                            ReadDataInfo(p_lngCurrentFileOffset, brArrRec, ref objFile);
                                             break;
                                         }
                                 }
@@ -2172,37 +2172,37 @@ namespace TORTEZA.NTFSReader
                     #region GettingFolder
                     else if (p_objGeneric.GetType() == typeof(SysFolder))
                     {
-                        p_objFolder = (SysFolder)p_objGeneric;
+                        objFolder = (SysFolder)p_objGeneric;
                         startPosition = p_objReader.BaseStream.Position;
                         p_objReader.BaseStream.Seek(22, SeekOrigin.Begin);
                         attributes = p_objReader.ReadInt16();
                         if (Convert.ToBoolean(attributes & 0x01))
-                            p_objFolder.Deleted = false;
+                            objFolder.Deleted = false;
                         else
-                            p_objFolder.Deleted = true;
+                            objFolder.Deleted = true;
                         p_objReader.BaseStream.Position = startPosition;
 
-                        while (!(-1 == (p_intAttribType = brArrRec.ReadInt32()))) // if the item is folder then its an END_MARKER
+                        while (!(-1 == (intAttribType = brArrRec.ReadInt32()))) // if the item is folder then its an END_MARKER
                         {
-                            p_AttribLength = brArrRec.ReadInt32();
+                            intAttribLength = brArrRec.ReadInt32();
 
-                            if (p_AttribLength > 1024 || !(p_AttribLength > 0))
+                            if (intAttribLength > 1024 || !(intAttribLength > 0))
                             {
                                 break;
                             }
 
-                            Position = brArrRec.BaseStream.Position - 8 + p_AttribLength;
+                            Position = brArrRec.BaseStream.Position - 8 + intAttribLength;
 
-                            switch (p_intAttribType)
+                            switch (intAttribType)
                             {
                                 case STANDARD_INFO:
                                     {
-                                        ReadStandardFolderInfo(brArrRec, ref p_objFolder);
+                                        ReadStandardFolderInfo(brArrRec, ref objFolder);
                                         break;
                                     }
                                 case FILE_NAME:
                                     {
-                                        ReadFolderNameInfo(brArrRec, ref p_objFolder);
+                                        ReadFolderNameInfo(brArrRec, ref objFolder);
                                         break;
                                     }
 
@@ -2223,8 +2223,8 @@ namespace TORTEZA.NTFSReader
                 }
                 finally
                 {
-                    p_objFile = null;
-                    p_objFolder = null;
+                    objFile = null;
+                    objFolder = null;
                 }
                 #endregion
 
@@ -2245,8 +2245,8 @@ namespace TORTEZA.NTFSReader
         {
             short shrtNameLen = 0;
             short shrNmaeSpace = 0;
-            Encoding p_encodingType = null;
-            byte[] p_btName = null;
+            Encoding encodingType = null;
+            byte[] btName = null;
 
             try
             {
@@ -2265,7 +2265,7 @@ namespace TORTEZA.NTFSReader
 
                 shrtNameLen = (short)(shrtNameLen * 2);
 
-                p_encodingType = Encoding.Unicode;
+                encodingType = Encoding.Unicode;
 
                 switch (shrNmaeSpace)
                 {
@@ -2273,16 +2273,16 @@ namespace TORTEZA.NTFSReader
                     case 0x01:
                     case 0x03:
                         {
-                            p_btName = p_objReader.ReadBytes(shrtNameLen);
-                            p_objFolder.Name = p_encodingType.GetString(p_btName).Replace("\0", " ");
+                            btName = p_objReader.ReadBytes(shrtNameLen);
+                            p_objFolder.Name = encodingType.GetString(btName).Replace("\0", " ");
                             p_objFolder.Name = removeInvalidPathChars(p_objFolder.Name);
                             break;
                         }
                     case 0x02:
                         {
-                            p_btName = p_objReader.ReadBytes(shrtNameLen);
+                            btName = p_objReader.ReadBytes(shrtNameLen);
 
-                            p_objFolder.ShortName = p_encodingType.GetString(p_btName).Replace("\0", " ");
+                            p_objFolder.ShortName = encodingType.GetString(btName).Replace("\0", " ");
                             p_objFolder.ShortName = removeInvalidPathChars(p_objFolder.ShortName);
                             break;
                         }
@@ -2307,21 +2307,21 @@ namespace TORTEZA.NTFSReader
         /// </summary>
         private static void ReadStandardFolderInfo(BinaryReader p_objReader, ref SysFolder p_objFolder)
         {
-            DateTime p_datetime = DateTime.MinValue;
+            DateTime datetime = DateTime.MinValue;
             try
             {
                 p_objReader.BaseStream.Position = p_objReader.BaseStream.Position + 16;
 
-                p_datetime = DateTime.FromFileTime(p_objReader.ReadInt64());
-                p_objFolder.Created = p_datetime;
+                datetime = DateTime.FromFileTime(p_objReader.ReadInt64());
+                p_objFolder.Created = datetime;
 
-                p_datetime = DateTime.FromFileTime(p_objReader.ReadInt64());
-                p_objFolder.Modified = p_datetime;
+                datetime = DateTime.FromFileTime(p_objReader.ReadInt64());
+                p_objFolder.Modified = datetime;
 
                 p_objReader.BaseStream.Position = p_objReader.BaseStream.Position + 8;
 
-                p_datetime = DateTime.FromFileTime(p_objReader.ReadInt64());
-                p_objFolder.LastAccess = p_datetime;
+                datetime = DateTime.FromFileTime(p_objReader.ReadInt64());
+                p_objFolder.LastAccess = datetime;
 
             }
             catch (System.Exception exp)
@@ -2480,7 +2480,7 @@ namespace TORTEZA.NTFSReader
                         else
                             dataOffsetHexBytes8Bits = new byte[dataOffsetHexBytes.Length];
 
-                        copyBytesReverse(dataOffsetHexBytes8Bits, dataOffsetHexBytes);
+                        copyBytes(dataOffsetHexBytes8Bits, dataOffsetHexBytes);
 
                         //value in clusters
                         value = BitConverter.ToUInt64(dataOffsetHexBytes8Bits, 0);
@@ -2504,7 +2504,7 @@ namespace TORTEZA.NTFSReader
 
             try
             {
-                Byte[] p_bMask = new Byte[8];
+                Byte[] bMask = new Byte[8];
              
                 // convert Offset to two's complement
                 p_ulOffset = ~p_ulOffset + 1;
@@ -2512,10 +2512,10 @@ namespace TORTEZA.NTFSReader
                 // mask the unwanted bits so get only the relative offset
                 for( int i = 0; i < p_bOffset.Length; i++ )
                 {   
-                    p_bMask[i] = 0xFF;
+                    bMask[i] = 0xFF;
                 }
                 
-                p_ulOffset = p_ulOffset & BitConverter.ToUInt64(p_bMask, 0);
+                p_ulOffset = p_ulOffset & BitConverter.ToUInt64(bMask, 0);
 
                 p_ulOffset *= (ulong)p_iClsterSz;
             }
@@ -2647,14 +2647,14 @@ namespace TORTEZA.NTFSReader
                             while (dataStorageByte > 127)
                             {
                                 #region Handles Delataion of Fragmented chunks..
-                                Byte p_bytByte = (Byte)(dataStorageByte - 127);
-                                int p_bytAllocClusterBytes = 0;
-                                int p_bytDataClustersBytes = 0;
-                                bool blRetVal = DecodeDataRunByte(p_bytByte, out p_bytAllocClusterBytes, out p_bytDataClustersBytes);
+                                Byte bytByte = (Byte)(dataStorageByte - 127);
+                                int bytAllocClusterBytes = 0;
+                                int bytDataClustersBytes = 0;
+                                bool blRetVal = DecodeDataRunByte(bytByte, out bytAllocClusterBytes, out bytDataClustersBytes);
 
                                 if (!blRetVal)
                                 {
-                                    p_objReader.BaseStream.Position = p_objReader.BaseStream.Position + p_bytAllocClusterBytes + p_bytDataClustersBytes;
+                                    p_objReader.BaseStream.Position = p_objReader.BaseStream.Position + bytAllocClusterBytes + bytDataClustersBytes;
                                     dataStorageByte = p_objReader.ReadByte();
                                 }
                                 else
@@ -2717,8 +2717,8 @@ namespace TORTEZA.NTFSReader
         {
             short shrtNameLen = 0;
             short shrNmaeSpace = 0;
-            Encoding p_encodingType = null;
-            byte[] p_btName = null;
+            Encoding encodingType = null;
+            byte[] btName = null;
 
             try
             {
@@ -2743,7 +2743,7 @@ namespace TORTEZA.NTFSReader
 
                 shrtNameLen = (short)(shrtNameLen * 2);
 
-                p_encodingType = Encoding.Unicode;
+                encodingType = Encoding.Unicode;
 
                 switch (shrNmaeSpace)
                 {
@@ -2751,17 +2751,17 @@ namespace TORTEZA.NTFSReader
                     case 0x01:
                     case 0x03:
                         {
-                            p_btName = p_objReader.ReadBytes(shrtNameLen);
-                            p_objFile.Name = p_encodingType.GetString(p_btName).Replace("\0", " ");
+                            btName = p_objReader.ReadBytes(shrtNameLen);
+                            p_objFile.Name = encodingType.GetString(btName).Replace("\0", " ");
                             p_objFile.Name = removeInvalidPathChars(p_objFile.Name);
                             break;
                         }
                     case 0x02:
                         {
                             // its short name
-                            p_btName = p_objReader.ReadBytes(shrtNameLen);
+                            btName = p_objReader.ReadBytes(shrtNameLen);
 
-                            p_objFile.ShortName = p_encodingType.GetString(p_btName).Replace("\0", " ");
+                            p_objFile.ShortName = encodingType.GetString(btName).Replace("\0", " ");
                             p_objFile.ShortName = removeInvalidPathChars(p_objFile.ShortName);
                             break;
                         }
@@ -2789,22 +2789,22 @@ namespace TORTEZA.NTFSReader
         /// </summary>
         private static void ReadStandardFileInfo(BinaryReader p_objReader, ref SysFile p_objFile)
         {
-            DateTime p_datetime = DateTime.MinValue;
+            DateTime datetime = DateTime.MinValue;
             try
             {
                 p_objReader.BaseStream.Position = p_objReader.BaseStream.Position + 16;
 
-                p_datetime = DateTime.FromFileTime(p_objReader.ReadInt64());
-                p_objFile.Created = p_datetime;
+                datetime = DateTime.FromFileTime(p_objReader.ReadInt64());
+                p_objFile.Created = datetime;
 
-                p_datetime = DateTime.FromFileTime(p_objReader.ReadInt64());
-                p_objFile.Modified = p_datetime;
+                datetime = DateTime.FromFileTime(p_objReader.ReadInt64());
+                p_objFile.Modified = datetime;
 
                 // The 8 skipped bytes are the MFT record change time, which is not kept.
                 p_objReader.BaseStream.Position = p_objReader.BaseStream.Position + 8;
 
-                p_datetime = DateTime.FromFileTime(p_objReader.ReadInt64());
-                p_objFile.LastAccess = p_datetime;
+                datetime = DateTime.FromFileTime(p_objReader.ReadInt64());
+                p_objFile.LastAccess = datetime;
 
             }
             catch (System.Exception exp)
@@ -2824,46 +2824,46 @@ namespace TORTEZA.NTFSReader
         /// </summary>
         private void AddObjectInCollection(Object p_objReadObject)
         {
-            SysFolder p_objFolder = null;
-            List<Object> p_objList = null;
+            SysFolder objFolder = null;
+            List<Object> objList = null;
 
             try
             {
                 #region Sample
-                p_objList = new List<Object>();
+                objList = new List<Object>();
 
                 if (FolderToSubObjectsMap == null)
                     FolderToSubObjectsMap = new Dictionary<long, List<object>>();
                 
                 if (p_objReadObject.GetType() == typeof(SysFolder))
                 {
-                    p_objFolder = (SysFolder)p_objReadObject;
+                    objFolder = (SysFolder)p_objReadObject;
 
-                    if (p_objFolder != null && !String.IsNullOrEmpty(p_objFolder.Name) && p_objFolder.Name.Equals("."))
+                    if (objFolder != null && !String.IsNullOrEmpty(objFolder.Name) && objFolder.Name.Equals("."))
                         return;
 
                     if (FolderIDToFolderObjMap == null)
                         FolderIDToFolderObjMap = new Dictionary<int, SysFolder>();
 
-                    if (p_objFolder.FolderID != null && !FolderIDToFolderObjMap.ContainsKey((int)p_objFolder.FolderID.FolderNodeNumber))
-                        FolderIDToFolderObjMap[(int)p_objFolder.FolderID.FolderNodeNumber] = p_objFolder;
+                    if (objFolder.FolderID != null && !FolderIDToFolderObjMap.ContainsKey((int)objFolder.FolderID.FolderNodeNumber))
+                        FolderIDToFolderObjMap[(int)objFolder.FolderID.FolderNodeNumber] = objFolder;
 
                     if (FolderToSubObjectsMap == null)
                         FolderToSubObjectsMap = new Dictionary<long, List<object>>();
 
-                    if (!FolderToSubObjectsMap.ContainsKey(p_objFolder.ParentFolderID))
+                    if (!FolderToSubObjectsMap.ContainsKey(objFolder.ParentFolderID))
                     {
-                        p_objList.Add(p_objFolder);
-                        FolderToSubObjectsMap.Add(p_objFolder.ParentFolderID, p_objList);
+                        objList.Add(objFolder);
+                        FolderToSubObjectsMap.Add(objFolder.ParentFolderID, objList);
                     }
                     else
-                        FolderToSubObjectsMap[p_objFolder.ParentFolderID].Add(p_objFolder);
-                    if(!FolderToSubObjectsMap.ContainsKey(p_objFolder.FolderID.FolderNodeNumber))
-                        FolderToSubObjectsMap.Add(p_objFolder.FolderID.FolderNodeNumber, new List<Object>());
+                        FolderToSubObjectsMap[objFolder.ParentFolderID].Add(objFolder);
+                    if(!FolderToSubObjectsMap.ContainsKey(objFolder.FolderID.FolderNodeNumber))
+                        FolderToSubObjectsMap.Add(objFolder.FolderID.FolderNodeNumber, new List<Object>());
                 }
                 else
                 {
-                    p_objList = AddFileInCollection(p_objReadObject, p_objList);
+                    objList = AddFileInCollection(p_objReadObject, objList);
                 }
                 #endregion
             }
@@ -2874,8 +2874,8 @@ namespace TORTEZA.NTFSReader
             }
             finally
             {
-                p_objFolder = null;
-                p_objList = null;
+                objFolder = null;
+                objList = null;
             }
         }
         #endregion
@@ -2890,8 +2890,8 @@ namespace TORTEZA.NTFSReader
         /// </summary>
         private List<Object> AddFileInCollection(Object p_objGenericFileObj, List<Object> p_objList)
         {
-            EDBFile p_objEDBFile = null;
-            SysFile p_objFile = null;
+            EDBFile objEDBFile = null;
+            SysFile objFile = null;
 
             if (p_objGenericFileObj == null || p_objList == null)
                 return p_objList;
@@ -2900,50 +2900,50 @@ namespace TORTEZA.NTFSReader
                 FileIDToFileObjMap = new Dictionary<string, object>();
             if (p_objGenericFileObj.GetType() == typeof(SysFile))
             {
-                p_objFile = (SysFile)p_objGenericFileObj;
-                if (!FileIDToFileObjMap.ContainsKey(p_objFile.FileID.FileNodeNumber.ToString()))
-                    FileIDToFileObjMap.Add(p_objFile.FileID.FileNodeNumber.ToString(), p_objFile);
+                objFile = (SysFile)p_objGenericFileObj;
+                if (!FileIDToFileObjMap.ContainsKey(objFile.FileID.FileNodeNumber.ToString()))
+                    FileIDToFileObjMap.Add(objFile.FileID.FileNodeNumber.ToString(), objFile);
                 
-               if (p_objFile.ParentFolderIDs != null)
+               if (objFile.ParentFolderIDs != null)
                {
-                   for (int i = 0; i < p_objFile.ParentFolderIDs.Count; i++)
+                   for (int i = 0; i < objFile.ParentFolderIDs.Count; i++)
                    {
-                       if (FolderToSubObjectsMap.ContainsKey(p_objFile.ParentFolderIDs[i].FolderNodeNumber))
+                       if (FolderToSubObjectsMap.ContainsKey(objFile.ParentFolderIDs[i].FolderNodeNumber))
                        {
                            p_objList = null;
-                           p_objList = FolderToSubObjectsMap[p_objFile.ParentFolderIDs[i].FolderNodeNumber];
-                           p_objList.Add(p_objFile);
-                           FolderToSubObjectsMap[p_objFile.ParentFolderIDs[i].FolderNodeNumber] = p_objList;
+                           p_objList = FolderToSubObjectsMap[objFile.ParentFolderIDs[i].FolderNodeNumber];
+                           p_objList.Add(objFile);
+                           FolderToSubObjectsMap[objFile.ParentFolderIDs[i].FolderNodeNumber] = p_objList;
                        }
                        else
                        {
-                           p_objList.Add(p_objFile);
-                           FolderToSubObjectsMap.Add(p_objFile.ParentFolderIDs[i].FolderNodeNumber, p_objList);
+                           p_objList.Add(objFile);
+                           FolderToSubObjectsMap.Add(objFile.ParentFolderIDs[i].FolderNodeNumber, p_objList);
                        }
                    }
                }
             }
             else if (p_objGenericFileObj.GetType() == typeof(EDBFile))
             {
-                p_objEDBFile = (EDBFile)p_objGenericFileObj;
-                if (!FileIDToFileObjMap.ContainsKey(p_objEDBFile.FileID.FileNodeNumber.ToString()))
-                    FileIDToFileObjMap.Add(p_objEDBFile.FileID.FileNodeNumber.ToString(), p_objEDBFile);
+                objEDBFile = (EDBFile)p_objGenericFileObj;
+                if (!FileIDToFileObjMap.ContainsKey(objEDBFile.FileID.FileNodeNumber.ToString()))
+                    FileIDToFileObjMap.Add(objEDBFile.FileID.FileNodeNumber.ToString(), objEDBFile);
 
-                if (p_objEDBFile.ParentFolderIDs != null)
+                if (objEDBFile.ParentFolderIDs != null)
                 {
-                    for (int i = 0; i < p_objEDBFile.ParentFolderIDs.Count; i++)
+                    for (int i = 0; i < objEDBFile.ParentFolderIDs.Count; i++)
                     {
-                        if (FolderToSubObjectsMap.ContainsKey(p_objEDBFile.ParentFolderIDs[i].FolderNodeNumber))
+                        if (FolderToSubObjectsMap.ContainsKey(objEDBFile.ParentFolderIDs[i].FolderNodeNumber))
                         {
                             p_objList = null;
-                            p_objList = FolderToSubObjectsMap[p_objEDBFile.ParentFolderIDs[i].FolderNodeNumber];
-                            p_objList.Add(p_objEDBFile);
-                            FolderToSubObjectsMap[p_objEDBFile.ParentFolderIDs[i].FolderNodeNumber] = p_objList;
+                            p_objList = FolderToSubObjectsMap[objEDBFile.ParentFolderIDs[i].FolderNodeNumber];
+                            p_objList.Add(objEDBFile);
+                            FolderToSubObjectsMap[objEDBFile.ParentFolderIDs[i].FolderNodeNumber] = p_objList;
                         }
                         else
                         {
-                            p_objList.Add(p_objEDBFile);
-                            FolderToSubObjectsMap.Add(p_objEDBFile.ParentFolderIDs[i].FolderNodeNumber, p_objList);
+                            p_objList.Add(objEDBFile);
+                            FolderToSubObjectsMap.Add(objEDBFile.ParentFolderIDs[i].FolderNodeNumber, p_objList);
                         }
                     }
                 }
@@ -2961,56 +2961,56 @@ namespace TORTEZA.NTFSReader
         /// </summary>
         private void SetPath(ref Object p_objGeneric)
         {
-            SysFile p_objTmpFile = null;
-            SysFolder p_objFolder = null;
-            string p_strTmpPath = null;
+            SysFile objTmpFile = null;
+            SysFolder objFolder = null;
+            string strTmpPath = null;
             try
             {
                 if (p_objGeneric != null)
                 {
                     if (p_objGeneric.GetType() == typeof(SysFile))
                     {
-                        p_objTmpFile = (SysFile)p_objGeneric;
-                        p_strTmpPath = p_objTmpFile.Name;
+                        objTmpFile = (SysFile)p_objGeneric;
+                        strTmpPath = objTmpFile.Name;
 
-                        if (p_objTmpFile.FilePath == null)
-                            p_objTmpFile.FilePath = new List<string>();
+                        if (objTmpFile.FilePath == null)
+                            objTmpFile.FilePath = new List<string>();
 
-                        if (p_objTmpFile.ParentFolderIDs != null && p_objTmpFile.ParentFolderIDs.Count > 0)
+                        if (objTmpFile.ParentFolderIDs != null && objTmpFile.ParentFolderIDs.Count > 0)
                         {
-                            for (int i = 0; i < p_objTmpFile.ParentFolderIDs.Count; i++)
+                            for (int i = 0; i < objTmpFile.ParentFolderIDs.Count; i++)
                             {
-                                GetParentName((int)p_objTmpFile.ParentFolderIDs[i].FolderNodeNumber, ref p_strTmpPath);
-                                p_strTmpPath = GetCorrectPath(p_strTmpPath);
+                                GetParentName((int)objTmpFile.ParentFolderIDs[i].FolderNodeNumber, ref strTmpPath);
+                                strTmpPath = GetCorrectPath(strTmpPath);
                                 if (FolderIDToFolderObjMap != null)
                                 {
-                                    SysFolder p_objFolderIdTemp = FolderIDToFolderObjMap[5];
-                                    if (p_objFolderIdTemp != null)
-                                        p_strTmpPath = p_strTmpPath.Insert(p_strTmpPath.IndexOf('\\') + 1, p_objFolderIdTemp.Name + '\\');
+                                    SysFolder objFolderIdTemp = FolderIDToFolderObjMap[5];
+                                    if (objFolderIdTemp != null)
+                                        strTmpPath = strTmpPath.Insert(strTmpPath.IndexOf('\\') + 1, objFolderIdTemp.Name + '\\');
                                 }
-                                p_objTmpFile.FilePath.Add(p_strTmpPath);
+                                objTmpFile.FilePath.Add(strTmpPath);
                             }
                         }
 
                     }
                     else if (p_objGeneric.GetType() == typeof(SysFolder))
                     {
-                        p_objFolder = (SysFolder)p_objGeneric;
+                        objFolder = (SysFolder)p_objGeneric;
                         // Folders without a FILE_NAME get a placeholder name from their record
                         // number, for example "Dummy42".
-                        if (p_objFolder.Name == null)// For DummyFolders whose name is null
-                            p_objFolder.Name = "Dummy" + p_objFolder.FolderID.FolderNodeNumber.ToString();
+                        if (objFolder.Name == null)// For DummyFolders whose name is null
+                            objFolder.Name = "Dummy" + objFolder.FolderID.FolderNodeNumber.ToString();
 
-                        p_strTmpPath = p_objFolder.Name;
-                        GetParentName((int)p_objFolder.ParentFolderID, ref p_strTmpPath);
-                        p_strTmpPath = GetCorrectPath(p_strTmpPath);
+                        strTmpPath = objFolder.Name;
+                        GetParentName((int)objFolder.ParentFolderID, ref strTmpPath);
+                        strTmpPath = GetCorrectPath(strTmpPath);
                         if (FolderIDToFolderObjMap != null)
                         {
-                            SysFolder p_objFolderIdTemp = FolderIDToFolderObjMap[5];
-                            if (p_objFolderIdTemp != null)
-                                p_strTmpPath = p_strTmpPath.Insert(p_strTmpPath.IndexOf('\\') + 1, p_objFolderIdTemp.Name + '\\');
+                            SysFolder objFolderIdTemp = FolderIDToFolderObjMap[5];
+                            if (objFolderIdTemp != null)
+                                strTmpPath = strTmpPath.Insert(strTmpPath.IndexOf('\\') + 1, objFolderIdTemp.Name + '\\');
                         }
-                        p_objFolder.FolderPath = p_strTmpPath;
+                        objFolder.FolderPath = strTmpPath;
                     }
 
                 }
@@ -3080,10 +3080,10 @@ namespace TORTEZA.NTFSReader
         /// </summary>
         private bool GetParentName(int p_intParentID, ref string p_strName)
         {
-            long p_iOffSet = 0;
-            int p_iActualBytes = 0;
-            byte[] p_bytMFTDescriptor = null;
-            bool p_blRetVal = false;
+            long iOffSet = 0;
+            int iActualBytes = 0;
+            byte[] bytMFTDescriptor = null;
+            bool blRetVal = false;
             MemoryStream memStream = null;
             BinaryReader binRead = null;
             int attritype = 0;
@@ -3099,13 +3099,13 @@ namespace TORTEZA.NTFSReader
             int attribID = 0;
             try
             {
-                p_iOffSet = GetMFTRecordOffset(p_intParentID);
+                iOffSet = GetMFTRecordOffset(p_intParentID);
 
-                p_iActualBytes = eGetBufferEvent(out p_bytMFTDescriptor, p_iOffSet, (long)1024);
+                iActualBytes = eGetBufferEvent(out bytMFTDescriptor, iOffSet, 1024);
 
-                if (p_iActualBytes > 0)
+                if (iActualBytes > 0)
                 {
-                    memStream = new MemoryStream(p_bytMFTDescriptor);
+                    memStream = new MemoryStream(bytMFTDescriptor);
                     binRead = new BinaryReader(memStream);
 
                     memStream.Position = 44;
@@ -3181,9 +3181,9 @@ namespace TORTEZA.NTFSReader
                                                 nameLen = (short)(nameLen * 2);
                                                 fileName = enUni.GetString(binRead.ReadBytes(nameLen));
                                                 p_strName = fileName + '\\' + p_strName;
-                                                p_blRetVal = true;
+                                                blRetVal = true;
                                                 if (fileName.Equals("."))
-                                                    return p_blRetVal;
+                                                    return blRetVal;
                                                 // Recurses unless the parent is this record itself,
                                                 // which stops the climb at the root.
                                                 if (intNameType != attribID)
@@ -3196,9 +3196,9 @@ namespace TORTEZA.NTFSReader
                                                 nameLen = (short)(nameLen * 2);
                                                 fileName = enUni.GetString(binRead.ReadBytes(nameLen));
                                                 p_strName = fileName + '\\' + p_strName;
-                                                p_blRetVal = true;
+                                                blRetVal = true;
                                                 if (fileName.Equals("."))
-                                                    return p_blRetVal;
+                                                    return blRetVal;
                                                 if (intNameType != attribID)
                                                     GetParentName(intNameType, ref  p_strName);
                                                 break;
@@ -3231,7 +3231,7 @@ namespace TORTEZA.NTFSReader
                 LogFile.Error(exp.Message);
                 LogFile.Error(exp.StackTrace);
             }
-            return p_blRetVal;
+            return blRetVal;
         }
         #endregion
 
@@ -3274,16 +3274,16 @@ namespace TORTEZA.NTFSReader
         /// </summary>
         private ulong ConvertToUlong(BinaryReader binRead, int p_ibytesToRead)
         {
-            ulong p_ulTmp = 0;
+            ulong ulTmp = 0;
             try
             {
-                byte[] p_btTmpByte = new byte[8];
+                byte[] btTmpByte = new byte[8];
 
                 byte[] dataOffsetHexBytes = binRead.ReadBytes(p_ibytesToRead);
-                copyBytesReverse(p_btTmpByte, dataOffsetHexBytes);
+                copyBytes(btTmpByte, dataOffsetHexBytes);
 
-                p_ulTmp = BitConverter.ToUInt64(p_btTmpByte, 0);
-                p_ulTmp = p_ulTmp * (ulong)BytesPerCluster; // cluster in bytes
+                ulTmp = BitConverter.ToUInt64(btTmpByte, 0);
+                ulTmp = ulTmp * (ulong)BytesPerCluster; // cluster in bytes
             }
             catch (System.Exception exp)
             {
@@ -3291,7 +3291,7 @@ namespace TORTEZA.NTFSReader
                 LogFile.Error(exp.StackTrace);
             }
 
-            return p_ulTmp;
+            return ulTmp;
         }
 
         /// <summary>
@@ -3300,16 +3300,16 @@ namespace TORTEZA.NTFSReader
         /// </summary>
         private ulong ConvertToUlong(BinaryReader binRead, int p_ibytesToRead, ref byte[] p_btOffsetBytes)
         {
-            ulong p_ulTmp = 0;
+            ulong ulTmp = 0;
             try
             {
-                byte[] p_btTmpByte = new byte[8];
+                byte[] btTmpByte = new byte[8];
 
                 byte[] dataOffsetHexBytes = binRead.ReadBytes(p_ibytesToRead);
-                copyBytesReverse(p_btTmpByte, dataOffsetHexBytes);
+                copyBytes(btTmpByte, dataOffsetHexBytes);
 
-                p_ulTmp = BitConverter.ToUInt64(p_btTmpByte, 0);
-                p_ulTmp = p_ulTmp * (ulong)BytesPerCluster; // cluster in bytes
+                ulTmp = BitConverter.ToUInt64(btTmpByte, 0);
+                ulTmp = ulTmp * (ulong)BytesPerCluster; // cluster in bytes
                 p_btOffsetBytes = dataOffsetHexBytes;
             }
             catch (System.Exception exp)
@@ -3318,7 +3318,7 @@ namespace TORTEZA.NTFSReader
                 LogFile.Error(exp.StackTrace);
             }
 
-            return p_ulTmp;
+            return ulTmp;
         }
 
         /// <summary>
@@ -3326,7 +3326,7 @@ namespace TORTEZA.NTFSReader
         /// bytes beyond dest's length are dropped. The 8-byte zeroed dest gives zero-extension for
         /// ulong conversion.
         /// </summary>
-        private void copyBytesReverse(byte[] dest, byte[] source)
+        private void copyBytes(byte[] dest, byte[] source)
         {
             try
             {
@@ -3427,27 +3427,27 @@ namespace TORTEZA.NTFSReader
         /// </summary>
         private bool CheckParentFolderExists(ref SysFile p_objFile, FolderID p_objFolderID)
         {
-            bool p_objRetVal = false;
-            FolderID p_objTempID = null;
+            bool objRetVal = false;
+            FolderID objTempID = null;
 
             // is there is no itemsd to check, the folder is not there
             if (p_objFile == null || p_objFolderID == null || p_objFile.ParentFolderIDs == null || p_objFile.ParentFolderIDs.Count == 0)
-                return p_objRetVal;
+                return objRetVal;
 
             // loop thru' and look for folder ids and confirm its there
             for (int i = 0; i < p_objFile.ParentFolderIDs.Count; i++)
             {
-                p_objTempID = p_objFile.ParentFolderIDs[i];
+                objTempID = p_objFile.ParentFolderIDs[i];
 
                 // if id number matches, retrun true
-                if (p_objTempID.FolderNodeNumber == p_objFolderID.FolderNodeNumber)
+                if (objTempID.FolderNodeNumber == p_objFolderID.FolderNodeNumber)
                 {
-                    p_objRetVal = true;
+                    objRetVal = true;
                     break;
                 }
 
             }
-            return p_objRetVal;
+            return objRetVal;
         }
         #endregion
 
