@@ -2590,19 +2590,19 @@ namespace TORTEZA.EXFATReader
         private uint CalculateNextClusterNumberFromFAT(ref uint p_startClusterNumber)
         {
             byte[] ReadBytes = null;
-            uint p_CalulatedStartInex = p_startClusterNumber * 4;
+            uint uiFATEntryIndex = p_startClusterNumber * 4;
 
             byte[] FAT_ENTRY_ARRAY = new byte[4];
             int iCLUSTERSIZE = FAT_ENTRY_ARRAY.Length;
-            uint p_NextClusterNumber = 0;
+            uint uiNextClusterNumber = 0;
             try
             {
-                if (ReadClusterEntryFromFATTable(out ReadBytes, ref p_CalulatedStartInex, iCLUSTERSIZE))
+                if (ReadClusterEntryFromFATTable(out ReadBytes, ref uiFATEntryIndex, iCLUSTERSIZE))
                 {
 
                     if (255 == ReadBytes[0] && 255 == ReadBytes[1] && 255 == ReadBytes[2] && 15 == ReadBytes[3])
                     {
-                        p_NextClusterNumber = 0; // End of cluster chain.
+                        uiNextClusterNumber = 0; // End of cluster chain.
                     }
                     else
                     {
@@ -2610,7 +2610,7 @@ namespace TORTEZA.EXFATReader
                         FAT_ENTRY_ARRAY[1] = ReadBytes[1];
                         FAT_ENTRY_ARRAY[2] = ReadBytes[2];
                         FAT_ENTRY_ARRAY[3] = ReadBytes[3];
-                        p_NextClusterNumber = BitConverter.ToUInt32(FAT_ENTRY_ARRAY, 0);
+                        uiNextClusterNumber = BitConverter.ToUInt32(FAT_ENTRY_ARRAY, 0);
                     }
                 }
                 else
@@ -2624,7 +2624,7 @@ namespace TORTEZA.EXFATReader
                 m_objHelper.LogError(ex);
             }
 
-            return p_NextClusterNumber;
+            return uiNextClusterNumber;
         }
 
 
