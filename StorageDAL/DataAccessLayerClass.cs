@@ -331,7 +331,7 @@ namespace StorageDAL
         /// </summary>
         /// <param name="p_objList">list of query to be executed in transaction</param>
         /// <returns>true or false</returns>
-        private bool Run_TransAction(List<string> p_objList)
+        private bool RunTransaction(List<string> p_objList)
         {
             IDbConnection myConn = null;
             IDbCommand cmd = null;
@@ -393,12 +393,7 @@ namespace StorageDAL
             }
             catch (Exception ex)
             {
-                // Both branches give false. The message check does not change the result, and only
-                // the logging differs from the success path.
-                if (ex.Message.Contains("unable to open database file") || ex.Message.Contains("database is locked"))
-                    res = false;
-                else
-                    res = false;
+                res = false;
                 Logger.Error(ex.StackTrace);
                 Logger.Error(ex.Message);
             }
@@ -443,7 +438,7 @@ namespace StorageDAL
             try
             {
                 // A batch that failed to commit is kept and tried again with the next commit.
-                if (Run_TransAction(this._lstInsertQuery))
+                if (RunTransaction(this._lstInsertQuery))
                     this._lstInsertQuery.Clear();
             }
             catch (Exception ex)
@@ -1473,7 +1468,7 @@ namespace StorageDAL
                 if (myConn.State != ConnectionState.Open)
                     myConn.Open();
 
-                string strPartitionID = getPartitionIdCommaSeperated(p_PartitionID);
+                string strPartitionID = getPartitionIdCommaSeparated(p_PartitionID);
 
                 // IN with the joined partition ids. Example: ids 1, 3 and 4 give "PartitionID
                 // IN(1,3,4)".
@@ -1596,7 +1591,7 @@ namespace StorageDAL
                 if (myConn.State != ConnectionState.Open)
                     myConn.Open();
 
-                string strFileNodeNumbers = getFileNodeNumbersCommaSeperated(p_fileNodeNumbers);
+                string strFileNodeNumbers = getFileNodeNumbersCommaSeparated(p_fileNodeNumbers);
 
                 // SQLite's "LIMIT a,b" means skip a rows and return b. Example: LIMIT 40,20 gives
                 // rows 41 to 60. Without ORDER BY the page order is whatever SQLite returns, so
@@ -1649,7 +1644,7 @@ namespace StorageDAL
                 if (myConn.State != ConnectionState.Open)
                     myConn.Open();
 
-                string strFileNodeNumbers = getFileNodeNumbersCommaSeperated(p_fileNodeNumbers);
+                string strFileNodeNumbers = getFileNodeNumbersCommaSeparated(p_fileNodeNumbers);
 
                 strQuery = new StringBuilder(@"select * from SysFile where  FileNodeNumber IN(" + strFileNodeNumbers + ") LIMIT " + lowerPageBoundary + "," + rowsPerPage);
                 myCommand = new SQLiteCommand(strQuery.ToString(), myConn);
@@ -1699,7 +1694,7 @@ namespace StorageDAL
                 if (myConn.State != ConnectionState.Open)
                     myConn.Open();
 
-                string strFileNodeNumbers = getFileNodeNumbersCommaSeperated(p_fileNodeNumbers);
+                string strFileNodeNumbers = getFileNodeNumbersCommaSeparated(p_fileNodeNumbers);
 
                 // SafeColumnName and SafeSortOrder give an empty string for anything other than a
                 // plain name or ASC/DESC. An empty column name leaves "ORDER BY  COLLATE NOCASE",
@@ -1749,7 +1744,7 @@ namespace StorageDAL
                 if (myConn.State != ConnectionState.Open)
                     myConn.Open();
 
-                string strFileNodeNumbers = getFileNodeNumbersCommaSeperated(p_fileNodeNumber);
+                string strFileNodeNumbers = getFileNodeNumbersCommaSeparated(p_fileNodeNumber);
                 // An empty node list gives a null string in the list overload, which throws
                 // NullReferenceException in TrimEnd before any query runs. The count then stays 0.
                 strquery = @"select count(FileNodeNumber) from SysFile where  FileNodeNumber IN(" + strFileNodeNumbers + ")";
@@ -1800,7 +1795,7 @@ namespace StorageDAL
                 {
                     string key = item.Key;
                     var arrGetValue = item.AsEnumerable().Select(r => r.Value).ToArray();
-                    var strFileNoNumber = getFileNodeNumbersCommaSeperated(arrGetValue);
+                    var strFileNoNumber = getFileNodeNumbersCommaSeparated(arrGetValue);
                     strFinalQuery = strFinalQuery + "where  ReaderID = '" + EscapeSqlValue(key) + "' AND FileNodeNumber IN(" + strFileNoNumber + ") UNION ALL Select * from SysFile ";
                 }
 
@@ -2112,13 +2107,13 @@ namespace StorageDAL
                 if (_lstUpdateQuery.Count == _TransactionSize)
                 {
                     // A batch that failed is kept and tried again with the next flush.
-                    if (Run_TransAction(_lstUpdateQuery))
+                    if (RunTransaction(_lstUpdateQuery))
                         _lstUpdateQuery.Clear();
                 }
 
                 // A folder id of -100 forces the queued updates to run, including the UPDATE for
                 // -100 itself, and the list is cleared after them.
-                if (p_FolderID == -100 && Run_TransAction(_lstUpdateQuery))
+                if (p_FolderID == -100 && RunTransaction(_lstUpdateQuery))
                     _lstUpdateQuery.Clear();
             }
             catch (Exception ex)
@@ -2148,13 +2143,13 @@ namespace StorageDAL
 
                 if (_lstUpdateQuery.Count == _TransactionSize)
                 {
-                    if (Run_TransAction(_lstUpdateQuery))
+                    if (RunTransaction(_lstUpdateQuery))
                         _lstUpdateQuery.Clear();
                 }
 
                 // The -100 sentinel behaves as in updateFolderTable. It flushes the shared update
                 // list, its own INSERT of -100 included, and clears it.
-                if (p_FolderID == -100 && Run_TransAction(_lstUpdateQuery))
+                if (p_FolderID == -100 && RunTransaction(_lstUpdateQuery))
                     _lstUpdateQuery.Clear();
             }
             catch (Exception ex)
@@ -2685,7 +2680,7 @@ namespace StorageDAL
                     {
                         string key = item.Key;
                         var arrGetValue = item.AsEnumerable().Select(r => r.Value).ToArray();
-                        var strFolders = getFileNodeNumbersCommaSeperated(arrGetValue);
+                        var strFolders = getFileNodeNumbersCommaSeparated(arrGetValue);
                         // Only quotes are removed, so '%' and '_' typed by the user still act as
                         // LIKE wildcards. The text is trimmed at both ends first.
                         sql = sql + "where  ReaderID = '" + EscapeSqlValue(key) + "' AND ParentFolderNodeNumber IN(" + strFolders + ") AND (Name LIKE '%" + StoredSqlValue(p_ObjSearch.TextToSearch.TrimStart().TrimEnd()) + "%') UNION ALL Select * from SysFile ";
@@ -2702,7 +2697,7 @@ namespace StorageDAL
                     {
                         string key = item.Key;
                         var arrGetValue = item.AsEnumerable().Select(r => r.Value).ToArray();
-                        var strFolders = getFileNodeNumbersCommaSeperated(arrGetValue);
+                        var strFolders = getFileNodeNumbersCommaSeparated(arrGetValue);
                         // From is inclusive and To is exclusive. Example: From 2020-01-01 00:00:00
                         // and To 2020-01-02 00:00:00 cover exactly one day. Both are compared as
                         // fixed-format text.
@@ -2718,7 +2713,7 @@ namespace StorageDAL
                     {
                         string key = item.Key;
                         var arrGetValue = item.AsEnumerable().Select(r => r.Value).ToArray();
-                        var strFolders = getFileNodeNumbersCommaSeperated(arrGetValue);
+                        var strFolders = getFileNodeNumbersCommaSeparated(arrGetValue);
                         sql = sql + "where  ReaderID = '" + EscapeSqlValue(key) + "' AND ParentFolderNodeNumber IN(" + strFolders + " ) AND LastAccess >= '" + p_ObjSearch.From.ToString("yyyy-MM-dd HH:mm:ss") + "' AND LastAccess < '" + p_ObjSearch.To.ToString("yyyy-MM-dd HH:mm:ss") + "' AND (Name LIKE '%" + StoredSqlValue(p_ObjSearch.TextToSearch.TrimStart().TrimEnd()) + "%') UNION ALL Select * from SysFile ";
                     }
                     string strFormat = sql.Substring(0, sql.LastIndexOf('U'));
@@ -2732,7 +2727,7 @@ namespace StorageDAL
                     {
                         string key = item.Key;
                         var arrGetValue = item.AsEnumerable().Select(r => r.Value).ToArray();
-                        var strFolders = getFileNodeNumbersCommaSeperated(arrGetValue);
+                        var strFolders = getFileNodeNumbersCommaSeparated(arrGetValue);
                         sql = sql + "where  ReaderID = '" + EscapeSqlValue(key) + "' AND ParentFolderNodeNumber IN(" + strFolders + " ) AND Modified >= '" + p_ObjSearch.From.ToString("yyyy-MM-dd HH:mm:ss") + "' AND Modified < '" + p_ObjSearch.To.ToString("yyyy-MM-dd HH:mm:ss") + "' AND (Name LIKE '%" + StoredSqlValue(p_ObjSearch.TextToSearch.TrimStart().TrimEnd()) + "%') UNION ALL Select * from SysFile ";
                     }
                     string strFormat = sql.Substring(0, sql.LastIndexOf('U'));
@@ -2821,7 +2816,7 @@ namespace StorageDAL
                 myConn = _sqliteConnectionInstance;
                 if (myConn.State != ConnectionState.Open)
                     myConn.Open();
-                string strPartitionID = getPartitionIdCommaSeperated(p_PartitionID);
+                string strPartitionID = getPartitionIdCommaSeparated(p_PartitionID);
                 strQuery = new StringBuilder(@"select * from SysFile where ParentFolderNodeNumber = '" + p_ObjFolderID.FolderNodeNumber + "' AND PartitionID IN (" + strPartitionID + ")");
 
                 myCommand = new SQLiteCommand(strQuery.ToString(), myConn);
@@ -2913,7 +2908,7 @@ namespace StorageDAL
 
                 // Folder node numbers from all readers are put into one IN list, so files from
                 // another reader with a matching parent number are included too.
-                string strFolders = getFoldersCommaSeperated((List<object>)p_ObjSearch.FoldersToSearch);
+                string strFolders = getFoldersCommaSeparated((List<object>)p_ObjSearch.FoldersToSearch);
                 // The first folder must exist, so an empty FoldersToSearch throws here and the
                 // result is null.
                 SysFolder itemObj = (SysFolder)((List<object>)p_ObjSearch.FoldersToSearch)[0];
@@ -2969,7 +2964,7 @@ namespace StorageDAL
                 if (myConn.State != ConnectionState.Open)
                     myConn.Open();
 
-                string strFolders = getFoldersCommaSeperated((List<object>)p_ObjSearch.FoldersToSearch);
+                string strFolders = getFoldersCommaSeparated((List<object>)p_ObjSearch.FoldersToSearch);
                 if (p_ObjSearch.FilterType == SearchFilterType.SearchByName)
                     baseQuery = @"select * from SysFile where   ParentFolderNodeNumber IN ( " + strFolders + " ) AND (Name LIKE '%" + StoredSqlValue(p_ObjSearch.TextToSearch.TrimStart().TrimEnd()) + "%')";
                 else if (p_ObjSearch.FilterType == SearchFilterType.SearchByCreated)
@@ -3005,7 +3000,7 @@ namespace StorageDAL
         /// </summary>
         /// <param name="list">folder id object</param>
         /// <returns>comma seperated folder node numbers</returns>
-        private string getFoldersCommaSeperated(List<object> list)
+        private string getFoldersCommaSeparated(List<object> list)
         {
             string strConcatFolderids = null;
             char[] trimChar = { ',' };
@@ -3048,7 +3043,7 @@ namespace StorageDAL
                 if (myConn.State != ConnectionState.Open)
                     myConn.Open();
 
-                string strFolders = getFoldersCommaSeperated((List<object>)p_ObjSearch.FoldersToSearch);
+                string strFolders = getFoldersCommaSeparated((List<object>)p_ObjSearch.FoldersToSearch);
 
                 // itemObj and strPartitionID are not used by the count query, but an empty folder
                 // list still throws here first.
@@ -3102,7 +3097,7 @@ namespace StorageDAL
                 myConn = _sqliteConnectionInstance;
                 if (myConn.State != ConnectionState.Open)
                     myConn.Open();
-                string strPartitionID = getPartitionIdCommaSeperated(p_PartitionID);
+                string strPartitionID = getPartitionIdCommaSeparated(p_PartitionID);
                 // This pages a folder across the given partitions. Without ORDER BY the row order
                 // is unspecified.
                 strQuery = new StringBuilder(@"select * from SysFile where ParentFolderNodeNumber = '" + folderID.FolderNodeNumber + "' AND PartitionID IN(" + strPartitionID + ") LIMIT " + lowerPageBoundary + "," + rowsPerPage);
@@ -3150,7 +3145,7 @@ namespace StorageDAL
                 myConn = _sqliteConnectionInstance;
                 if (myConn.State != ConnectionState.Open)
                     myConn.Open();
-                string strPartitionID = getPartitionIdCommaSeperated(p_PartitionID);
+                string strPartitionID = getPartitionIdCommaSeparated(p_PartitionID);
                 // The sorted version is the same query plus an ORDER BY before LIMIT.
                 strQuery = new StringBuilder(@"select * from SysFile where ParentFolderNodeNumber = '" + folderID.FolderNodeNumber + "' AND PartitionID IN(" + strPartitionID + ") ORDER BY " + SafeColumnName(p_ColName) + " COLLATE NOCASE " + SafeSortOrder(p_SortOrder) + " LIMIT " + lowerPageBoundary + "," + rowsPerPage);
 
@@ -3244,10 +3239,10 @@ namespace StorageDAL
                 if (myConn.State != ConnectionState.Open)
                     myConn.Open();
 
-                string strFolders = getFoldersCommaSeperated((List<object>)p_ObjSearch.FoldersToSearch);
+                string strFolders = getFoldersCommaSeparated((List<object>)p_ObjSearch.FoldersToSearch);
                 // The partition list must not be empty, or building the string throws and the
                 // result is null.
-                string strPartitionID = getPartitionIdCommaSeperated(p_PartitionID);
+                string strPartitionID = getPartitionIdCommaSeparated(p_PartitionID);
                 string strSearchText = StoredSqlValue(p_ObjSearch.TextToSearch.TrimStart().TrimEnd());
                 // The partition IN list and the folder IN list are combined with AND. A file must
                 // match both.
@@ -3304,8 +3299,8 @@ namespace StorageDAL
                 if (myConn.State != ConnectionState.Open)
                     myConn.Open();
 
-                string strFolders = getFoldersCommaSeperated((List<object>)p_ObjSearch.FoldersToSearch);
-                string strPartitionID = getPartitionIdCommaSeperated(p_PartitionID);
+                string strFolders = getFoldersCommaSeparated((List<object>)p_ObjSearch.FoldersToSearch);
+                string strPartitionID = getPartitionIdCommaSeparated(p_PartitionID);
                 string strSearchText = StoredSqlValue(p_ObjSearch.TextToSearch.TrimStart().TrimEnd());
                 string strColName = SafeColumnName(p_strColName);
                 string strSortOrder = SafeSortOrder(strOrder);
@@ -3380,7 +3375,7 @@ namespace StorageDAL
                     {
                         string key = item.Key;
                         var arrGetValue = item.AsEnumerable().Select(r => r.Value).ToArray();
-                        var strFolders = getFileNodeNumbersCommaSeperated(arrGetValue);
+                        var strFolders = getFileNodeNumbersCommaSeparated(arrGetValue);
                         sql = sql + "where  ReaderID = '" + EscapeSqlValue(key) + "' AND ParentFolderNodeNumber IN(" + strFolders + ") AND (Name LIKE '%" + StoredSqlValue(p_ObjSearch.TextToSearch.TrimStart().TrimEnd()) + "%') UNION ALL Select * from SysFile ";
                     }
                     // The trailing tail is cut the same way as in the count method. No 'U' means
@@ -3393,7 +3388,7 @@ namespace StorageDAL
                     {
                         string key = item.Key;
                         var arrGetValue = item.AsEnumerable().Select(r => r.Value).ToArray();
-                        var strFolders = getFileNodeNumbersCommaSeperated(arrGetValue);
+                        var strFolders = getFileNodeNumbersCommaSeparated(arrGetValue);
                         // The date bounds and the name filter are repeated in each reader's part
                         // of the chain.
                         sql = sql + "where  ReaderID = '" + EscapeSqlValue(key) + "' AND ParentFolderNodeNumber IN(" + strFolders + " ) AND Created >= '" + p_ObjSearch.From.ToString("yyyy-MM-dd HH:mm:ss") + "' AND Created < '" + p_ObjSearch.To.ToString("yyyy-MM-dd HH:mm:ss") + "' AND (Name LIKE '%" + StoredSqlValue(p_ObjSearch.TextToSearch.TrimStart().TrimEnd()) + "%') UNION ALL Select * from SysFile ";
@@ -3406,7 +3401,7 @@ namespace StorageDAL
                     {
                         string key = item.Key;
                         var arrGetValue = item.AsEnumerable().Select(r => r.Value).ToArray();
-                        var strFolders = getFileNodeNumbersCommaSeperated(arrGetValue);
+                        var strFolders = getFileNodeNumbersCommaSeparated(arrGetValue);
                         sql = sql + "where  ReaderID = '" + EscapeSqlValue(key) + "' AND ParentFolderNodeNumber IN(" + strFolders + " ) AND LastAccess >= '" + p_ObjSearch.From.ToString("yyyy-MM-dd HH:mm:ss") + "' AND LastAccess < '" + p_ObjSearch.To.ToString("yyyy-MM-dd HH:mm:ss") + "' AND (Name LIKE '%" + StoredSqlValue(p_ObjSearch.TextToSearch.TrimStart().TrimEnd()) + "%') UNION ALL Select * from SysFile ";
                     }
                     baseQuery = sql.Substring(0, sql.LastIndexOf('U'));
@@ -3417,7 +3412,7 @@ namespace StorageDAL
                     {
                         string key = item.Key;
                         var arrGetValue = item.AsEnumerable().Select(r => r.Value).ToArray();
-                        var strFolders = getFileNodeNumbersCommaSeperated(arrGetValue);
+                        var strFolders = getFileNodeNumbersCommaSeparated(arrGetValue);
                         sql = sql + "where  ReaderID = '" + EscapeSqlValue(key) + "' AND ParentFolderNodeNumber IN(" + strFolders + " ) AND Modified >= '" + p_ObjSearch.From.ToString("yyyy-MM-dd HH:mm:ss") + "' AND Modified < '" + p_ObjSearch.To.ToString("yyyy-MM-dd HH:mm:ss") + "' AND (Name LIKE '%" + StoredSqlValue(p_ObjSearch.TextToSearch.TrimStart().TrimEnd()) + "%') UNION ALL Select * from SysFile ";
                     }
                     baseQuery = sql.Substring(0, sql.LastIndexOf('U'));
@@ -3462,10 +3457,10 @@ namespace StorageDAL
                     myConn.Open();
 
                 // An empty partition list gives 0 without running a query, which avoids a null
-                // from getPartitionIdCommaSeperated.
+                // from getPartitionIdCommaSeparated.
                 if (p_objPartitonID.Count > 0)
                 {
-                    string strPartitionId = getPartitionIdCommaSeperated(p_objPartitonID);
+                    string strPartitionId = getPartitionIdCommaSeparated(p_objPartitonID);
 
                     strQuery = new StringBuilder(@"select count(CompleteId) from SysFile where ParentFolderNodeNumber = '" + p_objFolderID.FolderNodeNumber + "' AND PartitionID IN (" + strPartitionId + ")");
                     myCommand = new SQLiteCommand(strQuery.ToString(), myConn);
@@ -3510,10 +3505,10 @@ namespace StorageDAL
                     myConn.Open();
 
                 // strFolders and strPartitionID are built but not used in the grouped query below.
-                // An empty partition list still throws in getPartitionIdCommaSeperated before the
+                // An empty partition list still throws in getPartitionIdCommaSeparated before the
                 // count is built.
-                string strFolders = getFoldersCommaSeperated((List<object>)p_ObjSearch.FoldersToSearch);
-                string strPartitionID = getPartitionIdCommaSeperated(p_PartitionID);
+                string strFolders = getFoldersCommaSeparated((List<object>)p_ObjSearch.FoldersToSearch);
+                string strPartitionID = getPartitionIdCommaSeparated(p_PartitionID);
 
                 List<SysFolder> lstSysfolder = new List<SysFolder>();
                 // The chain is wrapped in count(*) so that one number covers every reader's part.
@@ -3534,7 +3529,7 @@ namespace StorageDAL
                     {
                         string key = item.Key;
                         var arrGetValue = item.AsEnumerable().Select(r => r.Value).ToArray();
-                        var strFolders1 = getFileNodeNumbersCommaSeperated(arrGetValue);
+                        var strFolders1 = getFileNodeNumbersCommaSeparated(arrGetValue);
                         sql = sql + "where  ReaderID = '" + EscapeSqlValue(key) + "' AND ParentFolderNodeNumber IN(" + strFolders1 + ") AND (Name LIKE '%" + StoredSqlValue(p_ObjSearch.TextToSearch.TrimStart().TrimEnd()) + "%') UNION ALL Select * from SysFile ";
                     }
                     string strFormat = sql.Substring(0, sql.LastIndexOf('U'));
@@ -3546,7 +3541,7 @@ namespace StorageDAL
                     {
                         string key = item.Key;
                         var arrGetValue = item.AsEnumerable().Select(r => r.Value).ToArray();
-                        var strFolders1 = getFileNodeNumbersCommaSeperated(arrGetValue);
+                        var strFolders1 = getFileNodeNumbersCommaSeparated(arrGetValue);
                         sql = sql + "where  ReaderID = '" + EscapeSqlValue(key) + "' AND ParentFolderNodeNumber IN(" + strFolders1 + " ) AND Created >= '" + p_ObjSearch.From.ToString("yyyy-MM-dd HH:mm:ss") + "' AND Created < '" + p_ObjSearch.To.ToString("yyyy-MM-dd HH:mm:ss") + "' AND (Name LIKE '%" + StoredSqlValue(p_ObjSearch.TextToSearch.TrimStart().TrimEnd()) + "%') UNION ALL Select * from SysFile ";
                     }
                     string strFormat = sql.Substring(0, sql.LastIndexOf('U'));
@@ -3559,7 +3554,7 @@ namespace StorageDAL
                     {
                         string key = item.Key;
                         var arrGetValue = item.AsEnumerable().Select(r => r.Value).ToArray();
-                        var strFolders1 = getFileNodeNumbersCommaSeperated(arrGetValue);
+                        var strFolders1 = getFileNodeNumbersCommaSeparated(arrGetValue);
                         sql = sql + "where  ReaderID = '" + EscapeSqlValue(key) + "' AND ParentFolderNodeNumber IN(" + strFolders1 + " ) AND LastAccess >= '" + p_ObjSearch.From.ToString("yyyy-MM-dd HH:mm:ss") + "' AND LastAccess < '" + p_ObjSearch.To.ToString("yyyy-MM-dd HH:mm:ss") + "' AND (Name LIKE '%" + StoredSqlValue(p_ObjSearch.TextToSearch.TrimStart().TrimEnd()) + "%') UNION ALL Select * from SysFile ";
                     }
                     string strFormat = sql.Substring(0, sql.LastIndexOf('U'));
@@ -3571,7 +3566,7 @@ namespace StorageDAL
                     {
                         string key = item.Key;
                         var arrGetValue = item.AsEnumerable().Select(r => r.Value).ToArray();
-                        var strFolders1 = getFileNodeNumbersCommaSeperated(arrGetValue);
+                        var strFolders1 = getFileNodeNumbersCommaSeparated(arrGetValue);
                         sql = sql + "where  ReaderID = '" + EscapeSqlValue(key) + "' AND ParentFolderNodeNumber IN(" + strFolders1 + " ) AND Modified >= '" + p_ObjSearch.From.ToString("yyyy-MM-dd HH:mm:ss") + "' AND Modified < '" + p_ObjSearch.To.ToString("yyyy-MM-dd HH:mm:ss") + "' AND (Name LIKE '%" + StoredSqlValue(p_ObjSearch.TextToSearch.TrimStart().TrimEnd()) + "%') UNION ALL Select * from SysFile ";
                     }
                     // Each filter branch cuts the tail and closes the count(*) wrapper in the same
@@ -3616,7 +3611,7 @@ namespace StorageDAL
                 if (myConn.State != ConnectionState.Open)
                     myConn.Open();
 
-                string strFolders = getFoldersCommaSeperated((List<object>)p_ObjSearch.FoldersToSearch);
+                string strFolders = getFoldersCommaSeparated((List<object>)p_ObjSearch.FoldersToSearch);
 
                 // The partition is put into the query through PartitionId.ToString(), and the
                 // column's numeric affinity converts it. The match therefore depends on what that
@@ -3652,7 +3647,7 @@ namespace StorageDAL
         /// </summary>
         /// <param name="list">partition id</param>
         /// <returns>comma seperated partition ids</returns>
-        private string getPartitionIdCommaSeperated(List<PartitionId> list)
+        private string getPartitionIdCommaSeparated(List<PartitionId> list)
         {
             string strConcatPartitionids = null;
             char[] trimChar = { ',' };
@@ -3705,7 +3700,7 @@ namespace StorageDAL
         /// </summary>
         /// <param name="list">file node number list</param>
         /// <returns>file node numbers as comma seperated string</returns>
-        private string getFileNodeNumbersCommaSeperated(List<long> list)
+        private string getFileNodeNumbersCommaSeparated(List<long> list)
         {
             string strFileNodeNumbers = null;
             char[] trimChar = { ',' };
@@ -3727,7 +3722,7 @@ namespace StorageDAL
             return strFileNodeNumbers.TrimEnd(trimChar);
         }
 
-        private string getFileNodeNumbersCommaSeperated(List<KeyValuePair<string, long>> list)
+        private string getFileNodeNumbersCommaSeparated(List<KeyValuePair<string, long>> list)
         {
             string strFileNodeNumbers = null;
             char[] trimChar = { ',' };
@@ -3752,7 +3747,7 @@ namespace StorageDAL
         /// </summary>
         /// <param name="p_fileNodeNumbers">file node number array</param>
         /// <returns>file node numbers as comma seperated string</returns>
-        private string getFileNodeNumbersCommaSeperated(long[] p_fileNodeNumbers)
+        private string getFileNodeNumbersCommaSeparated(long[] p_fileNodeNumbers)
         {
             string strFileNodeNumbers = null;
             string Separator = ",";
@@ -4097,7 +4092,7 @@ namespace StorageDAL
                 {
                     string key = item.Key;
                     var arrGetValue = item.AsEnumerable().Select(r => r.Value).ToArray();
-                    var strFileNoNumber = getFileNodeNumbersCommaSeperated(arrGetValue);
+                    var strFileNoNumber = getFileNodeNumbersCommaSeparated(arrGetValue);
                     // This builds the same per-reader UNION ALL chain as the count method. The
                     // outer LIMIT pages across all readers together.
                     sql1 = sql1 + "where  ReaderID = '" + EscapeSqlValue(key) + "' AND FileNodeNumber IN(" + strFileNoNumber + ") UNION ALL Select * from SysFile ";
@@ -4163,7 +4158,7 @@ namespace StorageDAL
                 {
                     string key = item.Key;
                     var arrGetValue = item.AsEnumerable().Select(r => r.Value).ToArray();
-                    var strFileNoNumber = getFileNodeNumbersCommaSeperated(arrGetValue);
+                    var strFileNoNumber = getFileNodeNumbersCommaSeparated(arrGetValue);
                     sql1 = sql1 + "where  ReaderID = '" + EscapeSqlValue(key) + "' AND FileNodeNumber IN(" + strFileNoNumber + ") UNION ALL Select * from SysFile ";
                 }
 
