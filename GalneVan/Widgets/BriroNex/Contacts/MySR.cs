@@ -15,7 +15,6 @@ namespace GalneVan.Widgets.BriroNex.Contacts
         /// standard system drawing; only the border pass is overridden, and its empty body means no
         /// border is ever drawn.
         /// </summary>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public MySR()
         {
         }
@@ -28,7 +27,6 @@ namespace GalneVan.Widgets.BriroNex.Contacts
         /// Draws no border around the tool strip.
         /// </summary>
         /// <param name="e">A ToolStripRenderEventArgs that contains the event data.</param>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         protected override void OnRenderToolStripBorder(
           ToolStripRenderEventArgs e)
         {
