@@ -149,7 +149,7 @@ namespace TORTEZA.E01Reader
                         PartitionID = new PartitionId()
                         {
                             ReaderId = ReaderID,
-                            PartitionIdOrOffset = Convert.ToInt64( objRandom.Next())//dummy in this case
+                            PartitionIdOrOffset = objRandom.Next()//dummy in this case
                         },
                         PartitionLabel = "Device" + m_shrtDeviceCountr++
                     };
@@ -1387,8 +1387,7 @@ namespace TORTEZA.E01Reader
             {
                 if (m_objReaderCollMap != null && m_objReaderCollMap.Count > 0)
                 {
-                    ReaderCollection objRC = null;
-                    objRC = m_objReaderCollMap[LstFileSystRedr[m_i16ReadrIndex].ReaderID];
+                    ReaderCollection objRC = m_objReaderCollMap[LstFileSystRedr[m_i16ReadrIndex].ReaderID];
 
 
                     // The folder is raised now if it is ".", has "Root-Folder" in its name, or has
