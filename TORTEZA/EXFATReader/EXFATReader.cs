@@ -1937,7 +1937,7 @@ namespace TORTEZA.EXFATReader
 
             blnResult = GetRootDirectoryDiskOffset(_volumeBootRecord, out lngParitionInternalOffset);
 
-            long lngRemainingOffset = (long)lngParitionInternalOffset;
+            long lngRemainingOffset = lngParitionInternalOffset;
             //	Here we take volume end offset which is given by user for the current partition
             // Like lngRemainingOffset, it counts from the partition's start.
             long lngEndRemainingOffset = _currentPartitionInfo.TotalSpace - this.BytesPerSector;
@@ -2002,7 +2002,7 @@ namespace TORTEZA.EXFATReader
                                 _allPendingFolderClusters.Clear();
                         }
                     }
-                    intByteCounter += (int)this.BytesPerCluster;
+                    intByteCounter += this.BytesPerCluster;
                 }
 
                 if (eUpdatePercent != null)
@@ -2638,7 +2638,7 @@ namespace TORTEZA.EXFATReader
             try
             {
                 FATtableStartOfffset = (long)NoOfReservedSectors * (long)BytesPerSector;
-                iSECTORSPERFAT = Convert.ToInt32(SectorsPerFAT);
+                iSECTORSPERFAT = SectorsPerFAT;
                 FATtableStartOfffset = FATtableStartOfffset + p_uiStartIndexForClusterNumber;
             }
             catch (Exception ex)
