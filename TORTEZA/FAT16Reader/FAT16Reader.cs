@@ -974,7 +974,7 @@ namespace TORTEZA.FAT16Reader
             try
             {
                 lngFATOffset = ((long)NoOfReservedSectors * (long)BytesPerSector);
-                IntBytesToRead = Convert.ToInt32(SectorsPerFAT);
+                IntBytesToRead = SectorsPerFAT;
                 lngFATOffset += p_uiStartIndexForClusterNumber;
             }
             catch (Exception ex)
@@ -2972,7 +2972,7 @@ namespace TORTEZA.FAT16Reader
                 
                 p_objFile.IsDataResident = false;
 
-                lngOffset1 = Convert.ToInt64(uintClusterNumber * BytesPerCluster + RootDirOffset) + (PartitionOffset - GetAdjustingValue(SectorsPerCluster, BytesPerCluster));
+                lngOffset1 = uintClusterNumber * BytesPerCluster + RootDirOffset + (PartitionOffset - GetAdjustingValue(SectorsPerCluster, BytesPerCluster));
 
                 if (eGetActualOffset != null)
                     lngOffset2 = eGetActualOffset(lngOffset1);
@@ -2995,7 +2995,7 @@ namespace TORTEZA.FAT16Reader
                     {
                         if (tempValueFromFAT - ulntempclusternumber != 1)
                         {
-                            lngOffset1 = Convert.ToInt64((long)tempValueFromFAT * BytesPerCluster + RootDirOffset) + (PartitionOffset - GetAdjustingValue(SectorsPerCluster, BytesPerCluster));
+                            lngOffset1 = (long)tempValueFromFAT * BytesPerCluster + RootDirOffset + (PartitionOffset - GetAdjustingValue(SectorsPerCluster, BytesPerCluster));
 
                             if (eGetActualOffset != null)
                                 lngOffset2 = eGetActualOffset(lngOffset1);
@@ -3098,7 +3098,7 @@ namespace TORTEZA.FAT16Reader
                     objFolderId = (FAT16CommonStructures.FAT16FolderID)objFolder.FolderID;
                     lngParentID = objFolder.ParentFolderID * BytesPerSector;
                     uiClusterNumber = (UInt32)objFolderId.FolderNodeNumber;
-                    lngOffset = Convert.ToInt64(uiClusterNumber * BytesPerSector);
+                    lngOffset = uiClusterNumber * BytesPerSector;
                     blnRetVal = ReadDirEntry(uiClusterNumber, lngOffset);
                     retVal = true;
                 }
