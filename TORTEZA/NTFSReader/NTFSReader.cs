@@ -1398,8 +1398,8 @@ namespace TORTEZA.NTFSReader
                             // reading bytes per sector and sectors per cluster
                             memStream.Position = 11;
                             this.BytesPerSector = binRead.ReadInt16();
-                            this.SectorsPerCluster = (long)binRead.ReadInt64();
-                            this.BytesPerCluster = (int)((int)this.BytesPerSector * this.SectorsPerCluster);
+                            this.SectorsPerCluster = binRead.ReadInt64();
+                            this.BytesPerCluster = (int)(this.BytesPerSector * this.SectorsPerCluster);
                         }
                     }
                 }
@@ -1901,8 +1901,7 @@ namespace TORTEZA.NTFSReader
                                             // content is the total length less that 24-byte
                                             // header.
                                             brArrRec.BaseStream.Position = brArrRec.BaseStream.Position + 16;
-                                            byte[] bytArrAttribList = null;
-                                            bytArrAttribList = brArrRec.ReadBytes(intAttribLength - 24);
+                                            byte[] bytArrAttribList = brArrRec.ReadBytes(intAttribLength - 24);
 
                                             Dictionary<uint, ArrayList> dictInodeToAttribTypList;
                                             ReadAttribListEntry(bytArrAttribList, out dictInodeToAttribTypList, AttribID);
@@ -2125,8 +2124,7 @@ namespace TORTEZA.NTFSReader
                                             try
                                             {
                                                 brArrRec.BaseStream.Position = brArrRec.BaseStream.Position + 16;
-                                                byte[] bytArrAttribList = null;
-                                                bytArrAttribList = brArrRec.ReadBytes(intAttribLength - 24);
+                                                byte[] bytArrAttribList = brArrRec.ReadBytes(intAttribLength - 24);
 
                                                 Dictionary<uint, ArrayList> dictInodeToAttribTypList;
                                                 ReadAttribListEntry(bytArrAttribList, out dictInodeToAttribTypList, uiAttribID);
@@ -2910,7 +2908,6 @@ namespace TORTEZA.NTFSReader
                    {
                        if (FolderToSubObjectsMap.ContainsKey(objFile.ParentFolderIDs[i].FolderNodeNumber))
                        {
-                           p_objList = null;
                            p_objList = FolderToSubObjectsMap[objFile.ParentFolderIDs[i].FolderNodeNumber];
                            p_objList.Add(objFile);
                            FolderToSubObjectsMap[objFile.ParentFolderIDs[i].FolderNodeNumber] = p_objList;
@@ -2935,7 +2932,6 @@ namespace TORTEZA.NTFSReader
                     {
                         if (FolderToSubObjectsMap.ContainsKey(objEDBFile.ParentFolderIDs[i].FolderNodeNumber))
                         {
-                            p_objList = null;
                             p_objList = FolderToSubObjectsMap[objEDBFile.ParentFolderIDs[i].FolderNodeNumber];
                             p_objList.Add(objEDBFile);
                             FolderToSubObjectsMap[objEDBFile.ParentFolderIDs[i].FolderNodeNumber] = p_objList;
