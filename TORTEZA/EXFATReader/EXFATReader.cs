@@ -896,7 +896,7 @@ namespace TORTEZA.EXFATReader
 
                 if (objFolder.ParentFolderID == exFATReader.RootFolderNodeNumberInexFAT)
                 {
-                    if (objFolder.FolderID.FolderNodeNumber == 0)
+                    if (objFolder.FolderID.FolderNodeNumber == RootFolderNodeNumberInexFAT)
                     {
                         objSysFile.FolderPath = @"\" + this.PartitionName + @"\" + "Partition(exFAT)" + @"\" + objSysFile.Name;
                     }
@@ -1032,7 +1032,7 @@ namespace TORTEZA.EXFATReader
                 if (allFolders == null)
                     allFolders = new Dictionary<long, Dictionary<long, object>>();
 
-                if (folder.FolderID.FolderNodeNumber == 0)
+                if (folder.FolderID.FolderNodeNumber == RootFolderNodeNumberInexFAT)
                     folder.Name = "Partition(exFAT)";
                 try
                 {
@@ -2428,8 +2428,7 @@ namespace TORTEZA.EXFATReader
             if (nextClusterNumber == EndOfClusterChain1
                 || nextClusterNumber == EndOfClusterChain2
                 || nextClusterNumber > EndOfClusterChain3
-                || nextClusterNumber == EndOfClusterChain4
-                || nextClusterNumber == 0)
+                || nextClusterNumber == EndOfClusterChain4)
                 blnResult = true;
             return blnResult;
         }
