@@ -1933,11 +1933,11 @@ namespace TORTEZA.EXFATReader
             bool blnResult = false;
 
             int intBreakCounter = 0;
-            long lngParitionInternalOffset;
+            long lngRootDirectoryOffset;
 
-            blnResult = GetRootDirectoryDiskOffset(_volumeBootRecord, out lngParitionInternalOffset);
+            blnResult = GetRootDirectoryDiskOffset(_volumeBootRecord, out lngRootDirectoryOffset);
 
-            long lngRemainingOffset = lngParitionInternalOffset;
+            long lngRemainingOffset = lngRootDirectoryOffset;
             //	Here we take volume end offset which is given by user for the current partition
             // Like lngRemainingOffset, it counts from the partition's start.
             long lngEndRemainingOffset = _currentPartitionInfo.TotalSpace - this.BytesPerSector;
