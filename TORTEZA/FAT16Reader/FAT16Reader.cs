@@ -1054,7 +1054,7 @@ namespace TORTEZA.FAT16Reader
 
             int intEntryStart = 0;
             int intReadSize = 0;
-            byte[] btBufferandMBR = null;
+            byte[] btDirectoryBuffer = null;
 
             SysFile objFile = null;
             EDBFile objEdbFile = null;
@@ -1074,17 +1074,17 @@ namespace TORTEZA.FAT16Reader
 
                 // The fixed FAT16 root area is read whole; it has no cluster chain.
                 bool blnIsFixedRoot = p_lngOffset == RootDirOffset && RootDirSectors > 0;
-                intReadSize = (int)eGetBufferEvent(out btBufferandMBR, (p_lngOffset + PartitionOffset), blnIsFixedRoot ? RootDirSectors * BytesPerSector : BytesPerCluster);
+                intReadSize = eGetBufferEvent(out btDirectoryBuffer, (p_lngOffset + PartitionOffset), blnIsFixedRoot ? RootDirSectors * BytesPerSector : BytesPerCluster);
 
                 //if buffer is empty
-                if (btBufferandMBR == null) return retValue;
+                if (btDirectoryBuffer == null) return retValue;
                 //if size of the buffer is zero
-                if (btBufferandMBR.Length == 0) return retValue;
+                if (btDirectoryBuffer.Length == 0) return retValue;
 
-                if ((btBufferandMBR[11] & 0x01) != 0x01 && (btBufferandMBR[11] & 0x02) != 0x02 && (btBufferandMBR[11] & 0x04) != 0x04 && (btBufferandMBR[11] & 0x08) != 0x08 && (btBufferandMBR[11] & 0x10) != 0x10 && (btBufferandMBR[11] & 0x20) != 0x20 && (btBufferandMBR[11] & 0x40) != 0x40 && (btBufferandMBR[11] & 0x80) != 0x80 && ((btBufferandMBR[11] & 0x0F) != 0x0F) && ((btBufferandMBR[11] & 0x12) != 0x12))
+                if ((btDirectoryBuffer[11] & 0x01) != 0x01 && (btDirectoryBuffer[11] & 0x02) != 0x02 && (btDirectoryBuffer[11] & 0x04) != 0x04 && (btDirectoryBuffer[11] & 0x08) != 0x08 && (btDirectoryBuffer[11] & 0x10) != 0x10 && (btDirectoryBuffer[11] & 0x20) != 0x20 && (btDirectoryBuffer[11] & 0x40) != 0x40 && (btDirectoryBuffer[11] & 0x80) != 0x80 && ((btDirectoryBuffer[11] & 0x0F) != 0x0F) && ((btDirectoryBuffer[11] & 0x12) != 0x12))
                     return retValue;
 
-                if (btBufferandMBR[11] == 0xFF)
+                if (btDirectoryBuffer[11] == 0xFF)
                 {
                     return retValue;
                 }
@@ -1101,12 +1101,12 @@ namespace TORTEZA.FAT16Reader
 
                     objFolder = null;
                     objFile = null;
-                    gcHandle = GCHandle.Alloc(btBufferandMBR, GCHandleType.Pinned);
+                    gcHandle = GCHandle.Alloc(btDirectoryBuffer, GCHandleType.Pinned);
                     objShortFileEntry = new FAT16CommonStructures.FATShortEntry();
 
                     bufferPointer = gcHandle.AddrOfPinnedObject();
 
-                    Marshal.Copy(btBufferandMBR, intEntryStart, bufferPointer, 32); //Copy 32 bytes from btBufferandMBR + intEntryStart 
+                    Marshal.Copy(btDirectoryBuffer, intEntryStart, bufferPointer, 32); //Copy 32 bytes from btDirectoryBuffer + intEntryStart 
                     //Get It in a structure
                     objShortFileEntry = (FAT16CommonStructures.FATShortEntry)Marshal.PtrToStructure(bufferPointer, typeof(FAT16CommonStructures.FATShortEntry));
 
@@ -1320,10 +1320,10 @@ namespace TORTEZA.FAT16Reader
                         else if ((objShortFileEntry.FileAttributes == 0x0F))
                         {
                             //Its The Long Entry.Copy into A Long Entry Object    
-                            gcHandle = GCHandle.Alloc(btBufferandMBR, GCHandleType.Pinned);
+                            gcHandle = GCHandle.Alloc(btDirectoryBuffer, GCHandleType.Pinned);
                             bufferPointer = gcHandle.AddrOfPinnedObject();
                             objLongFileEntry = new FAT16CommonStructures.FATLongEntry();
-                            Marshal.Copy(btBufferandMBR, intEntryStart, bufferPointer, 32);
+                            Marshal.Copy(btDirectoryBuffer, intEntryStart, bufferPointer, 32);
                             objLongFileEntry = (FAT16CommonStructures.FATLongEntry)Marshal.PtrToStructure(bufferPointer, typeof(FAT16CommonStructures.FATLongEntry));
                             gcHandle.Free();
                             blnHasLongFileEntry = true;
@@ -1367,7 +1367,7 @@ namespace TORTEZA.FAT16Reader
             }
             finally
             {
-                btBufferandMBR = null;
+                btDirectoryBuffer = null;
                 objFile = null;
                 objFolder = null;
                 objFolderID = null;
@@ -1399,7 +1399,7 @@ namespace TORTEZA.FAT16Reader
 
             int intEntryStart = 0;
             int intReadSize = 0;
-            byte[] btBufferandMBR = null;
+            byte[] btDirectoryBuffer = null;
 
             SysFile objFile = null;
             EDBFile objEdbFile = null;
@@ -1417,17 +1417,17 @@ namespace TORTEZA.FAT16Reader
                 if (p_lngOldParentID == 0)
                     p_lngOldParentID = p_lngOffset / BytesPerSector;
 
-                intReadSize = (int)eGetBufferEvent(out btBufferandMBR, (p_lngOffset + PartitionOffset), BytesPerCluster);
+                intReadSize = eGetBufferEvent(out btDirectoryBuffer, (p_lngOffset + PartitionOffset), BytesPerCluster);
 
                 //if buffer is empty
-                if (btBufferandMBR == null) return retValue;
+                if (btDirectoryBuffer == null) return retValue;
                 //if size of the buffer is zero
-                if (btBufferandMBR.Length == 0) return retValue;
+                if (btDirectoryBuffer.Length == 0) return retValue;
 
-                if ((btBufferandMBR[11] & 0x01) != 0x01 && (btBufferandMBR[11] & 0x02) != 0x02 && (btBufferandMBR[11] & 0x04) != 0x04 && (btBufferandMBR[11] & 0x08) != 0x08 && (btBufferandMBR[11] & 0x10) != 0x10 && (btBufferandMBR[11] & 0x20) != 0x20 && (btBufferandMBR[11] & 0x40) != 0x40 && (btBufferandMBR[11] & 0x80) != 0x80 && ((btBufferandMBR[11] & 0x0F) != 0x0F))
+                if ((btDirectoryBuffer[11] & 0x01) != 0x01 && (btDirectoryBuffer[11] & 0x02) != 0x02 && (btDirectoryBuffer[11] & 0x04) != 0x04 && (btDirectoryBuffer[11] & 0x08) != 0x08 && (btDirectoryBuffer[11] & 0x10) != 0x10 && (btDirectoryBuffer[11] & 0x20) != 0x20 && (btDirectoryBuffer[11] & 0x40) != 0x40 && (btDirectoryBuffer[11] & 0x80) != 0x80 && ((btDirectoryBuffer[11] & 0x0F) != 0x0F))
                     return retValue;
 
-                if (btBufferandMBR[11] == 0xFF)
+                if (btDirectoryBuffer[11] == 0xFF)
                 {
                     return retValue;
                 }
@@ -1444,12 +1444,12 @@ namespace TORTEZA.FAT16Reader
 
                     objFolder = null;
                     objFile = null;
-                    gcHandle = GCHandle.Alloc(btBufferandMBR, GCHandleType.Pinned);
+                    gcHandle = GCHandle.Alloc(btDirectoryBuffer, GCHandleType.Pinned);
                     objShortFileEntry = new FAT16CommonStructures.FATShortEntry();
 
                     bufferPointer = gcHandle.AddrOfPinnedObject();
 
-                    Marshal.Copy(btBufferandMBR, intEntryStart, bufferPointer, 32); //Copy 32 bytes from btBufferandMBR + intEntryStart 
+                    Marshal.Copy(btDirectoryBuffer, intEntryStart, bufferPointer, 32); //Copy 32 bytes from btDirectoryBuffer + intEntryStart 
                     //Get It in a structure
                     objShortFileEntry = (FAT16CommonStructures.FATShortEntry)Marshal.PtrToStructure(bufferPointer, typeof(FAT16CommonStructures.FATShortEntry));
 
@@ -1700,10 +1700,10 @@ namespace TORTEZA.FAT16Reader
                         else if ((objShortFileEntry.FileAttributes == 0x0F))
                         {
                             //Its The Long Entry.Copy into A Long Entry Object    
-                            gcHandle = GCHandle.Alloc(btBufferandMBR, GCHandleType.Pinned);
+                            gcHandle = GCHandle.Alloc(btDirectoryBuffer, GCHandleType.Pinned);
                             bufferPointer = gcHandle.AddrOfPinnedObject();
                             objLongFileEntry = new FAT16CommonStructures.FATLongEntry();
-                            Marshal.Copy(btBufferandMBR, intEntryStart, bufferPointer, 32);
+                            Marshal.Copy(btDirectoryBuffer, intEntryStart, bufferPointer, 32);
                             objLongFileEntry = (FAT16CommonStructures.FATLongEntry)Marshal.PtrToStructure(bufferPointer, typeof(FAT16CommonStructures.FATLongEntry));
                             gcHandle.Free();
                             blnHasLongFileEntry = true;
@@ -1738,7 +1738,7 @@ namespace TORTEZA.FAT16Reader
             }
             finally
             {
-                btBufferandMBR = null;
+                btDirectoryBuffer = null;
                 objFile = null;
                 objFolder = null;
                 objFolderID = null;
@@ -1768,7 +1768,7 @@ namespace TORTEZA.FAT16Reader
 
             int intEntryStart = 0;
             int intReadSize = 0;
-            byte[] btBufferandMBR = null;
+            byte[] btDirectoryBuffer = null;
 
             SysFile objFile = null;
             EDBFile objEdbFile = null;
@@ -1786,22 +1786,22 @@ namespace TORTEZA.FAT16Reader
                 if (p_lngParentID == 0)
                     p_lngParentID = p_lngOffset / BytesPerSector;
 
-                intReadSize = (int)eGetBufferEvent(out btBufferandMBR, (p_lngOffset + PartitionOffset), BytesPerCluster);
+                intReadSize = eGetBufferEvent(out btDirectoryBuffer, (p_lngOffset + PartitionOffset), BytesPerCluster);
 
                 //if buffer is empty
-                if (btBufferandMBR == null) return retValue;
+                if (btDirectoryBuffer == null) return retValue;
                 //if size of the buffer is zero
-                if (btBufferandMBR.Length == 0) return retValue;
+                if (btDirectoryBuffer.Length == 0) return retValue;
 
-                if ((btBufferandMBR[11] & 0x01) != 0x01 && (btBufferandMBR[11] & 0x02) != 0x02 && (btBufferandMBR[11] & 0x04) != 0x04 && (btBufferandMBR[11] & 0x08) != 0x08 && (btBufferandMBR[11] & 0x10) != 0x10 && (btBufferandMBR[11] & 0x20) != 0x20 && (btBufferandMBR[11] & 0x40) != 0x40 && (btBufferandMBR[11] & 0x80) != 0x80 && ((btBufferandMBR[11] & 0x0F) != 0x0F))
+                if ((btDirectoryBuffer[11] & 0x01) != 0x01 && (btDirectoryBuffer[11] & 0x02) != 0x02 && (btDirectoryBuffer[11] & 0x04) != 0x04 && (btDirectoryBuffer[11] & 0x08) != 0x08 && (btDirectoryBuffer[11] & 0x10) != 0x10 && (btDirectoryBuffer[11] & 0x20) != 0x20 && (btDirectoryBuffer[11] & 0x40) != 0x40 && (btDirectoryBuffer[11] & 0x80) != 0x80 && ((btDirectoryBuffer[11] & 0x0F) != 0x0F))
                     return retValue;
 
-                if (btBufferandMBR[11] == 0xFF)
+                if (btDirectoryBuffer[11] == 0xFF)
                 {
                     return retValue;
                 }
 
-                if (btBufferandMBR[11] != 0x01 && btBufferandMBR[11] != 0x02 && btBufferandMBR[11] != 0x04 && btBufferandMBR[11] != 0x08 && btBufferandMBR[11] != 0x10 && btBufferandMBR[11] != 0x20 && btBufferandMBR[11] != 0x40 && btBufferandMBR[11] != 0x80 && btBufferandMBR[11] != 0x0F)
+                if (btDirectoryBuffer[11] != 0x01 && btDirectoryBuffer[11] != 0x02 && btDirectoryBuffer[11] != 0x04 && btDirectoryBuffer[11] != 0x08 && btDirectoryBuffer[11] != 0x10 && btDirectoryBuffer[11] != 0x20 && btDirectoryBuffer[11] != 0x40 && btDirectoryBuffer[11] != 0x80 && btDirectoryBuffer[11] != 0x0F)
                     return retValue;
 
                 while (intEntryStart < intReadSize)
@@ -1816,12 +1816,12 @@ namespace TORTEZA.FAT16Reader
 
                     objFolder = null;
                     objFile = null;
-                    gcHandle = GCHandle.Alloc(btBufferandMBR, GCHandleType.Pinned);
+                    gcHandle = GCHandle.Alloc(btDirectoryBuffer, GCHandleType.Pinned);
                     objShortFileEntry = new FAT16CommonStructures.FATShortEntry();
 
                     bufferPointer = gcHandle.AddrOfPinnedObject();
 
-                    Marshal.Copy(btBufferandMBR, intEntryStart, bufferPointer, 32); //Copy 32 bytes from btBufferandMBR + intEntryStart 
+                    Marshal.Copy(btDirectoryBuffer, intEntryStart, bufferPointer, 32); //Copy 32 bytes from btDirectoryBuffer + intEntryStart 
                     //Get It in a structure
                     objShortFileEntry = (FAT16CommonStructures.FATShortEntry)Marshal.PtrToStructure(bufferPointer, typeof(FAT16CommonStructures.FATShortEntry));
 
@@ -2023,10 +2023,10 @@ namespace TORTEZA.FAT16Reader
                         else if ((objShortFileEntry.FileAttributes == 0x0F))
                         {
                             //Its The Long Entry.Copy into A Long Entry Object    
-                            gcHandle = GCHandle.Alloc(btBufferandMBR, GCHandleType.Pinned);
+                            gcHandle = GCHandle.Alloc(btDirectoryBuffer, GCHandleType.Pinned);
                             bufferPointer = gcHandle.AddrOfPinnedObject();
                             objLongFileEntry = new FAT16CommonStructures.FATLongEntry();
-                            Marshal.Copy(btBufferandMBR, intEntryStart, bufferPointer, 32);
+                            Marshal.Copy(btDirectoryBuffer, intEntryStart, bufferPointer, 32);
                             objLongFileEntry = (FAT16CommonStructures.FATLongEntry)Marshal.PtrToStructure(bufferPointer, typeof(FAT16CommonStructures.FATLongEntry));
                             gcHandle.Free();
                             blnHasLongFileEntry = true;
@@ -2062,7 +2062,7 @@ namespace TORTEZA.FAT16Reader
             }
             finally
             {
-                btBufferandMBR = null;
+                btDirectoryBuffer = null;
                 objFile = null;
                 objFolder = null;
                 objFolderID = null;
@@ -2092,7 +2092,7 @@ namespace TORTEZA.FAT16Reader
 
             int intEntryStart = 0;
             int intReadSize = 0;
-            byte[] btBufferandMBR = null;
+            byte[] btDirectoryBuffer = null;
 
             SysFile objFile = null;
             EDBFile objEdbFile = null;
@@ -2110,22 +2110,22 @@ namespace TORTEZA.FAT16Reader
                 if (p_lngParentID == 0)
                     p_lngParentID = p_lngOffset / BytesPerSector;
 
-                intReadSize = (int)eGetBufferEvent(out btBufferandMBR, (p_lngOffset + PartitionOffset), BytesPerCluster);
+                intReadSize = eGetBufferEvent(out btDirectoryBuffer, (p_lngOffset + PartitionOffset), BytesPerCluster);
 
                 //if buffer is empty
-                if (btBufferandMBR == null) return retValue;
+                if (btDirectoryBuffer == null) return retValue;
                 //if size of the buffer is zero
-                if (btBufferandMBR.Length == 0) return retValue;
+                if (btDirectoryBuffer.Length == 0) return retValue;
 
-                if ((btBufferandMBR[11] & 0x01) != 0x01 && (btBufferandMBR[11] & 0x02) != 0x02 && (btBufferandMBR[11] & 0x04) != 0x04 && (btBufferandMBR[11] & 0x08) != 0x08 && (btBufferandMBR[11] & 0x10) != 0x10 && (btBufferandMBR[11] & 0x20) != 0x20 && (btBufferandMBR[11] & 0x40) != 0x40 && (btBufferandMBR[11] & 0x80) != 0x80 && ((btBufferandMBR[11] & 0x0F) != 0x0F))
+                if ((btDirectoryBuffer[11] & 0x01) != 0x01 && (btDirectoryBuffer[11] & 0x02) != 0x02 && (btDirectoryBuffer[11] & 0x04) != 0x04 && (btDirectoryBuffer[11] & 0x08) != 0x08 && (btDirectoryBuffer[11] & 0x10) != 0x10 && (btDirectoryBuffer[11] & 0x20) != 0x20 && (btDirectoryBuffer[11] & 0x40) != 0x40 && (btDirectoryBuffer[11] & 0x80) != 0x80 && ((btDirectoryBuffer[11] & 0x0F) != 0x0F))
                     return retValue;
 
-                if (btBufferandMBR[11] == 0xFF)
+                if (btDirectoryBuffer[11] == 0xFF)
                 {
                     return retValue;
                 }
 
-                if (btBufferandMBR[11] != 0x01 && btBufferandMBR[11] != 0x02 && btBufferandMBR[11] != 0x04 && btBufferandMBR[11] != 0x08 && btBufferandMBR[11] != 0x10 && btBufferandMBR[11] != 0x20 && btBufferandMBR[11] != 0x40 && btBufferandMBR[11] != 0x80 && btBufferandMBR[11] != 0x0F)
+                if (btDirectoryBuffer[11] != 0x01 && btDirectoryBuffer[11] != 0x02 && btDirectoryBuffer[11] != 0x04 && btDirectoryBuffer[11] != 0x08 && btDirectoryBuffer[11] != 0x10 && btDirectoryBuffer[11] != 0x20 && btDirectoryBuffer[11] != 0x40 && btDirectoryBuffer[11] != 0x80 && btDirectoryBuffer[11] != 0x0F)
                     return retValue;
 
                 while (intEntryStart < intReadSize)
@@ -2140,12 +2140,12 @@ namespace TORTEZA.FAT16Reader
 
                     objFolder = null;
                     objFile = null;
-                    gcHandle = GCHandle.Alloc(btBufferandMBR, GCHandleType.Pinned);
+                    gcHandle = GCHandle.Alloc(btDirectoryBuffer, GCHandleType.Pinned);
                     objShortFileEntry = new FAT16CommonStructures.FATShortEntry();
 
                     bufferPointer = gcHandle.AddrOfPinnedObject();
 
-                    Marshal.Copy(btBufferandMBR, intEntryStart, bufferPointer, 32); //Copy 32 bytes from btBufferandMBR + intEntryStart 
+                    Marshal.Copy(btDirectoryBuffer, intEntryStart, bufferPointer, 32); //Copy 32 bytes from btDirectoryBuffer + intEntryStart 
                     //Get It in a structure
                     objShortFileEntry = (FAT16CommonStructures.FATShortEntry)Marshal.PtrToStructure(bufferPointer, typeof(FAT16CommonStructures.FATShortEntry));
 
@@ -2360,10 +2360,10 @@ namespace TORTEZA.FAT16Reader
                         else if ((objShortFileEntry.FileAttributes == 0x0F))
                         {
                             //Its The Long Entry.Copy into A Long Entry Object    
-                            gcHandle = GCHandle.Alloc(btBufferandMBR, GCHandleType.Pinned);
+                            gcHandle = GCHandle.Alloc(btDirectoryBuffer, GCHandleType.Pinned);
                             bufferPointer = gcHandle.AddrOfPinnedObject();
                             objLongFileEntry = new FAT16CommonStructures.FATLongEntry();
-                            Marshal.Copy(btBufferandMBR, intEntryStart, bufferPointer, 32);
+                            Marshal.Copy(btDirectoryBuffer, intEntryStart, bufferPointer, 32);
                             objLongFileEntry = (FAT16CommonStructures.FATLongEntry)Marshal.PtrToStructure(bufferPointer, typeof(FAT16CommonStructures.FATLongEntry));
                             gcHandle.Free();
                             blnHasLongFileEntry = true;
@@ -2399,7 +2399,7 @@ namespace TORTEZA.FAT16Reader
             }
             finally
             {
-                btBufferandMBR = null;
+                btDirectoryBuffer = null;
                 objFile = null;
                 objFolder = null;
                 objFolderID = null;
