@@ -1135,11 +1135,9 @@ namespace TORTEZA.NTFSReader
 
             if (FileIDToFileObjMap != null)
             {
-                foreach (string objFileID in FileIDToFileObjMap.Keys)
+                foreach (string strFileNodeNumber in FileIDToFileObjMap.Keys)
                 {
-                    // This cast throws if the map holds an EDBFile, since an EDBFile is not cast
-                    // to SysFile here.
-                    objTmpFile = (SysFile)FileIDToFileObjMap[objFileID];
+                    objTmpFile = (SysFile)FileIDToFileObjMap[strFileNodeNumber];
                     if (objTmpFile != null)
                     {
                         if (!String.IsNullOrEmpty(objTmpFile.Name) && objTmpFile.Name.Contains("."))
@@ -1265,10 +1263,10 @@ namespace TORTEZA.NTFSReader
 
             try
             {
-                foreach (long objFolderKey in FolderToSubObjectsMap.Keys)
+                foreach (long lngFolderKey in FolderToSubObjectsMap.Keys)
                 {
                     // get the list of files and folders in parent folder
-                    objListOfFilesFolders = FolderToSubObjectsMap[objFolderKey];
+                    objListOfFilesFolders = FolderToSubObjectsMap[lngFolderKey];
                     if (objListOfFilesFolders != null)
                     {
                         foreach (object readObject in objListOfFilesFolders)
@@ -3423,12 +3421,12 @@ namespace TORTEZA.NTFSReader
         /// </summary>
         private bool CheckParentFolderExists(ref SysFile p_objFile, FolderID p_objFolderID)
         {
-            bool objRetVal = false;
+            bool blRetVal = false;
             FolderID objTempID = null;
 
             // is there is no itemsd to check, the folder is not there
             if (p_objFile == null || p_objFolderID == null || p_objFile.ParentFolderIDs == null || p_objFile.ParentFolderIDs.Count == 0)
-                return objRetVal;
+                return blRetVal;
 
             // loop thru' and look for folder ids and confirm its there
             for (int i = 0; i < p_objFile.ParentFolderIDs.Count; i++)
@@ -3438,12 +3436,12 @@ namespace TORTEZA.NTFSReader
                 // if id number matches, retrun true
                 if (objTempID.FolderNodeNumber == p_objFolderID.FolderNodeNumber)
                 {
-                    objRetVal = true;
+                    blRetVal = true;
                     break;
                 }
 
             }
-            return objRetVal;
+            return blRetVal;
         }
         #endregion
 
