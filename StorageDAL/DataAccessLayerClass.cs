@@ -565,7 +565,7 @@ namespace StorageDAL
             bool isSchemaCreated = false;
             try
             {
-                var sqlQueryForCreateUserTable = this.GetQueryForCreatePartitionInfoTable();
+                var sqlQueryForCreatePartitionInfoTable = this.GetQueryForCreatePartitionInfoTable();
                 var sqlQueryForCreateSysFileTable = this.GetQueryForCreateSysFileTable();
                 var sqlQueryForCreateSysFolderTable = this.GetQueryForCreateSysFolderTable();
                 var sqlQueryForCreateDataRunAttributeTable = this.GetQueryForCreateDataRunAttributeTable();
@@ -583,7 +583,7 @@ namespace StorageDAL
                     // count queries.
                     SQLiteCommand myCommand = null;
                     int saveResult;
-                    foreach (string sqlQuery in new[] { sqlQueryForCreateUserTable, sqlQueryForCreateSysFileTable, sqlQueryForCreateSysFolderTable, sqlQueryForCreateDataRunAttributeTable, sqlQueryForUpdateFolderTable, sqlQueryForIndexTable })
+                    foreach (string sqlQuery in new[] { sqlQueryForCreatePartitionInfoTable, sqlQueryForCreateSysFileTable, sqlQueryForCreateSysFolderTable, sqlQueryForCreateDataRunAttributeTable, sqlQueryForUpdateFolderTable, sqlQueryForIndexTable })
                     {
                         myCommand = new SQLiteCommand(sqlQuery, _sqliteConnectionInstance);
                         saveResult = myCommand.ExecuteNonQuery();
@@ -658,7 +658,7 @@ namespace StorageDAL
             // One new GUID per stored file row is the only link between the SysFile row and its
             // DataRunAttribute rows. It must exist before the data-run loop below, because every
             // run row is queued with it as CompleteId.
-            string gptcompleteId = Guid.NewGuid().ToString();
+            string strCompleteId = Guid.NewGuid().ToString();
 
 
             // A null ReaderStream is written back as -1 on the caller's object, so the column
@@ -681,7 +681,7 @@ namespace StorageDAL
             if ((!currentFile.IsDataResident) && ((currentFile.VMReaderStream) is List<DataRunAttribute>))
             {
                 var list = (currentFile.VMReaderStream) as List<DataRunAttribute>;
-                long prevoiusIndex = -1, currentIndex = -1, nextindex = -1, isFirst = -1;
+                long previousIndex = -1, currentIndex = -1, nextindex = -1, isFirst = -1;
                 var listCount = list.Count;
                 var size = (int)(currentFile.SizeOnDisk / 1024);
 
@@ -698,9 +698,9 @@ namespace StorageDAL
                     currentIndex = list[i].Index;
 
                     if ((i - 1) >= 0)
-                        prevoiusIndex = list[i - 1].Index;
+                        previousIndex = list[i - 1].Index;
                     else
-                        prevoiusIndex = -1;
+                        previousIndex = -1;
 
                     if ((i + 1) < listCount)
                         nextindex = list[i + 1].Index;
@@ -710,14 +710,14 @@ namespace StorageDAL
                     // These two lines make the runs a doubly linked chain by Index. Example: run
                     // indices 10, 20, 30 give 10(prev -1, next 20), 20(prev 10, next 30) and
                     // 30(prev 20, next -1). -1 marks both ends.
-                    list[i].PreviousIndex = prevoiusIndex;
+                    list[i].PreviousIndex = previousIndex;
                     list[i].NextIndex = nextindex;
 
                     // This queues each run row through Insert before the file row is returned. The
                     // run rows therefore always reach the batch ahead of their file row. If the
                     // batch reaches _TransactionSize inside this loop, the runs are committed in
                     // one transaction and the file row in a later one.
-                    Insert(list[i], gptcompleteId);
+                    Insert(list[i], strCompleteId);
                 }
 
                 return @"INSERT INTO SysFile(ActualSize,Attributes,Created,IsDeleted,FileNodeNumber,ParentFolderNodeNumber,PartitionID,ReaderID,FolderPath,IsDataResident,LastAccess,Modified,Name,DataRunAttributeStartIndex,ShortName,SizeOnDisk,ReaderStream,CompleteId,IsHidden) VALUES(" +
@@ -738,7 +738,7 @@ namespace StorageDAL
                                strushortname + "'," +
                                (int)(currentFile.SizeOnDisk / 1024) + "," +
                                (currentFile.ReaderStream) + ",'" +
-                               gptcompleteId + "'," +
+                               strCompleteId + "'," +
                                (((currentFile.Attributes & 2) == 2) ? 1 : 0) + ")";
             }
             else
@@ -770,7 +770,7 @@ namespace StorageDAL
                                strushortname + "'," +
                                (int)(currentFile.SizeOnDisk / 1024) + "," +
                                (currentFile.ReaderStream) + ",'" +
-                               gptcompleteId + "'," +
+                               strCompleteId + "'," +
                                (((currentFile.Attributes & 2) == 2) ? 1 : 0) + ")";
             }
         }
@@ -788,7 +788,7 @@ namespace StorageDAL
 
             // This GUID and the stripped path and short name are not used by the DELETE text. Only
             // the node number and name reach the query.
-            string gptcompleteId = Guid.NewGuid().ToString();
+            string strCompleteId = Guid.NewGuid().ToString();
 
 
             if (currentFile.ReaderStream == null)
@@ -872,7 +872,7 @@ namespace StorageDAL
         {
             // The run's own Index goes into StartIndex. PreviousIndex and NextIndex come from the
             // chain set just before, and CompleteId ties the row to its SysFile row.
-            return @"INSERT INTO DataRunAttribute(StartIndex,LogicalVCNOffsetInCluster,VCNOffset,LogicalClusterLength,ClusterLength,PreviousIndex,NextIndex,OffsetRealtiveToPreviousOperation,CompleteId) VALUES(" + dataRunAttribute.Index + "," + dataRunAttribute.LogicalVCNOffsetInCluster + "," + dataRunAttribute.VCNOffset + "," + dataRunAttribute.LogicalClusterLength + "," + dataRunAttribute.ClusterLength + "," + dataRunAttribute.PreviousIndex + "," + dataRunAttribute.NextIndex + "," + (int)dataRunAttribute.OffsetRealtiveToPreviousOperation + ",'" + EscapeSqlValue(p_strCompleteId) + "')";
+            return @"INSERT INTO DataRunAttribute(StartIndex,LogicalVCNOffsetInCluster,VCNOffset,LogicalClusterLength,ClusterLength,PreviousIndex,NextIndex,OffsetRealtiveToPreviousOperation,CompleteId) VALUES(" + dataRunAttribute.Index + "," + dataRunAttribute.LogicalVCNOffsetInCluster + "," + dataRunAttribute.VCNOffset + "," + dataRunAttribute.LogicalClusterLength + "," + dataRunAttribute.ClusterLength + "," + dataRunAttribute.PreviousIndex + "," + dataRunAttribute.NextIndex + "," + dataRunAttribute.OffsetRealtiveToPreviousOperation + ",'" + EscapeSqlValue(p_strCompleteId) + "')";
         }
 
         /// <summary>
