@@ -1046,13 +1046,13 @@ namespace TORTEZA.E01Reader
                     // Dictionary.Add throws on a repeated node number. The catch then stops this
                     // folder's remaining files and returns false.
                     if (FileSystemReader is TORTEZA.NTFSReader.NTFSReader)
-                        ((Dictionary<string, object>)(FileSystemReader as TORTEZA.NTFSReader.NTFSReader).FileIDToFileObjMap).Add(objFile.FileID.FileNodeNumber.ToString(), objFile);
+                        (FileSystemReader as TORTEZA.NTFSReader.NTFSReader).FileIDToFileObjMap.Add(objFile.FileID.FileNodeNumber.ToString(), objFile);
                     else if (FileSystemReader is TORTEZA.FAT32Reader.FAT32Reader)
-                        ((Dictionary<string, object>)(FileSystemReader as TORTEZA.FAT32Reader.FAT32Reader).FileIDToFileObjMap).Add(objFile.FileID.FileNodeNumber.ToString(), objFile);
+                        (FileSystemReader as TORTEZA.FAT32Reader.FAT32Reader).FileIDToFileObjMap.Add(objFile.FileID.FileNodeNumber.ToString(), objFile);
                     else if (FileSystemReader is TORTEZA.FAT16Reader.FAT16Reader)
-                        ((Dictionary<string, object>)(FileSystemReader as TORTEZA.FAT16Reader.FAT16Reader).FileIDToFileObjMap).Add(objFile.FileID.FileNodeNumber.ToString(), objFile);
+                        (FileSystemReader as TORTEZA.FAT16Reader.FAT16Reader).FileIDToFileObjMap.Add(objFile.FileID.FileNodeNumber.ToString(), objFile);
                     else if (FileSystemReader is TORTEZA.EXFATReader.exFATReader)
-                        ((Dictionary<string, object>)(FileSystemReader as TORTEZA.EXFATReader.exFATReader).FileIDToFileObjMap).Add(objFile.FileID.FileNodeNumber.ToString(), objFile);
+                        (FileSystemReader as TORTEZA.EXFATReader.exFATReader).FileIDToFileObjMap.Add(objFile.FileID.FileNodeNumber.ToString(), objFile);
 
                     if (eFileFound != null)
                     {
